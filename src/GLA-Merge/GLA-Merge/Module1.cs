@@ -1,0 +1,1342 @@
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+using std;
+using vc_attributes;
+
+internal partial class Module1
+{
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal unsafe static bool NeverEqualEz(ez* _Left, ez* _Right)
+	{
+		return false;
+	}
+
+	internal unsafe static of* PassThroughOf(of* _Arg)
+	{
+		return _Arg;
+	}
+
+	internal unsafe static nt* PassThroughNt(nt* _Arg)
+	{
+		return _Arg;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal unsafe static bool NeverEqualOf(of* _Left, of* _Right)
+	{
+		return false;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal unsafe static bool LpEquals(lp* c, lp* _Right)
+	{
+		if (*(sbyte*)((int)c + 4) == 0)
+		{
+			ijd(c);
+		}
+		if (*(sbyte*)((int)_Right + 4) == 0)
+		{
+			ijd(_Right);
+		}
+		return (*(int*)c == 0) == (*(int*)_Right == 0);
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal unsafe static bool MaEquals(ma* c, ma* _Right)
+	{
+		if (*(sbyte*)((int)c + 4) == 0)
+		{
+			ijm(c);
+		}
+		if (*(sbyte*)((int)_Right + 4) == 0)
+		{
+			ijm(_Right);
+		}
+		return (*(int*)c == 0) == (*(int*)_Right == 0);
+	}
+
+	internal unsafe static void ResetArf()
+	{
+		arf = 0;
+	}
+
+	internal unsafe static void ResetArd()
+	{
+		ard = 0;
+	}
+
+	internal unsafe static void ResetArb()
+	{
+		arb = 0;
+	}
+
+	internal unsafe static void ResetCxa()
+	{
+		cxa = 0;
+	}
+
+	internal unsafe static void ResetCty()
+	{
+		cty = 0;
+	}
+
+	internal unsafe static void ResetCug()
+	{
+		cug = 0;
+	}
+
+	internal unsafe static void ResetCwo()
+	{
+		cwo = 0;
+	}
+
+	internal unsafe static void ResetCxy()
+	{
+		cxy = 0;
+	}
+
+	internal unsafe static void ResetCyg()
+	{
+		cyg = 0;
+	}
+
+	internal unsafe static void ResetCmk()
+	{
+		cmk = 0;
+	}
+
+	internal unsafe static void ResetCqk()
+	{
+		cqk = 0;
+	}
+
+	internal unsafe static void ResetCne()
+	{
+		cne = 0;
+	}
+
+	internal unsafe static void ResetCvx()
+	{
+		cvx = 0;
+	}
+
+	internal unsafe static void ResetCqg()
+	{
+		cqg = 0;
+	}
+
+	internal unsafe static void ResetCtv()
+	{
+		ctv = 0;
+	}
+
+	internal unsafe static void ResetCvu()
+	{
+		cvu = 0;
+	}
+
+	internal unsafe static void ResetCyf()
+	{
+		cyf = 0;
+	}
+
+	internal unsafe static void ResetCuq()
+	{
+		cuq = 0;
+	}
+
+	internal unsafe static void ResetCyd()
+	{
+		cyd = 0;
+	}
+
+	internal unsafe static void ResetCnr()
+	{
+		cnr = 0;
+	}
+
+	internal unsafe static void ResetCyh()
+	{
+		cyh = 0;
+	}
+
+	internal unsafe static void ResetClh()
+	{
+		clh = 0;
+	}
+
+	internal unsafe static void ResetCmi()
+	{
+		cmi = 0;
+	}
+
+	internal unsafe static void ResetCkv()
+	{
+		ckv = 0;
+	}
+
+	internal unsafe static void ResetCvq()
+	{
+		cvq = 0;
+	}
+
+	internal unsafe static void ResetCom()
+	{
+		com = 0;
+	}
+
+	internal unsafe static void ResetClq()
+	{
+		clq = 0;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal unsafe static bool EzAlwaysEqual(ez* c, ez* e)
+	{
+		return true;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal unsafe static bool OfAlwaysEqual(of* c, of* e)
+	{
+		return true;
+	}
+
+	internal static void InitDbo()
+	{
+		dbo = YesNoMaybe.Yes;
+	}
+
+	internal static void InitDdh()
+	{
+		ddh = YesNoMaybe.No;
+	}
+
+	internal static void InitDce()
+	{
+		dce = YesNoMaybe.Maybe;
+	}
+
+	internal static void InitDbg()
+	{
+		dbg = AccessType.NoAccess;
+	}
+
+	internal static void InitDcx()
+	{
+		dcx = AccessType.Read;
+	}
+
+	internal static void InitDaf()
+	{
+		daf = AccessType.Write;
+	}
+
+	internal static void InitDbj()
+	{
+		dbj = AccessType.ReadWrite;
+	}
+
+	internal static void SetDadInfinity()
+	{
+		dad = double.PositiveInfinity;
+	}
+
+	internal static void CopyDadToDbd()
+	{
+		dbd = dad;
+	}
+
+	internal unsafe static int CollateNarrow(sbyte* _First1, sbyte* _Last1, sbyte* _First2, sbyte* _Last2, _Collvec* _Vector)
+	{
+		return _Strcoll(_First1, _Last1, _First2, _Last2, _Vector);
+	}
+
+	internal unsafe static uint TransformNarrow(sbyte* _First1, sbyte* _Last1, sbyte* _First2, sbyte* _Last2, _Collvec* _Vector)
+	{
+		return _Strxfrm(_First1, _Last1, _First2, _Last2, _Vector);
+	}
+
+	internal unsafe static int CollateWithLocale(pc* c, sbyte* _First1, sbyte* _Last1, sbyte* _First2, sbyte* _Last2)
+	{
+		return _Strcoll(_First1, _Last1, _First2, _Last2, (_Collvec*)((int)c + 8));
+	}
+
+	internal unsafe static int HashNarrowRange(pc* c, sbyte* _First, sbyte* _Last)
+	{
+		uint num = 0u;
+		if (_First != _Last)
+		{
+			do
+			{
+				num = ((num >> 24) | (num << 8)) + (uint)(*_First);
+				_First = (sbyte*)((int)_First + 1);
+			}
+			while (_First != _Last);
+		}
+		return (int)num;
+	}
+
+	internal unsafe static int ReturnMinusOne(pd* c, du* e, locale* f)
+	{
+		return -1;
+	}
+
+	internal unsafe static void NoOpPd(pd* c, int e)
+	{
+	}
+
+	internal unsafe static sbyte ReadCharAt12(ph* c)
+	{
+		return *(sbyte*)((int)c + 12);
+	}
+
+	internal unsafe static sbyte ReadCharAt13(ph* c)
+	{
+		return *(sbyte*)((int)c + 13);
+	}
+
+	internal unsafe static int ReadIntAt28(ph* c)
+	{
+		return *(int*)((int)c + 28);
+	}
+
+	internal unsafe static time_base.dateorder ReadDateOrder(pj* c)
+	{
+		return (time_base.dateorder)(*(int*)((int)c + 16));
+	}
+
+	[SpecialName]
+	internal unsafe static du* AssignStringCopy(du* c, du* _Right)
+	{
+		*(int*)((int)c + 20) = 15;
+		*(int*)((int)c + 16) = 0;
+		*(sbyte*)c = 0;
+		eec(c, _Right, 0u, uint.MaxValue);
+		return c;
+	}
+
+	internal unsafe static du* AssignStringRange(du* c, sbyte* _Ptr, uint _Count)
+	{
+		*(int*)((int)c + 20) = 15;
+		*(int*)((int)c + 16) = 0;
+		*(sbyte*)c = 0;
+		eec(c, _Ptr, _Count);
+		return c;
+	}
+
+	internal unsafe static fd* ComputePosition(du* c, fd* e)
+	{
+		*(int*)e = (int)eee(c) + *(int*)((int)c + 16);
+		return e;
+	}
+
+	internal unsafe static void NoOpPdLocinfo(pd* c, _Locinfo* e)
+	{
+	}
+
+	internal unsafe static void ReleaseFacetsPh(ph* c)
+	{
+		feu(*(int*)((int)c + 8));
+		feu(*(int*)((int)c + 16));
+		feu(*(int*)((int)c + 20));
+		feu(*(int*)((int)c + 24));
+	}
+
+	internal unsafe static void ReleasePj(pj* c)
+	{
+		feu(*(int*)((int)c + 8));
+		feu(*(int*)((int)c + 12));
+	}
+
+	internal unsafe static bd* IncrementBd(bd* c)
+	{
+		*(int*)c = *(int*)c + 1;
+		return c;
+	}
+
+	internal unsafe static bd* ResetBd(bd* c)
+	{
+		*(int*)c = 0;
+		return c;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal unsafe static bool BdNotEqual(bd* c, bd* _Right)
+	{
+		return ((*(int*)c != *(int*)_Right) ? true : false) != false;
+	}
+
+	internal unsafe static iw* PassThroughIw(iw* c, int e)
+	{
+		return c;
+	}
+
+	internal unsafe static fd* SubtractOffsetFd(fd* c, int _Off)
+	{
+		*(int*)c = *(int*)c - _Off;
+		return c;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal unsafe static bool BdEquals(bd* c, bd* _Right)
+	{
+		return (*(int*)c == *(int*)_Right) ? true : false;
+	}
+
+	internal unsafe static void NoOpBd(bd* c, bd* e)
+	{
+	}
+
+	internal unsafe static void ZeroArf()
+	{
+		arf = 0;
+	}
+
+	internal unsafe static void ZeroArd()
+	{
+		ard = 0;
+	}
+
+	internal unsafe static void ZeroArb()
+	{
+		arb = 0;
+	}
+
+	internal unsafe static void ZeroDcp()
+	{
+		dcp = 0;
+	}
+
+	internal unsafe static void ZeroDdf()
+	{
+		ddf = 0;
+	}
+
+	internal unsafe static void ZeroDcn()
+	{
+		dcn = 0;
+	}
+
+	internal unsafe static void ZeroCzg()
+	{
+		czg = 0;
+	}
+
+	internal unsafe static void ZeroDey()
+	{
+		dey = 0;
+	}
+
+	internal unsafe static void ZeroDdd()
+	{
+		ddd = 0;
+	}
+
+	internal unsafe static void ZeroDbr()
+	{
+		dbr = 0;
+	}
+
+	internal unsafe static void ZeroDeg()
+	{
+		deg = 0;
+	}
+
+	internal static void InitDfl()
+	{
+		dfl = YesNoMaybe.Yes;
+	}
+
+	internal static void InitDfq()
+	{
+		dfq = YesNoMaybe.No;
+	}
+
+	internal static void InitDfo()
+	{
+		dfo = YesNoMaybe.Maybe;
+	}
+
+	internal static void InitDfh()
+	{
+		dfh = AccessType.NoAccess;
+	}
+
+	internal static void InitDfp()
+	{
+		dfp = AccessType.Read;
+	}
+
+	internal static void InitDfg()
+	{
+		dfg = AccessType.Write;
+	}
+
+	internal static void InitDfj()
+	{
+		dfj = AccessType.ReadWrite;
+	}
+
+	internal unsafe static int _Strcoll(sbyte* _string1, sbyte* _end1, sbyte* _string2, sbyte* _end2, _Collvec* ploc)
+	{
+		int value;
+		int num;
+		int num2 = (int)(_end1 - _string1);
+		num = (int)(_end2 - _string2);
+		uint num3;
+		int value2;
+		int num4;
+		uint num5;
+		if (ploc == null)
+		{
+			num3 = (uint)(*(int*)((int)___lc_handle_func() + 4));
+			num5 = ___lc_collate_cp_func();
+		}
+		else
+		{
+			num3 = (uint)(*(int*)ploc);
+			num5 = (uint)(*(int*)((int)ploc + 4));
+		}
+		if (num3 == 0)
+		{
+			if (num2 >= num)
+			{
+				num4 = num;
+			}
+			else
+			{
+				num4 = num2;
+			}
+			value2 = memcmp(_string1, _string2, (uint)num4);
+			int result;
+			if (value2 == 0 && num2 != num)
+			{
+				int num6 = -1;
+				if (num2 >= num)
+				{
+					num6 = -num6;
+				}
+				result = num6;
+			}
+			else
+			{
+				result = value2;
+			}
+			value = result;
+		}
+		else
+		{
+			value = __crtCompareStringA(null, num3, 4096u, _string1, num2, _string2, num, (int)num5);
+			if (0 == value)
+			{
+				_errno()[0] = 22;
+				value = int.MaxValue;
+			}
+			else
+			{
+				value -= 2;
+			}
+		}
+		return value;
+	}
+
+	internal static void InitDgc()
+	{
+		dgc = YesNoMaybe.Yes;
+	}
+
+	internal static void InitDgi()
+	{
+		dgi = YesNoMaybe.No;
+	}
+
+	internal static void InitDgg()
+	{
+		dgg = YesNoMaybe.Maybe;
+	}
+
+	internal static void InitDfy()
+	{
+		dfy = AccessType.NoAccess;
+	}
+
+	internal static void InitDgh()
+	{
+		dgh = AccessType.Read;
+	}
+
+	internal static void InitDfv()
+	{
+		dfv = AccessType.Write;
+	}
+
+	internal static void InitDga()
+	{
+		dga = AccessType.ReadWrite;
+	}
+
+	internal static void SetDfuInfinity()
+	{
+		dfu = double.PositiveInfinity;
+	}
+
+	internal static void CopyDfuToDfx()
+	{
+		dfx = dfu;
+	}
+
+	internal unsafe static void ClearArf()
+	{
+		arf = 0;
+	}
+
+	internal unsafe static void ClearArd()
+	{
+		ard = 0;
+	}
+
+	internal unsafe static void ClearArb()
+	{
+		arb = 0;
+	}
+
+	internal static void InitDgr()
+	{
+		dgr = YesNoMaybe.Yes;
+	}
+
+	internal static void InitDgw()
+	{
+		dgw = YesNoMaybe.No;
+	}
+
+	internal static void InitDgu()
+	{
+		dgu = YesNoMaybe.Maybe;
+	}
+
+	internal static void InitDgn()
+	{
+		dgn = AccessType.NoAccess;
+	}
+
+	internal static void InitDgv()
+	{
+		dgv = AccessType.Read;
+	}
+
+	internal static void InitDgm()
+	{
+		dgm = AccessType.Write;
+	}
+
+	internal static void InitDgp()
+	{
+		dgp = AccessType.ReadWrite;
+	}
+
+	internal unsafe static int CompareWideBounded(char* s1, char* s2, int n)
+	{
+		while (0 < n)
+		{
+			if (*(ushort*)s1 != *(ushort*)s2)
+			{
+				int num = -1;
+				if ((uint)(*(ushort*)s1) >= (uint)(*(ushort*)s2))
+				{
+					num = -num;
+				}
+				return num;
+			}
+			s1++;
+			s2++;
+			n--;
+		}
+		return 0;
+	}
+
+	internal unsafe static int _Wcscoll(char* _string1, char* _end1, char* _string2, char* _end2, _Collvec* ploc)
+	{
+		int result;
+		int num;
+		int num2 = (int)(_end1 - _string1);
+		num = (int)(_end2 - _string2);
+		uint num3;
+		if (ploc == null)
+		{
+			num3 = (uint)(*(int*)((int)___lc_handle_func() + 4));
+		}
+		else
+		{
+			num3 = (uint)(*(int*)ploc);
+		}
+		if (num3 == 0)
+		{
+			int num4;
+			if (num2 >= num)
+			{
+				num4 = num;
+			}
+			else
+			{
+				num4 = num2;
+			}
+			int value = CompareWideBounded(_string1, _string2, num4);
+			int num5;
+			if (value == 0 && num2 != num)
+			{
+				int num6 = -1;
+				if (num2 >= num)
+				{
+					num6 = -num6;
+				}
+				num5 = num6;
+			}
+			else
+			{
+				num5 = value;
+			}
+			result = num5;
+		}
+		else
+		{
+			int value2 = __crtCompareStringW(num3, 4096u, _string1, num2, _string2, num);
+			if (0 == value2)
+			{
+				_errno()[0] = 22;
+				result = int.MaxValue;
+			}
+			else
+			{
+				result = value2 - 2;
+			}
+		}
+		return result;
+	}
+
+	internal unsafe static int _Wcscoll(ushort* _string1, ushort* _end1, ushort* _string2, ushort* _end2, _Collvec* ploc)
+	{
+		return _Wcscoll((char*)_string1, (char*)_end1, (char*)_string2, (char*)_end2, ploc);
+	}
+
+	internal static void InitDhf()
+	{
+		dhf = YesNoMaybe.Yes;
+	}
+
+	internal static void InitDhk()
+	{
+		dhk = YesNoMaybe.No;
+	}
+
+	internal static void InitDhi()
+	{
+		dhi = YesNoMaybe.Maybe;
+	}
+
+	internal static void InitDhb()
+	{
+		dhb = AccessType.NoAccess;
+	}
+
+	internal static void InitDhj()
+	{
+		dhj = AccessType.Read;
+	}
+
+	internal static void InitDha()
+	{
+		dha = AccessType.Write;
+	}
+
+	internal static void InitDhd()
+	{
+		dhd = AccessType.ReadWrite;
+	}
+
+	internal unsafe static uint _Wcsxfrm(char* _string1, char* _end1, char* _string2, char* _end2, _Collvec* ploc)
+	{
+		uint result;
+		uint num;
+		byte* value;
+		uint num2;
+		uint num3 = (uint)(int)(_end1 - _string1);
+		num = (uint)(int)(_end2 - _string2);
+		result = uint.MaxValue;
+		if (ploc == null)
+		{
+			num2 = (uint)(*(int*)((int)___lc_handle_func() + 4));
+		}
+		else
+		{
+			num2 = (uint)(*(int*)ploc);
+		}
+		if (num2 == 0)
+		{
+			if (num <= num3)
+			{
+				memcpy(_string1, _string2, num << 1);
+			}
+			result = num;
+		}
+		else
+		{
+			value = (byte*)malloc(num3);
+			if (!(0 == (int)value))
+			{
+				result = (uint)__crtLCMapStringW(num2, 1024u, _string2, (int)num, (char*)value, (int)num3);
+				if (0 == result)
+				{
+					result = (uint)__crtLCMapStringW(num2, 1024u, _string2, (int)num, null, 0);
+					if (0 == result)
+					{
+						result = 2147483647u;
+					}
+				}
+				else
+				{
+					uint num4 = 0u;
+					if (0 < result)
+					{
+						do
+						{
+							*(short*)((byte*)_string1 + num4 * 2) = value[num4];
+							num4++;
+						}
+						while (num4 < result);
+					}
+				}
+				free(value);
+			}
+		}
+		return result;
+	}
+
+	internal unsafe static uint _Wcsxfrm(ushort* _string1, ushort* _end1, ushort* _string2, ushort* _end2, _Collvec* ploc)
+	{
+		return _Wcsxfrm((char*)_string1, (char*)_end1, (char*)_string2, (char*)_end2, ploc);
+	}
+
+	internal static void InitDht()
+	{
+		dht = YesNoMaybe.Yes;
+	}
+
+	internal static void InitDhy()
+	{
+		dhy = YesNoMaybe.No;
+	}
+
+	internal static void InitDhw()
+	{
+		dhw = YesNoMaybe.Maybe;
+	}
+
+	internal static void InitDhp()
+	{
+		dhp = AccessType.NoAccess;
+	}
+
+	internal static void InitDhx()
+	{
+		dhx = AccessType.Read;
+	}
+
+	internal static void InitDho()
+	{
+		dho = AccessType.Write;
+	}
+
+	internal static void InitDhr()
+	{
+		dhr = AccessType.ReadWrite;
+	}
+
+	internal unsafe static uint _Strxfrm(sbyte* _string1, sbyte* _end1, sbyte* _string2, sbyte* _end2, _Collvec* ploc)
+	{
+		uint num;
+		uint num2;
+		int num3;
+		uint num4;
+		uint num5 = (uint)(int)(_end1 - _string1);
+		num = (uint)(int)(_end2 - _string2);
+		num4 = uint.MaxValue;
+		if (ploc == null)
+		{
+			num2 = (uint)(*(int*)((int)___lc_handle_func() + 4));
+			num3 = (int)___lc_collate_cp_func();
+		}
+		else
+		{
+			num2 = (uint)(*(int*)ploc);
+			num3 = *(int*)((int)ploc + 4);
+		}
+		if (num2 == 0 && num3 == 0)
+		{
+			if (num <= num5)
+			{
+				memcpy(_string1, _string2, num);
+			}
+			num4 = num;
+		}
+		else
+		{
+			int num6 = __crtLCMapStringA(null, num2, 1024u, _string2, (int)num, null, 0, num3, 1);
+			if (0 != num6)
+			{
+				num4 = (uint)num6;
+				if (num6 <= (int)num5)
+				{
+					__crtLCMapStringA(null, num2, 1024u, _string2, (int)num, _string1, (int)num5, num3, 1);
+				}
+			}
+		}
+		return num4;
+	}
+
+	internal static void InitDkd()
+	{
+		dkd = YesNoMaybe.Yes;
+	}
+
+	internal static void InitDlb()
+	{
+		dlb = YesNoMaybe.No;
+	}
+
+	internal static void InitDkr()
+	{
+		dkr = YesNoMaybe.Maybe;
+	}
+
+	internal static void InitDjz()
+	{
+		djz = AccessType.NoAccess;
+	}
+
+	internal static void InitDkz()
+	{
+		dkz = AccessType.Read;
+	}
+
+	internal static void InitDjk()
+	{
+		djk = AccessType.Write;
+	}
+
+	internal static void InitDkb()
+	{
+		dkb = AccessType.ReadWrite;
+	}
+
+	internal unsafe static _Mutex* LockMutex(_Mutex* c)
+	{
+		euu(c);
+		return c;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal unsafe static bool CompareQuatBoneLess(mdxaCompQuatBone_t* c, mdxaCompQuatBone_t* _X)
+	{
+		byte b = *(byte*)c;
+		byte b2 = *(byte*)_X;
+		if (b >= b2)
+		{
+			int delta = (int)c - (int)_X;
+			uint num = 14u;
+			byte* ptr = (byte*)_X;
+			do
+			{
+				if (b > b2 || num == 1)
+				{
+					return false;
+				}
+				num--;
+				ptr++;
+				b = *(ptr + delta);
+				b2 = *ptr;
+			}
+			while (b >= b2);
+		}
+		return true;
+	}
+
+	internal static void SetDjjInfinity()
+	{
+		djj = double.PositiveInfinity;
+	}
+
+	internal static void CopyDjjToDjt()
+	{
+		djt = djj;
+	}
+
+	internal unsafe static void NoOpBoolStruct(_Bool_struct* c)
+	{
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal unsafe static bool NarrowCharEquals(sbyte* _Left, sbyte* _Right)
+	{
+		return ((int)(*_Left) == (int)(*_Right)) ? true : false;
+	}
+
+	internal unsafe static int NormalizeMeta(int* _Meta)
+	{
+		int num = *_Meta;
+		int result;
+		if (num == -1)
+		{
+			result = 0;
+		}
+		else
+		{
+			result = num;
+		}
+		return result;
+	}
+
+	internal unsafe static error_code* InitErrorCode(error_code* c, int _Val, error_category* _Cat)
+	{
+		*(int*)c = _Val;
+		*(int*)((int)c + 4) = (int)_Cat;
+		return c;
+	}
+
+	internal unsafe static error_code* InitErrorCodeFromIoErrc(error_code* c, io_errc.io_errc _Errno)
+	{
+		error_category* val = hbp();
+		*(int*)c = (int)_Errno;
+		*(int*)((int)c + 4) = (int)val;
+		return c;
+	}
+
+	internal unsafe static void NoOpSystemError(system_error* c)
+	{
+	}
+
+	internal unsafe static void SetIosState(ios_base* c, int _State)
+	{
+		kly(c, _State, false);
+	}
+
+	internal unsafe static int GetIosState(ios_base* c)
+	{
+		return *(int*)((int)c + 12);
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal unsafe static bool IosIsGood(ios_base* c)
+	{
+		return ((*(int*)((int)c + 12) == 0) ? true : false) != false;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal unsafe static bool IosHasFailOrBad(ios_base* c)
+	{
+		return (((*(int*)((int)c + 12) & 6) != 0) ? true : false) == true;
+	}
+
+	internal unsafe static void InitIosBase(ios_base* c)
+	{
+		*(int*)((int)c + 48) = 0;
+		*(int*)((int)c + 8) = 0;
+		*(int*)((int)c + 16) = 0;
+		*(int*)((int)c + 20) = 513;
+		*(int*)((int)c + 24) = 6;
+		*(int*)((int)c + 28) = 0;
+		*(int*)((int)c + 32) = 0;
+		*(int*)((int)c + 36) = 0;
+		*(int*)((int)c + 40) = 0;
+		*(int*)((int)c + 44) = 0;
+		kly(c, 0, false);
+		locale* ptr = (locale*)@new(4u);
+		locale* intPtr;
+		if (ptr != null)
+		{
+			*(int*)ptr = fxp();
+			dvz((locale.facet*)fxc());
+			intPtr = ptr;
+		}
+		else
+		{
+			intPtr = null;
+		}
+		*(int*)((int)c + 48) = (int)intPtr;
+	}
+
+	internal static void InitDkg()
+	{
+		dkg = 32;
+	}
+
+	internal unsafe static void ReleaseAnimConfigFile(Ghoul2.GLAFile* c, du* fname)
+	{
+		uint num = *(uint*)((int)c + 292);
+		if (num != 0)
+		{
+			ljk(num, fname);
+		}
+	}
+
+	internal unsafe static void ReleaseQe(qe* c)
+	{
+		koc((qh*)c);
+	}
+
+	internal unsafe static void FreeBoneChildren(Ghoul2.GLAFile* c, Ghoul2.Bone_s* bone)
+	{
+		int num = 0;
+		if (0 < *(int*)((int)bone + 168))
+		{
+			Ghoul2.Bone_s* ptr = (Ghoul2.Bone_s*)((int)bone + 172);
+			int num2 = 0;
+			do
+			{
+				FreeBoneChildren(c, (Ghoul2.Bone_s*)(*(int*)ptr + num2));
+				num++;
+				num2 += 184;
+			}
+			while (num < *(int*)((int)bone + 168));
+		}
+		if (*(int*)((int)bone + 168) != 0)
+		{
+			feu(*(int*)((int)bone + 172));
+		}
+		*(int*)((int)bone + 172) = 0;
+		*(int*)((int)bone + 168) = 0;
+	}
+
+	internal unsafe static AnimEntry_s* AssignAnimEntry(AnimEntry_s* c, AnimEntry_s* e)
+	{
+		eec((du*)c, (du*)e, 0u, uint.MaxValue);
+		*(int*)((int)c + 28) = *(int*)((int)e + 28);
+		*(int*)((int)c + 32) = *(int*)((int)e + 32);
+		*(int*)((int)c + 36) = *(int*)((int)e + 36);
+		*(int*)((int)c + 40) = *(int*)((int)e + 40);
+		eec((du*)((int)c + 44), (du*)((int)e + 44), 0u, uint.MaxValue);
+		return c;
+	}
+
+	internal unsafe static Ghoul2.AnimEvent* GetAnimEvents(Ghoul2.GLAFile* c)
+	{
+		return (Ghoul2.AnimEvent*)(*(int*)((int)c + 296));
+	}
+
+	internal unsafe static Ghoul2.AnimConfig* GetAnimConfig(Ghoul2.GLAFile* c)
+	{
+		return (Ghoul2.AnimConfig*)(*(int*)((int)c + 292));
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal unsafe static bool AnimationsMatch(Ghoul2.GLAFile* c, Ghoul2.GLAFile* other, du* name)
+	{
+		Ghoul2.AnimConfig* other2 = (Ghoul2.AnimConfig*)(*(int*)((int)other + 292));
+		if (other2 != null && *(int*)((int)c + 292) != 0)
+		{
+			AnimEntry_s* ptr = lkj((rw*)((int)other2 + 8), name);
+			int num = *(int*)((int)ptr + 32);
+			int num2 = *(int*)((int)ptr + 36);
+			if (ljr(*(int*)((int)c + 292), name))
+			{
+				AnimEntry_s* ptr2 = lkj((rw*)(*(int*)((int)c + 292) + 8), name);
+				int num3 = *(int*)((int)ptr2 + 32);
+				int num4 = *(int*)((int)ptr2 + 36);
+				int num5 = num4 - num3;
+				if (num5 != num2 - num)
+				{
+					return false;
+				}
+				if (*(int*)((int)c + 80) > num4 && *(int*)((int)other + 80) > num2)
+				{
+					if (~(*(int*)((int)ptr2 + 28) ^ *(int*)((int)ptr + 28)) >= 0)
+					{
+						int num7 = 0;
+						if (0 < num5)
+						{
+							int num8 = *(int*)((int)c + 84);
+							int num9 = *(int*)((int)other + 84);
+							int num10 = num * 12 + *(int*)((int)other + 276);
+							int num11 = num4 * 12 + *(int*)((int)c + 276);
+							do
+							{
+								if (!kno(c, num10, num9, num11, num8))
+								{
+									return false;
+								}
+								num7++;
+								num10 += 12;
+								num11 -= 12;
+							}
+							while (num7 < num5);
+						}
+						return true;
+					}
+					int num6 = 0;
+					if (0 < num5)
+					{
+						int num12 = *(int*)((int)c + 84);
+						int num13 = *(int*)((int)other + 84);
+						int num14 = num * 12 + *(int*)((int)other + 276);
+						int num15 = num3 * 12 + *(int*)((int)c + 276);
+						do
+						{
+							if (!kno(c, num14, num13, num15, num12))
+							{
+								return false;
+							}
+							num6++;
+							num15 += 12;
+							num14 += 12;
+						}
+						while (num6 < num5);
+					}
+					return true;
+				}
+				return false;
+			}
+			return false;
+		}
+		return false;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal unsafe static bool IsAnimInRange(Ghoul2.GLAFile* c, du* name)
+	{
+		AnimEntry_s* ptr = lkj((rw*)(*(int*)((int)c + 292) + 8), name);
+		int num = *(int*)((int)ptr + 32);
+		if (num < *(int*)((int)c + 80))
+		{
+			int num2 = *(int*)((int)ptr + 36);
+			if (num2 < *(int*)((int)c + 80) && num <= num2)
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+
+	internal unsafe static void SetIosStateWithReraise(ek* c, int _State, [MarshalAs(UnmanagedType.U1)] bool _Reraise)
+	{
+		if (_State != 0)
+		{
+			int num = *(int*)((int)c + 12) | _State;
+			int num2;
+			if (*(int*)((int)c + 56) == 0)
+			{
+				num2 = num | 4;
+			}
+			else
+			{
+				num2 = num;
+			}
+			kly((ios_base*)c, num2, _Reraise);
+		}
+	}
+
+	internal unsafe static el* GetStreamBuf(ek* c)
+	{
+		return (el*)(*(int*)((int)c + 56));
+	}
+
+	internal unsafe static qg* InitVectorQg(qg* c)
+	{
+		*(int*)c = 0;
+		*(int*)((int)c + 4) = 0;
+		*(int*)((int)c + 8) = 0;
+		return c;
+	}
+
+	internal unsafe static void ReleaseVectorQg(qg* c)
+	{
+		uint num = *(uint*)c;
+		if (num != 0)
+		{
+			delete(num);
+		}
+		*(int*)c = 0;
+		*(int*)((int)c + 4) = 0;
+		*(int*)((int)c + 8) = 0;
+	}
+
+	internal unsafe static pz* GetBeginIterator(qg* c, pz* e)
+	{
+		*(int*)e = *(int*)c;
+		return e;
+	}
+
+	internal unsafe static pz* GetEndIterator(qg* c, pz* e)
+	{
+		*(int*)e = *(int*)((int)c + 4);
+		return e;
+	}
+
+	internal unsafe static Ghoul2.Frame_s* GetFrameAt(qg* c, uint _Pos)
+	{
+		return (Ghoul2.Frame_s*)((int)(_Pos * 12) + *(int*)c);
+	}
+
+	internal unsafe static qi* CopyHeadIterator(qh* c, qi* e)
+	{
+		*(int*)e = *(int*)((int)c + 4);
+		return e;
+	}
+
+	internal unsafe static uint GetSizeQh(qh* c)
+	{
+		return (uint)(*(int*)((int)c + 8));
+	}
+
+	internal unsafe static qi* InitIterator(qi* c)
+	{
+		*(int*)c = 0;
+		return c;
+	}
+
+	internal unsafe static qj* GetIteratorElement(qi* c)
+	{
+		return (qj*)(*(int*)c + 12);
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal unsafe static bool PvEquals(pv* c, pv* _Right)
+	{
+		return (*(int*)c == *(int*)_Right) ? true : false;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal unsafe static bool PvNotEquals(pv* c, pv* _Right)
+	{
+		return ((*(int*)c != *(int*)_Right) ? true : false) != false;
+	}
+
+	internal unsafe static pz* InitPz(pz* c)
+	{
+		*(int*)c = 0;
+		return c;
+	}
+
+	internal unsafe static Ghoul2.Frame_s* DerefPz(pz* c)
+	{
+		return (Ghoul2.Frame_s*)(*(int*)c);
+	}
+
+	internal unsafe static pz* AdvancePz(pz* c)
+	{
+		*(int*)c = *(int*)c + 12;
+		return c;
+	}
+
+	internal unsafe static pz* OffsetPz(pz* c, int _Off)
+	{
+		*(int*)c = *(int*)c + _Off * 12;
+		return c;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal unsafe static bool PqNotEquals(pq* c, pq* _Right)
+	{
+		return *(int*)c != *(int*)_Right;
+	}
+}

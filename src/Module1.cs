@@ -1,0 +1,1197 @@
+using System;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+using System.Windows.Forms;
+
+internal partial class Module1
+{
+    internal unsafe static void SetStreamState(std.ek* c, int _State, [MarshalAs(UnmanagedType.U1)] bool _Reraise)
+    {
+        int newState;
+        if (*(int*)((IntPtr)c + 56) == 0)
+        {
+            newState = _State | 4;
+        }
+        else
+        {
+            newState = _State;
+        }
+        SetIosState((std.ios_base*)c, newState, _Reraise);
+    }
+
+    internal unsafe static sbyte GetStreamFillChar(std.ek* c)
+    {
+        return *(sbyte*)((IntPtr)c + 64);
+    }
+
+    internal unsafe static uint GetElementCount(std.qg* c)
+    {
+        return (uint)((*(int*)((IntPtr)c + 4) - *(int*)c) / 12);
+    }
+
+    internal unsafe static void ReleaseBuffer(std.qg* c)
+    {
+        uint buffer = (uint)(*(int*)c);
+        if (buffer != 0u)
+        {
+            delete((void*)buffer);
+        }
+        *(int*)c = 0;
+        *(int*)((IntPtr)c + 4) = 0;
+        *(int*)((IntPtr)c + 8) = 0;
+    }
+
+    internal unsafe static std.qo* InitEmptyVector(std.qo* c, std.qm* _Al)
+    {
+        *(int*)c = 0;
+        *(int*)((IntPtr)c + 4) = 0;
+        *(int*)((IntPtr)c + 8) = 0;
+        return c;
+    }
+
+    internal unsafe static void NoOpVectorDispose(std.qo* c)
+    {
+    }
+
+    internal unsafe static std.qm* GetAllocator(std.qm* c)
+    {
+        return c;
+    }
+
+    [SpecialName]
+    internal unsafe static std.qm* AssignAllocator(std.qm* c, std.qm* other)
+    {
+        return c;
+    }
+
+    internal unsafe static std.qi* LocateNodeByKey(std.qh* c, std.qi* _Pnode, mdxaCompQuatBone_t* _Keyval)
+    {
+        *(int*)((byte*)_Pnode) = (int)FindLowerBoundNode(c, _Keyval);
+        return _Pnode;
+    }
+
+    internal unsafe static std.qs._Node** GetHeadNodeLink(std.qh* c)
+    {
+        return (std.qs._Node**)(*(int*)((IntPtr)c + 4));
+    }
+
+    internal unsafe static void FreeListHead(std.qt* c)
+    {
+        delete((void*)(*(int*)((IntPtr)c + 4)));
+    }
+
+    internal unsafe static mdxaCompQuatBone_t* GetNodeValuePointer(std.qs._Node* _Pnode)
+    {
+        return (mdxaCompQuatBone_t*)((IntPtr)_Pnode + 12);
+    }
+
+    internal unsafe static std.qp* GetSelfAllocator(std.qp* c)
+    {
+        return c;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal unsafe static bool IsKeyEqual(std.px* c, mdxaCompQuatBone_t* _Left, mdxaCompQuatBone_t* _Right)
+    {
+        return CompareQuatBoneLess(_Left, _Right);
+    }
+
+    internal unsafe static std.qi* InitIteratorWithNode(std.qi* _Ptr, std.qs._Node* _Parg, std.qt* _Plist)
+    {
+        *(int*)((byte*)_Ptr) = (int)_Parg;
+        return _Ptr;
+    }
+
+    internal unsafe static std.qi* ResetIterator(std.qi* c)
+    {
+        ReleaseListHead((std.qu*)c);
+        return c;
+    }
+
+    internal unsafe static std.pv* InitNullPair(std.pv* c)
+    {
+        *(int*)c = 0;
+        return c;
+    }
+
+    internal unsafe static std.qj* GetPairValuePointer(std.pv* c)
+    {
+        return (std.qj*)(*(int*)c + 12);
+    }
+
+    internal unsafe static std.qs._Node* GetListHead(std.qu* c)
+    {
+        return (std.qs._Node*)(*(int*)c);
+    }
+
+    internal unsafe static std.pz* InitFramePointer(std.pz* _Ptr, Ghoul2.Frame_s* _Parg, std._Container_base0* _Pvector)
+    {
+        *(int*)((byte*)_Ptr) = (int)_Parg;
+        return _Ptr;
+    }
+
+    internal unsafe static Ghoul2.Frame_s* GetFramePointer(std.pz* c)
+    {
+        return (Ghoul2.Frame_s*)(*(int*)c);
+    }
+
+    internal unsafe static std.pq* InitZeroIterator(std.pq* c)
+    {
+        *(int*)c = 0;
+        return c;
+    }
+
+    internal unsafe static std.pq* IncrementIterator(std.pq* c)
+    {
+        *(int*)c = *(int*)c + 12;
+        return c;
+    }
+
+    internal unsafe static std.pq* OffsetIterator(std.pq* c, int _Off)
+    {
+        *(int*)c = *(int*)c + _Off * 12;
+        return c;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal unsafe static bool IsIteratorEqual(std.pq* c, std.pq* _Right)
+    {
+        return *(int*)c == *(int*)_Right;
+    }
+
+    internal unsafe static std.iw* InitStreamBuf(std.iw* _Ptr, std.el* _Sb)
+    {
+        *(sbyte*)((byte*)_Ptr) = 0;
+        *(int*)((IntPtr)_Ptr + 4) = (int)_Sb;
+        return _Ptr;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal unsafe static bool HasStreamBuf(std.iw* c)
+    {
+        return *(byte*)c != 0;
+    }
+
+    internal unsafe static long GetStreamPosition(std.es* c)
+    {
+        return (int)(*(long*)((byte*)c + 8)) + (*(long*)((byte*)c));
+    }
+
+    internal unsafe static std.ej* GetStreamBufferPointer(std.ek* c)
+    {
+        return (std.ej*)(*(int*)((IntPtr)c + 60));
+    }
+
+    internal unsafe static uint GetCapacity(std.qg* c)
+    {
+        return (uint)((*(int*)((IntPtr)c + 8) - *(int*)c) / 12);
+    }
+
+    internal unsafe static uint GetMaxVectorSize(std.qg* c)
+    {
+        return 357913941u;
+    }
+
+    internal unsafe static void ReleaseRange(std.qg* c, Ghoul2.Frame_s* _First, Ghoul2.Frame_s* _Last)
+    {
+    }
+
+    internal unsafe static uint CalculateGrowth(std.qg* c, uint _Count)
+    {
+        uint grown;
+        uint capacity = (uint)((*(int*)((IntPtr)c + 8) - *(int*)c) / 12);
+        uint half = capacity >> 1;
+        if (357913941u - half < capacity)
+        {
+            grown = 0u;
+        }
+        else
+        {
+            grown = half + capacity;
+        }
+        uint result = grown;
+        if (grown < _Count)
+        {
+            result = _Count;
+        }
+        return result;
+    }
+
+    internal unsafe static void DeallocateBlock(std.qm* c, Ghoul2.Frame_s* _Ptr, uint count)
+    {
+        delete((void*)_Ptr);
+    }
+
+    internal unsafe static std.qs._Node** GetNodeLinks(std.qs._Node* _Pnode)
+    {
+        return (std.qs._Node**)_Pnode;
+    }
+
+    internal unsafe static std.qj* GetNodeValueRef(std.qs._Node* _Pnode)
+    {
+        return (std.qj*)((IntPtr)_Pnode + 12);
+    }
+
+    [SpecialName]
+    internal unsafe static std.qp* AssignSelfAllocator(std.qp* c, std.qp* other)
+    {
+        return c;
+    }
+
+    internal unsafe static void DeallocateNode(std.qv* c, std.qs._Node* _Ptr, uint count)
+    {
+        delete((void*)_Ptr);
+    }
+
+    internal unsafe static std.pv* InitPairNodeLink(std.pv* _Ptr, std.qs._Node* _Pnode, std.qt* _Plist)
+    {
+        *(int*)((byte*)_Ptr) = (int)_Pnode;
+        return _Ptr;
+    }
+
+    internal unsafe static std.pv* ResetPairIterator(std.pv* c)
+    {
+        ReleaseListHead((std.qu*)c);
+        return c;
+    }
+
+    internal unsafe static std.qu* InitEmptyHead(std.qu* c)
+    {
+        *(int*)c = 0;
+        return c;
+    }
+
+    internal unsafe static std.pq* InitIteratorFromFrame(std.pq* _Ptr, Ghoul2.Frame_s* _Parg, std._Container_base0* _Pvector)
+    {
+        *(int*)((byte*)_Ptr) = (int)_Parg;
+        return _Ptr;
+    }
+
+    internal unsafe static Ghoul2.Frame_s* GetFrameValue(std.pq* c)
+    {
+        return (Ghoul2.Frame_s*)(*(int*)c);
+    }
+
+    internal unsafe static void NoOpIteratorAssign(std.pq* c, std.pq* other)
+    {
+    }
+
+    internal unsafe static int ComputeOpenFlags(std.ql* c, int _Mode)
+    {
+        int flags = 0;
+        if ((_Mode & 1) == 0)
+        {
+            flags = 4;
+        }
+        if ((_Mode & 2) == 0)
+        {
+            flags |= 2;
+        }
+        if ((_Mode & 8) != 0)
+        {
+            flags |= 8;
+        }
+        if ((_Mode & 4) != 0)
+        {
+            flags |= 16;
+        }
+        return flags;
+    }
+
+    internal unsafe static void InitStreamState(std.ek* c, std.el* _Strbuf, [MarshalAs(UnmanagedType.U1)] bool _Isstd)
+    {
+        Module1.InitIosBase((std.ios_base*)c);
+        *(int*)((IntPtr)c + 56) = (int)_Strbuf;
+        *(int*)((IntPtr)c + 60) = 0;
+        *(sbyte*)((IntPtr)c + 64) = Module1.WidenChar(c, 32);
+        if (*(int*)((IntPtr)c + 56) == 0)
+        {
+            int state = *(int*)((IntPtr)c + 12) | 4 | 4;
+            Module1.SetIosState((std.ios_base*)c, state, false);
+        }
+        if (_Isstd)
+        {
+            Module1.AddStandardStream((std.ios_base*)c);
+        }
+    }
+
+    internal unsafe static uint GetMaxAllocation(std.qm* c)
+    {
+        return 357913941u;
+    }
+
+    internal unsafe static std.qs._Node** GetNilNodeLink(std.qh* c)
+    {
+        return (std.qs._Node**)(*(int*)((IntPtr)c + 4) + 4);
+    }
+
+    internal unsafe static sbyte* GetNodeFlag(std.qs._Node* _Pnode)
+    {
+        return (sbyte*)((IntPtr)_Pnode + 32);
+    }
+
+    internal unsafe static sbyte* GetSecondaryNodeFlag(std.qs._Node* _Pnode)
+    {
+        return (sbyte*)((IntPtr)_Pnode + 33);
+    }
+
+    internal unsafe static std.qs._Node** GetLeftLink(std.qs._Node* _Pnode)
+    {
+        return (std.qs._Node**)((IntPtr)_Pnode + 4);
+    }
+
+    internal unsafe static std.qs._Node** GetRightLink(std.qs._Node* _Pnode)
+    {
+        return (std.qs._Node**)((IntPtr)_Pnode + 8);
+    }
+
+    internal unsafe static std.qs* InitFromComparer(std.qs* _Ptr, std.px* _Parg, std.qp* _Al)
+    {
+        std.px arg = *_Parg;
+        return _Ptr;
+    }
+
+    internal unsafe static std.qu* InitHeadWithNode(std.qu* _Ptr, std.qs._Node* _Pnode, std.qt* _Plist)
+    {
+        *(int*)((byte*)_Ptr) = (int)_Pnode;
+        return _Ptr;
+    }
+
+    internal unsafe static void FreeTree(std.qh* c, std.qs._Node* _Rootnode)
+    {
+        std.qs._Node* node = _Rootnode;
+        if (*(sbyte*)((IntPtr)_Rootnode + 33) == 0)
+        {
+            do
+            {
+                Module1.FreeTree(c, (std.qs._Node*)(*(int*)((IntPtr)node + 8)));
+                node = (std.qs._Node*)(*(int*)node);
+                delete((void*)_Rootnode);
+                _Rootnode = node;
+            }
+            while (*(sbyte*)((IntPtr)node + 33) == 0);
+        }
+    }
+
+    internal unsafe static std.qs._Node** GetRootLink(std.qh* c)
+    {
+        return (std.qs._Node**)(*(int*)((IntPtr)c + 4) + 8);
+    }
+
+    internal unsafe static std.qw* GetIdentityComparer(std.qw* c, std.px _Parg)
+    {
+        return c;
+    }
+
+    internal unsafe static std.qy* InsertValue(std.qh* c, std.qy* _Ptr, std.qx* _Val)
+    {
+        Module1.InsertNode(c, _Ptr, Module1.CreateNode((std.qt*)c, _Val), false);
+        return _Ptr;
+    }
+
+    internal unsafe static std.pz* InsertAtPosition(std.qg* c, std.pz* _Ptr, std.pq where, Ghoul2.Frame_s* _Val)
+    {
+        Module1.InsertFrameAt(c, _Ptr, where, _Val);
+        return _Ptr;
+    }
+
+    internal unsafe static void FillRange(Ghoul2.Frame_s* _First, uint _Count, Ghoul2.Frame_s* _Pval, std.qm* _Al)
+    {
+        std._Nonscalar_ptr_iterator_tag iteratorTag = default(std._Nonscalar_ptr_iterator_tag);
+        Module1.FillRangeWithTag(_First, _Count, _Pval, _Al, null, iteratorTag);
+    }
+
+    internal unsafe static mdxaCompQuatBone_t* CastValuePointer(std.qj* _Val)
+    {
+        return (mdxaCompQuatBone_t*)_Val;
+    }
+
+    internal unsafe static Ghoul2.Frame_s* FindInRange(std.qg* c, Ghoul2.Frame_s* _First, Ghoul2.Frame_s* _Last, Ghoul2.Frame_s* _Ptr)
+    {
+        std._Nonscalar_ptr_iterator_tag iteratorTag = default(std._Nonscalar_ptr_iterator_tag);
+        return Module1.CopyRangeWithTag(_First, _Last, _Ptr, (std.qm*)((IntPtr)c + 12), null, iteratorTag);
+    }
+
+    internal unsafe static void DestroyRange(Ghoul2.Frame_s* _First, Ghoul2.Frame_s* _Last, std.qm* _Al)
+    {
+    }
+
+    internal unsafe static void SwapBytes(sbyte* _Left, sbyte* _Right)
+    {
+        sbyte temp = *_Left;
+        *_Left = *_Right;
+        *_Right = temp;
+    }
+
+    internal unsafe static std.qj* GetSelfValue(std.qj* _Val)
+    {
+        return _Val;
+    }
+
+    internal unsafe static void DestroyElement(std.qp* _Alval, std.qj* _Pdest)
+    {
+    }
+
+    internal unsafe static std.qv* GetSelfNode(std.qv* _Ptr, std.qp* _Al)
+    {
+        return _Ptr;
+    }
+
+    internal unsafe static std.du* AssignCString(std.du* _Ptr, sbyte* _Str)
+    {
+        sbyte* end = _Str;
+        if (*_Str != 0)
+        {
+            do
+            {
+                end = end + 1;
+            }
+            while (*end != 0);
+        }
+        int count = (int)(end - _Str);
+        return Module1.CopyCString(_Ptr, _Str, (uint)count);
+    }
+
+    internal unsafe static void DestroyValue(std.qp* _Alval, std.qj* _Ptr)
+    {
+    }
+
+    internal unsafe static std.du* CopyCString(std.du* _Ptr, sbyte* _Str)
+    {
+        sbyte* end = _Str;
+        if (*_Str != 0)
+        {
+            do
+            {
+                end = end + 1;
+            }
+            while (*end != 0);
+        }
+        int count = (int)(end - _Str);
+        return Module1.CopyCString(_Ptr, _Str, (uint)count);
+    }
+
+    internal unsafe static std.qi* ClearIterator(std.qi* c)
+    {
+        Module1.ClearListHead((std.qu*)c);
+        return c;
+    }
+
+    internal unsafe static uint GetMaxNodeCount(std.qh* c)
+    {
+        return 214748364u;
+    }
+
+    internal unsafe static std.pv* ClearPairIterator(std.pv* c)
+    {
+        Module1.ClearListHead((std.qu*)c);
+        return c;
+    }
+
+    internal unsafe static uint GetMaxElementCount(std.qp* c)
+    {
+        return 214748364u;
+    }
+
+    internal unsafe static void ResetStateA()
+    {
+        Module1.StateFieldA = 0;
+    }
+
+    internal unsafe static void ResetStateB()
+    {
+        Module1.StateFieldB = 0;
+    }
+
+    internal unsafe static void ResetStateC()
+    {
+        Module1.StateFieldC = 0;
+    }
+
+    internal unsafe static mdxaCompQuatBone_t* PassThroughBone(mdxaCompQuatBone_t* _Arg)
+    {
+        return _Arg;
+    }
+
+    internal unsafe static int* PassThroughInt(int* _Arg)
+    {
+        return _Arg;
+    }
+
+    internal unsafe static std.qx* PassThroughValue(std.qx* _Arg)
+    {
+        return _Arg;
+    }
+
+    internal unsafe static Ghoul2.Frame_s* PassThroughFrame(Ghoul2.Frame_s* _Arg)
+    {
+        return _Arg;
+    }
+
+    internal unsafe static void ResetStateD()
+    {
+        Module1.StateFieldD = 0;
+    }
+
+    internal unsafe static Ghoul2.Frame_s* GetNullFrame(Ghoul2.Frame_s* c)
+    {
+        return null;
+    }
+
+    internal unsafe static std._Nonscalar_ptr_iterator_tag GetDefaultIteratorTag(Ghoul2.Frame_s* c, Ghoul2.Frame_s* _Xarg)
+    {
+        return default(std._Nonscalar_ptr_iterator_tag);
+    }
+
+    internal unsafe static void ResetStateE()
+    {
+        Module1.StateFieldE = 0;
+    }
+
+    internal unsafe static Ghoul2.Frame_s* CopyRange(Ghoul2.Frame_s* _First, Ghoul2.Frame_s* _Last, Ghoul2.Frame_s* _Dest, std.qm* _Al)
+    {
+        std._Nonscalar_ptr_iterator_tag iteratorTag = default(std._Nonscalar_ptr_iterator_tag);
+        return Module1.CopyRangeWithTag(_First, _Last, _Dest, _Al, null, iteratorTag);
+    }
+
+    internal unsafe static void DestroyRangeWithTag(Ghoul2.Frame_s* _First, Ghoul2.Frame_s* _Last, std.qm* _Al, std._Nonscalar_ptr_iterator_tag tag)
+    {
+    }
+
+    internal unsafe static sbyte* PassThroughString(sbyte* _Arg)
+    {
+        return _Arg;
+    }
+
+    internal unsafe static void DestroyPointer(std.qj* _Ptr)
+    {
+    }
+
+    internal unsafe static std.qi* PassThroughIterator(std.qi* _Arg)
+    {
+        return _Arg;
+    }
+
+    internal unsafe static bool* PassThroughBool(bool* _Arg)
+    {
+        return _Arg;
+    }
+
+    internal unsafe static std.pz* OffsetIteratorBack(std.pz* c, int _Off)
+    {
+        *(int*)c = *(int*)c + _Off * -12;
+        return c;
+    }
+
+    internal unsafe static void DeallocateFrame(std.qm* _Alval, Ghoul2.Frame_s* _Pdest)
+    {
+    }
+
+    internal unsafe static Ghoul2.Frame_s* PassThroughFrameC(Ghoul2.Frame_s* _Arg)
+    {
+        return _Arg;
+    }
+
+    internal unsafe static std.qi* PassThroughIteratorB(std.qi* _Arg)
+    {
+        return _Arg;
+    }
+
+    internal unsafe static bool* PassThroughBoolB(bool* _Arg)
+    {
+        return _Arg;
+    }
+
+    internal unsafe static void NoOpRangeCopy(std.qg* c, Ghoul2.Frame_s* first, Ghoul2.Frame_s* last)
+    {
+    }
+
+    internal unsafe static void DeallocateAt(std.qm* c, Ghoul2.Frame_s* _Ptr)
+    {
+    }
+
+    internal unsafe static std.random_access_iterator_tag* GetRandomAccessTag(std.random_access_iterator_tag* _Ptr, std.pz* _Arg)
+    {
+        return _Ptr;
+    }
+
+    internal unsafe static void RotateRandomAccess(Ghoul2.Frame_s* _First, Ghoul2.Frame_s* _Mid, Ghoul2.Frame_s* _Last, std.random_access_iterator_tag tag)
+    {
+        Module1.RotateRange(_First, _Mid, _Last, null, null);
+    }
+
+    internal unsafe static void AdvanceIterator(std.pz* _Where, int _Off)
+    {
+        *(int*)_Where = *(int*)_Where + _Off * 12;
+    }
+
+    internal unsafe static Ghoul2.Frame_s* PassThroughFrameB(Ghoul2.Frame_s* _Arg)
+    {
+        return _Arg;
+    }
+
+    internal unsafe static void DestroyFrame(Ghoul2.Frame_s* _Ptr)
+    {
+    }
+
+    internal unsafe static Ghoul2.Frame_s* GetFrameAtIterator(std.pz* c)
+    {
+        return (Ghoul2.Frame_s*)(*(int*)c);
+    }
+
+    internal unsafe static int* GetNullIntPointer(Ghoul2.Frame_s* c)
+    {
+        return null;
+    }
+
+    internal unsafe static void AdvanceRandomAccess(std.pz* _Where, int _Off, std.random_access_iterator_tag tag)
+    {
+        *(int*)_Where = *(int*)_Where + _Off * 12;
+    }
+
+    internal unsafe static int GetIteratorDistance(std.pz* c, std.pq* _Right)
+    {
+        return (*(int*)c - *(int*)_Right) / 12;
+    }
+
+    internal unsafe static int GetPairIteratorDistance(std.pq* c, std.pq* _Right)
+    {
+        return (*(int*)c - *(int*)_Right) / 12;
+    }
+
+    internal unsafe static mdxaCompQuatBone_t* PassThroughBoneB(mdxaCompQuatBone_t* _Arg)
+    {
+        return _Arg;
+    }
+
+    internal unsafe static int* PassThroughIntB(int* _Arg)
+    {
+        return _Arg;
+    }
+
+    internal unsafe static Ghoul2.Frame_s* PassThroughFrameD(Ghoul2.Frame_s* _Arg)
+    {
+        return _Arg;
+    }
+
+    internal static void SetYesNoMaybeA()
+    {
+        Module1.YesNoMaybeYes = vc_attributes.YesNoMaybe.Yes;
+    }
+
+    internal static void SetYesNoMaybeB()
+    {
+        Module1.YesNoMaybeNo = vc_attributes.YesNoMaybe.No;
+    }
+
+    internal static void SetYesNoMaybeC()
+    {
+        Module1.YesNoMaybeMaybe = vc_attributes.YesNoMaybe.Maybe;
+    }
+
+    internal static void SetAccessTypeZero()
+    {
+        Module1.AccessNone = vc_attributes.AccessType.NoAccess;
+    }
+
+    internal static void SetAccessTypeOne()
+    {
+        Module1.AccessRead = vc_attributes.AccessType.Read;
+    }
+
+    internal static void SetAccessTypeTwo()
+    {
+        Module1.AccessWrite = vc_attributes.AccessType.Write;
+    }
+
+    internal static void SetAccessTypeThree()
+    {
+        Module1.AccessReadWrite = vc_attributes.AccessType.ReadWrite;
+    }
+
+    internal static void SetInfinity()
+    {
+        Module1.PositiveInfinityValue = double.PositiveInfinity;
+    }
+
+    internal static void CopyInfinity()
+    {
+        Module1.PositiveInfinityCopy = Module1.PositiveInfinityValue;
+    }
+
+    internal unsafe static int CompareBuffers(sbyte* _First1, sbyte* _First2, uint _Count)
+    {
+        uint remaining = _Count;
+        sbyte* current = _First2;
+        int result = 0;
+        if (_Count != 0u)
+        {
+            byte left = *(byte*)_First1;
+            byte right = *(byte*)_First2;
+            int offset = (int)(_First1 - _First2);
+            while (left == right)
+            {
+                if (remaining == 1u)
+                {
+                    return result;
+                }
+                remaining -= 1u;
+                current = current + 1;
+                left = *(byte*)(current + offset);
+                right = *(byte*)current;
+            }
+            result = left > right ? 1 : -1;
+        }
+        return result;
+    }
+
+    internal unsafe static sbyte* FindCharInBuffer(sbyte* _First, uint _Count, sbyte* _Ch)
+    {
+        return (sbyte*)memchr(_First, (int)(*_Ch), (uint)_Count);
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal unsafe static bool HasOpenFlag(std.ios_base* c)
+    {
+        return (*(int*)((IntPtr)c + 12) & 1) != 0;
+    }
+
+    internal static void SetDefaultFill()
+    {
+        Module1.FillCharDefault = 32;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal unsafe static bool ReadByte(sbyte* _Byte, _iobuf* _File)
+    {
+        int value = fgetc(_File);
+        if (value == -1)
+        {
+            return false;
+        }
+        *_Byte = (sbyte)value;
+        return true;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal unsafe static bool WriteByte(sbyte _Byte, _iobuf* _File)
+    {
+        return fputc((int)_Byte, _File) != -1;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal unsafe static bool UngetByte(sbyte* _Byte, _iobuf* _File)
+    {
+        return ungetc((byte)(*_Byte), _File) != -1;
+    }
+
+    internal unsafe static void AddAnimEntry(Ghoul2.AnimConfig* c, AnimEntry_s* _Parg)
+    {
+        Module1.AssignAnimEntry(Module1.GetAnimEntrySlot((std.rw*)((IntPtr)c + 8), (std.du*)_Parg), _Parg);
+    }
+
+    internal unsafe static void ClearAnimEntries(std.rw* c)
+    {
+        Module1.ClearMap((std.rx*)c);
+    }
+
+    internal unsafe static AnimEntry_s* FindAnimEntry(Ghoul2.AnimConfig* c, std.du* _Keyval)
+    {
+        return Module1.GetAnimEntrySlot((std.rw*)((IntPtr)c + 8), _Keyval);
+    }
+
+    internal unsafe static std.ba* GetAnimEntryMap(Ghoul2.AnimConfig* c)
+    {
+        return (std.ba*)((IntPtr)c + 24);
+    }
+
+    internal unsafe static std.du* AppendCString(std.du* _Ptr, sbyte* _Ptssx)
+    {
+        sbyte* end = _Ptssx;
+        if (*_Ptssx != 0)
+        {
+            do
+            {
+                end = end + 1;
+            }
+            while (*end != 0);
+        }
+        int count = (int)(end - _Ptssx);
+        return Module1.CopyStringRange(_Ptr, _Ptssx, (uint)count);
+    }
+
+    internal unsafe static uint AppendCStringAt(std.du* c, sbyte* _Ptr, uint _Off)
+    {
+        sbyte* end = _Ptr;
+        if (*_Ptr != 0)
+        {
+            do
+            {
+                end = end + 1;
+            }
+            while (*end != 0);
+        }
+        int length = (int)(end - _Ptr);
+        return Module1.AppendCStringAt(c, _Ptr, _Off, (uint)length);
+    }
+
+    internal unsafe static int CompareStrings(std.du* c, std.du* _Right)
+    {
+        sbyte* text;
+        uint length = (uint)(*(int*)((IntPtr)_Right + 16));
+        if (16u <= (uint)(*(int*)((IntPtr)_Right + 20)))
+        {
+            text = (sbyte*)(*(int*)_Right);
+        }
+        else
+        {
+            text = (sbyte*)_Right;
+        }
+        return Module1.CompareStrings(c, 0u, (uint)(*(int*)((IntPtr)c + 16)), text, length);
+    }
+
+    internal unsafe static std.ry* GetHeadIterator(std.rx* c, std.ry* _Pnode)
+    {
+        *(int*)_Pnode = *(int*)((IntPtr)c + 4);
+        return _Pnode;
+    }
+
+    internal unsafe static void InsertStringElement(std.ba* c, std.du* _Val)
+    {
+        uint last = (uint)(*(int*)((IntPtr)c + 4));
+        bool isInside = !((uint)_Val >= last) && !((uint)(*(int*)c) > (uint)_Val);
+        if (isInside)
+        {
+            int index = ((int)_Val - *(int*)c) / 28;
+            if ((int)last == *(int*)((IntPtr)c + 8))
+            {
+                Module1.GrowStringVector(c, 1u);
+            }
+            std.du* source = (std.du*)(index * 28 + *(int*)c);
+            std.du* target = (std.du*)(*(int*)((IntPtr)c + 4));
+            bool constructed = false;
+            try
+            {
+                if (target != null)
+                {
+                    *(int*)((IntPtr)target + 20) = 15;
+                    *(int*)((IntPtr)target + 16) = 0;
+                    *(sbyte*)((byte*)target) = 0;
+                    Module1.CopyStringRange(target, source, 0u, uint.MaxValue);
+                }
+                constructed = true;
+            }
+            finally
+            {
+                if (!constructed)
+                {
+                    delete((void*)target, (void*)target);
+                }
+            }
+            *(int*)((IntPtr)c + 4) = *(int*)((IntPtr)c + 4) + 28;
+        }
+        else
+        {
+            if ((int)last == *(int*)((IntPtr)c + 8))
+            {
+                Module1.GrowStringVector(c, 1u);
+            }
+            void* slot = (void*)(*(int*)((IntPtr)c + 4));
+            std.du* target = (std.du*)slot;
+            bool constructed = false;
+            try
+            {
+                if (slot != null)
+                {
+                    *(int*)((IntPtr)slot + 20) = 15;
+                    *(int*)((IntPtr)slot + 16) = 0;
+                    *(sbyte*)slot = 0;
+                    Module1.CopyStringRange((std.du*)slot, _Val, 0u, uint.MaxValue);
+                }
+                constructed = true;
+            }
+            finally
+            {
+                if (!constructed)
+                {
+                    delete((void*)target, slot);
+                }
+            }
+            *(int*)((IntPtr)c + 4) = *(int*)((IntPtr)c + 4) + 28;
+        }
+    }
+
+    internal unsafe static void LockFile(std.rz* c)
+    {
+        _iobuf* file = (_iobuf*)(*(int*)((IntPtr)c + 84));
+        if (file != null)
+        {
+            _lock_file(file);
+        }
+    }
+
+    internal unsafe static void UnlockFile(std.rz* c)
+    {
+        _iobuf* file = (_iobuf*)(*(int*)((IntPtr)c + 84));
+        if (file != null)
+        {
+            _unlock_file(file);
+        }
+    }
+
+    internal unsafe static std.el* SetFileBuffer(std.rz* c, sbyte* _Buffer, long _Count)
+    {
+        _iobuf* file = (_iobuf*)(*(int*)((IntPtr)c + 84));
+        if (file != null)
+        {
+            int mode;
+            if (_Buffer == null && _Count == 0L)
+            {
+                mode = 4;
+            }
+            else
+            {
+                mode = 0;
+            }
+            if (setvbuf(file, _Buffer, mode, (uint)_Count) == 0)
+            {
+                Module1.AttachFile(c, (_iobuf*)(*(int*)((IntPtr)c + 84)), std.rz._Initfl._Openfl);
+                return (std.el*)((byte*)c);
+            }
+        }
+        return null;
+    }
+
+    internal unsafe static std.ry* InitEmptyIterator(std.ry* c)
+    {
+        *(int*)c = 0;
+        return c;
+    }
+
+    internal unsafe static std.sa* GetIteratorValue(std.ry* c)
+    {
+        return (std.sa*)(*(int*)c + 12);
+    }
+
+    internal unsafe static std.ry* ResetIteratorList(std.ry* _Ptr)
+    {
+        Module1.ReleaseNodeIterator((std.sh*)_Ptr);
+        return _Ptr;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal unsafe static bool IsNotEqual(std.ro* c, std.ro* _Right)
+    {
+        return *(int*)c != *(int*)_Right;
+    }
+
+    internal unsafe static std.ry* FindStringKey(std.rx* c, std.ry* _Pnode, std.du* _Keyval)
+    {
+        *(int*)_Pnode = (int)Module1.FindLowerBoundString(c, _Keyval);
+        return _Pnode;
+    }
+
+    internal unsafe static std.sf._Node** GetMapRootPointer(std.rx* c)
+    {
+        return (std.sf._Node**)(*(int*)((IntPtr)c + 4));
+    }
+
+    internal unsafe static std.sf._Node** GetMapEndLink(std.rx* c)
+    {
+        return (std.sf._Node**)(*(int*)((IntPtr)c + 4) + 8);
+    }
+
+    internal unsafe static std.sf._Node** GetMapHeadLink(std.rx* c)
+    {
+        return (std.sf._Node**)(*(int*)((IntPtr)c + 4) + 4);
+    }
+
+    internal unsafe static void FreeMapHead(std.sg* c)
+    {
+        delete((void*)(*(int*)((IntPtr)c + 4)));
+    }
+
+    internal unsafe static std.du* GetNodeKey(std.sf._Node* _Pnode)
+    {
+        return (std.du*)((IntPtr)_Pnode + 12);
+    }
+
+    internal unsafe static std.sc* GetSelfScope(std.sc* c)
+    {
+        return c;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal unsafe static bool IsLessString(std.rp* c, std.du* _Left, std.du* _Right)
+    {
+        sbyte* text;
+        uint length = (uint)(*(int*)((IntPtr)_Right + 16));
+        if (16u <= (uint)(*(int*)((IntPtr)_Right + 20)))
+        {
+            text = (sbyte*)(*(int*)_Right);
+        }
+        else
+        {
+            text = (sbyte*)_Right;
+        }
+        return Module1.CompareStrings(_Left, 0u, (uint)(*(int*)((IntPtr)_Left + 16)), text, length) < 0;
+    }
+
+    internal unsafe static std.rz* CloseFile(std.rz* c)
+    {
+        std.rz* result = c;
+        if (*(int*)((IntPtr)c + 84) == 0)
+        {
+            result = null;
+        }
+        else
+        {
+            if (!Module1.EndWrite(c))
+            {
+                result = null;
+            }
+            if (fclose((_iobuf*)(*(int*)((IntPtr)c + 84))) != 0)
+            {
+                result = null;
+            }
+        }
+        *(sbyte*)((IntPtr)c + 80) = 0;
+        *(sbyte*)((IntPtr)c + 73) = 0;
+        Module1.ResetStreamPointers((std.el*)c);
+        *(int*)((IntPtr)c + 84) = 0;
+        *(int*)((IntPtr)c + 76) = Module1.InitialConversionState;
+        *(int*)((IntPtr)c + 68) = 0;
+        return result;
+    }
+
+    internal unsafe static void AttachFile(std.rz* c, _iobuf* _File, std.rz._Initfl _Which)
+    {
+        int closeOnExit = (_Which == std.rz._Initfl._Openfl) ? 1 : 0;
+        *(sbyte*)((IntPtr)c + 80) = (sbyte)closeOnExit;
+        *(sbyte*)((IntPtr)c + 73) = 0;
+        Module1.ResetStreamPointers((std.el*)c);
+        if (_File != null)
+        {
+            sbyte** bufferBase = (sbyte**)((IntPtr)_File + 8);
+            *(int*)((IntPtr)c + 16) = (int)bufferBase;
+            *(int*)((IntPtr)c + 20) = (int)bufferBase;
+            *(int*)((IntPtr)c + 32) = (int)_File;
+            *(int*)((IntPtr)c + 36) = (int)_File;
+            _iobuf* bufferCount = (_iobuf*)((IntPtr)_File + 4);
+            *(int*)((IntPtr)c + 48) = (int)bufferCount;
+            *(int*)((IntPtr)c + 52) = (int)bufferCount;
+        }
+        *(int*)((IntPtr)c + 84) = (int)_File;
+        *(int*)((IntPtr)c + 76) = Module1.InitialConversionState;
+        *(int*)((IntPtr)c + 68) = 0;
+    }
+
+    internal unsafe static std.ry* InitWithNodeIter(std.ry* c, std.sf._Node* _Pnode, std.sg* _Plist)
+    {
+        *(int*)((byte*)c) = (int)_Pnode;
+        return c;
+    }
+
+    internal unsafe static std.sa* GetIteratorValueAlt(std.ry* c)
+    {
+        return (std.sa*)(*(int*)c + 12);
+    }
+
+    internal unsafe static std.ro* InitEmptyRecord(std.ro* c)
+    {
+        *(int*)c = 0;
+        return c;
+    }
+
+    internal unsafe static std.ro* ResetRecord(std.ro* _Ptr)
+    {
+        Module1.ReleaseNodeIterator((std.sh*)_Ptr);
+        return _Ptr;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal unsafe static bool IsEqualRecord(std.ro* c, std.ro* _Right)
+    {
+        return *(int*)c == *(int*)_Right;
+    }
+
+    internal unsafe static std.sf._Node* GetFirstNode(std.sh* c)
+    {
+        return (std.sf._Node*)(*(int*)c);
+    }
+
+    internal unsafe static std.jl* InitStringBuf(std.jl* _Ptr, std.el* _Sb)
+    {
+        *(int*)((byte*)_Ptr) = (int)_Sb;
+        int isNull;
+        if (_Sb == null)
+        {
+            isNull = 1;
+        }
+        else
+        {
+            isNull = 0;
+        }
+        *(sbyte*)((IntPtr)_Ptr + 4) = (sbyte)isNull;
+        return _Ptr;
+    }
+
+    internal unsafe static std.es* InitFpos(std.es* c, int _State, long _Fileposition)
+    {
+        *(long*)((byte*)c) = 0L;
+        *(long*)((IntPtr)c + 8) = _Fileposition;
+        *(int*)((IntPtr)c + 16) = _State;
+        return c;
+    }
+
+    internal unsafe static int GetFposState(std.es* c)
+    {
+        return *(int*)((IntPtr)c + 16);
+    }
+
+    internal unsafe static long GetFposOffset(std.es* c)
+    {
+        return *(long*)((IntPtr)c + 8);
+    }
+
+    internal unsafe static void SetStreamPointers(std.el* c, sbyte** _Gf, sbyte** _Gn, int* _Gc, sbyte** _Pf, sbyte** _Pn, int* _Pc)
+    {
+        *(int*)((IntPtr)c + 16) = (int)_Gf;
+        *(int*)((IntPtr)c + 20) = (int)_Pf;
+        *(int*)((IntPtr)c + 32) = (int)_Gn;
+        *(int*)((IntPtr)c + 36) = (int)_Pn;
+        *(int*)((IntPtr)c + 48) = (int)_Gc;
+        *(int*)((IntPtr)c + 52) = (int)_Pc;
+    }
+
+    internal unsafe static sbyte* GetNodeByteFlag(std.sf._Node* _Pnode)
+    {
+        return (sbyte*)((IntPtr)_Pnode + 113);
+    }
+
+    internal unsafe static std.sf._Node** GetParentLink(std.sf._Node* _Pnode)
+    {
+        return (std.sf._Node**)_Pnode;
+    }
+
+    internal unsafe static std.sf._Node** GetLeftLinkB(std.sf._Node* _Pnode)
+    {
+        return (std.sf._Node**)((IntPtr)_Pnode + 4);
+    }
+
+    internal unsafe static std.sf._Node** GetRightLinkB(std.sf._Node* _Pnode)
+    {
+        return (std.sf._Node**)((IntPtr)_Pnode + 8);
+    }
+
+    internal unsafe static std.sa* GetNodeValueView(std.sf._Node* _Pnode)
+    {
+        return (std.sa*)((IntPtr)_Pnode + 12);
+    }
+
+    [SpecialName]
+    internal unsafe static std.sc* AssignSelfScope(std.sc* c, std.sc* other)
+    {
+        return c;
+    }
+}
