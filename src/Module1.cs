@@ -473,7 +473,7 @@ internal partial class Module1
 
     internal unsafe static std.qi* ClearIterator(std.qi* c)
     {
-        Module1.ClearListHead((std.qu*)c);
+        Module1.ReleaseListHead((std.qu*)c);
         return c;
     }
 
@@ -484,7 +484,7 @@ internal partial class Module1
 
     internal unsafe static std.pv* ClearPairIterator(std.pv* c)
     {
-        Module1.ClearListHead((std.qu*)c);
+        Module1.ReleaseListHead((std.qu*)c);
         return c;
     }
 
@@ -1193,5 +1193,27 @@ internal partial class Module1
     internal unsafe static std.sc* AssignSelfScope(std.sc* c, std.sc* other)
     {
         return c;
+    }
+
+    // the GLA-Merge window: base GLA, GLA to merge in, output GLA, a Merge button and a status line
+    [STAThread]
+    internal static void Main()
+    {
+        Application.EnableVisualStyles();
+        Form form = new Form { Text = "GLA-Merge", Width = 540, Height = 210, FormBorderStyle = FormBorderStyle.FixedDialog, MaximizeBox = false };
+        string[] captions = { "Base GLA", "GLA to merge in", "Output GLA" };
+        TextBox[] paths = new TextBox[3];
+        for (int i = 0; i < 3; i++)
+        {
+            form.Controls.Add(new Label { Text = captions[i], Left = 12, Top = 15 + i * 30, Width = 110 });
+            paths[i] = new TextBox { Left = 125, Top = 12 + i * 30, Width = 385 };
+            form.Controls.Add(paths[i]);
+        }
+        Label status = new Label { Left = 12, Top = 140, Width = 500, Text = "Choose the files, then Merge." };
+        Button merge = new Button { Text = "Merge", Left = 435, Top = 102 };
+        merge.Click += (sender, e) => status.Text = MergeFromWindow(paths[0].Text, paths[1].Text, paths[2].Text);
+        form.Controls.Add(merge);
+        form.Controls.Add(status);
+        Application.Run(form);
     }
 }

@@ -76,7 +76,7 @@ internal partial class Module1
                 *(int*)((IntPtr)_Pdest + 20) = 15;
                 *(int*)((IntPtr)_Pdest + 16) = 0;
                 *(sbyte*)_Pdest = 0;
-                eec(_Pdest, _Src, 0, uint.MaxValue);
+                CopyStringRange(_Pdest, _Src, 0, uint.MaxValue);
             }
             _Success = true;
         }
@@ -99,7 +99,7 @@ internal partial class Module1
                 *(int*)((IntPtr)_Pdest + 20) = 15;
                 *(int*)((IntPtr)_Pdest + 16) = 0;
                 *(sbyte*)_Pdest = 0;
-                eec(_Pdest, _Src, 0, uint.MaxValue);
+                CopyStringRange(_Pdest, _Src, 0, uint.MaxValue);
             }
             _Success = true;
         }
@@ -130,7 +130,7 @@ internal partial class Module1
             _Rptr = (sbyte*)(*(IntPtr*)_Right);
         else
             _Rptr = (sbyte*)_Right;
-        return lkb(_Left, 0u, (uint)(*(int*)((IntPtr)_Left + 16)), _Rptr, _Rsize) < 0;
+        return CompareStrings(_Left, 0u, (uint)(*(int*)((IntPtr)_Left + 16)), _Rptr, _Rsize) < 0;
     }
 
     internal unsafe static AnimEntry_s* PassThroughAnimEntry(AnimEntry_s* _Arg)
@@ -155,7 +155,7 @@ internal partial class Module1
                 *(int*)((IntPtr)_Ptr + 20) = 15;
                 *(int*)((IntPtr)_Ptr + 16) = 0;
                 *(sbyte*)_Ptr = 0;
-                eec(_Ptr, _Val, 0, uint.MaxValue);
+                CopyStringRange(_Ptr, _Val, 0, uint.MaxValue);
             }
             _Success = true;
         }
@@ -173,7 +173,7 @@ internal partial class Module1
 
     internal unsafe static std.ro* ResetIteratorState(std.ro* c)
     {
-        loq((std.sh*)c);
+        ReleaseNodeIterator((std.sh*)c);
         return c;
     }
 
@@ -184,7 +184,7 @@ internal partial class Module1
 
     internal unsafe static std.ry* ResetInsertIterator(std.ry* c)
     {
-        loq((std.sh*)c);
+        ReleaseNodeIterator((std.sh*)c);
         return c;
     }
 
@@ -224,7 +224,7 @@ internal partial class Module1
                 *(int*)((IntPtr)_Ptr + 20) = 15;
                 *(int*)((IntPtr)_Ptr + 16) = 0;
                 *(sbyte*)_Ptr = 0;
-                eec(_Ptr, _Val, 0, uint.MaxValue);
+                CopyStringRange(_Ptr, _Val, 0, uint.MaxValue);
             }
             _Success = true;
         }
@@ -257,7 +257,7 @@ internal partial class Module1
                 *(int*)((IntPtr)_Ptr + 20) = 15;
                 *(int*)((IntPtr)_Ptr + 16) = 0;
                 *(sbyte*)_Ptr = 0;
-                eec(_Ptr, _Val, 0, uint.MaxValue);
+                CopyStringRange(_Ptr, _Val, 0, uint.MaxValue);
             }
             _Success = true;
         }
@@ -405,7 +405,7 @@ internal partial class Module1
         *(int*)((IntPtr)c + 20) = 15;
         *(int*)((IntPtr)c + 16) = 0;
         *(sbyte*)c = 0;
-        eec(c, _Right, _Roff, _Count);
+        CopyStringRange(c, _Right, _Roff, _Count);
         return c;
     }
 
@@ -683,7 +683,7 @@ internal partial class Module1
         {
             do
             {
-                eec(_Destn, _Firstn, 0, uint.MaxValue);
+                CopyStringRange(_Destn, _Firstn, 0, uint.MaxValue);
                 _Destn = (std.du*)((IntPtr)_Destn + 28);
                 _Firstn = (std.du*)((IntPtr)_Firstn + 28);
             }
@@ -740,7 +740,7 @@ internal partial class Module1
         {
             do
             {
-                eec(_Dest, _First, 0, uint.MaxValue);
+                CopyStringRange(_Dest, _First, 0, uint.MaxValue);
                 _Dest = (std.du*)((IntPtr)_Dest + 28);
                 _First = (std.du*)((IntPtr)_First + 28);
             }
@@ -781,7 +781,7 @@ internal partial class Module1
 
     internal unsafe static std.ti* ClearTreeBase(std.ti* c)
     {
-        lxy((std.ts*)c);
+        lwf((std.ts*)c);
         return c;
     }
 
@@ -792,7 +792,7 @@ internal partial class Module1
 
     internal unsafe static std.tc* ClearConstTreeBase(std.tc* c)
     {
-        lxy((std.ts*)c);
+        lwf((std.ts*)c);
         return c;
     }
 
@@ -1054,6 +1054,14 @@ namespace msclr
             {
             }
 
+            // marshal_as<const char*>: a copy in the ANSI code page, freed with the context
+            internal unsafe sbyte* marshal_as(string _from_object)
+            {
+                sbyte* _to_object;
+                _clean_up_list.AddLast(new UnmanagedBuffer(&_to_object, _from_object));
+                return _to_object;
+            }
+
             private void DisposeAll()
             {
                 foreach (object item in _clean_up_list)
@@ -1086,6 +1094,15 @@ namespace msclr
         internal class UnmanagedBuffer : context_node_base, IDisposable
         {
             private unsafe sbyte* _ptr;
+
+            public unsafe UnmanagedBuffer(sbyte** _to_object, string _from_object)
+            {
+                byte[] bytes = System.Text.Encoding.Default.GetBytes(_from_object);
+                _ptr = (sbyte*)Module1.@new((uint)bytes.Length + 1u);
+                Marshal.Copy(bytes, 0, (IntPtr)_ptr, bytes.Length);
+                _ptr[bytes.Length] = 0;
+                *_to_object = _ptr;
+            }
 
             private unsafe void DisposeAux()
             {

@@ -312,7 +312,7 @@ internal partial class Module1
 		*(int*)((int)c + 20) = 15;
 		*(int*)((int)c + 16) = 0;
 		*(sbyte*)c = 0;
-		eec(c, _Right, 0u, uint.MaxValue);
+		CopyStringRange(c, _Right, 0u, uint.MaxValue);
 		return c;
 	}
 
@@ -321,7 +321,7 @@ internal partial class Module1
 		*(int*)((int)c + 20) = 15;
 		*(int*)((int)c + 16) = 0;
 		*(sbyte*)c = 0;
-		eec(c, _Ptr, _Count);
+		CopyCString(c, _Ptr, _Count);
 		return c;
 	}
 
@@ -1018,7 +1018,7 @@ internal partial class Module1
 
 	internal unsafe static void SetIosState(ios_base* c, int _State)
 	{
-		kly(c, _State, false);
+		SetIosState(c, _State, false);
 	}
 
 	internal unsafe static int GetIosState(ios_base* c)
@@ -1050,7 +1050,7 @@ internal partial class Module1
 		*(int*)((int)c + 36) = 0;
 		*(int*)((int)c + 40) = 0;
 		*(int*)((int)c + 44) = 0;
-		kly(c, 0, false);
+		SetIosState(c, 0, false);
 		locale* ptr = (locale*)@new(4u);
 		locale* intPtr;
 		if (ptr != null)
@@ -1110,12 +1110,12 @@ internal partial class Module1
 
 	internal unsafe static AnimEntry_s* AssignAnimEntry(AnimEntry_s* c, AnimEntry_s* e)
 	{
-		eec((du*)c, (du*)e, 0u, uint.MaxValue);
+		CopyStringRange((du*)c, (du*)e, 0u, uint.MaxValue);
 		*(int*)((int)c + 28) = *(int*)((int)e + 28);
 		*(int*)((int)c + 32) = *(int*)((int)e + 32);
 		*(int*)((int)c + 36) = *(int*)((int)e + 36);
 		*(int*)((int)c + 40) = *(int*)((int)e + 40);
-		eec((du*)((int)c + 44), (du*)((int)e + 44), 0u, uint.MaxValue);
+		CopyStringRange((du*)((int)c + 44), (du*)((int)e + 44), 0u, uint.MaxValue);
 		return c;
 	}
 
@@ -1135,12 +1135,12 @@ internal partial class Module1
 		Ghoul2.AnimConfig* other2 = (Ghoul2.AnimConfig*)(*(int*)((int)other + 292));
 		if (other2 != null && *(int*)((int)c + 292) != 0)
 		{
-			AnimEntry_s* ptr = lkj((rw*)((int)other2 + 8), name);
+			AnimEntry_s* ptr = GetAnimEntrySlot((rw*)((int)other2 + 8), name);
 			int num = *(int*)((int)ptr + 32);
 			int num2 = *(int*)((int)ptr + 36);
 			if (ljr(*(int*)((int)c + 292), name))
 			{
-				AnimEntry_s* ptr2 = lkj((rw*)(*(int*)((int)c + 292) + 8), name);
+				AnimEntry_s* ptr2 = GetAnimEntrySlot((rw*)(*(int*)((int)c + 292) + 8), name);
 				int num3 = *(int*)((int)ptr2 + 32);
 				int num4 = *(int*)((int)ptr2 + 36);
 				int num5 = num4 - num3;
@@ -1204,7 +1204,7 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal unsafe static bool IsAnimInRange(Ghoul2.GLAFile* c, du* name)
 	{
-		AnimEntry_s* ptr = lkj((rw*)(*(int*)((int)c + 292) + 8), name);
+		AnimEntry_s* ptr = GetAnimEntrySlot((rw*)(*(int*)((int)c + 292) + 8), name);
 		int num = *(int*)((int)ptr + 32);
 		if (num < *(int*)((int)c + 80))
 		{
@@ -1231,7 +1231,7 @@ internal partial class Module1
 			{
 				num2 = num;
 			}
-			kly((ios_base*)c, num2, _Reraise);
+			SetIosState((ios_base*)c, num2, _Reraise);
 		}
 	}
 
