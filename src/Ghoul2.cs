@@ -48,14 +48,11 @@ internal partial class Module1
             sbyte* text = eee((std.du*)line);
             uint size = *(uint*)((IntPtr)line + 16);
             uint start = 0u;
-            for (int field = 0; field < 2; field++)
+            for (; start < size && text[start] != 32 && text[start] != 9; start++)
             {
-                for (; start < size && text[start] != 32 && text[start] != 9; start++)
-                {
-                }
-                for (; start < size && (text[start] == 32 || text[start] == 9); start++)
-                {
-                }
+            }
+            for (; start < size && (text[start] == 32 || text[start] == 9); start++)
+            {
             }
             uint end = start;
             for (; end < size && text[end] != 32 && text[end] != 9; end++)

@@ -12,18 +12,18 @@ internal partial class Module1
 
     internal unsafe static std.ro* InitIteratorAtNode(std.ro* c, std.sf._Node* _Pnode, std.sg* _Plist)
     {
-        *(IntPtr*)c = (IntPtr)_Pnode;
+        *(int*)c = (int)_Pnode;
         return c;
     }
 
     internal unsafe static std.sa* GetHeaderPointer(std.ro* c)
     {
-        return (std.sa*)(*(IntPtr*)c + 12);
+        return (std.sa*)(*(int*)c + 12);
     }
 
     internal unsafe static std.sh* ClearIterator(std.sh* c)
     {
-        *(IntPtr*)c = IntPtr.Zero;
+        *(int*)c = 0;
         return c;
     }
 
@@ -40,7 +40,7 @@ internal partial class Module1
 
     internal unsafe static std.sh* InitIteratorToNode(std.sh* c, std.sf._Node* _Pnode, std.sg* _Plist)
     {
-        *(IntPtr*)c = (IntPtr)_Pnode;
+        *(int*)c = (int)_Pnode;
         return c;
     }
 
@@ -127,7 +127,7 @@ internal partial class Module1
 
         uint _Rsize = (uint)(*(int*)((IntPtr)_Right + 16));
         if (16u <= (uint)(*(int*)((IntPtr)_Right + 20)))
-            _Rptr = (sbyte*)(*(IntPtr*)_Right);
+            _Rptr = (sbyte*)(*(int*)_Right);
         else
             _Rptr = (sbyte*)_Right;
         return CompareStrings(_Left, 0u, (uint)(*(int*)((IntPtr)_Left + 16)), _Rptr, _Rsize) < 0;
@@ -493,7 +493,7 @@ internal partial class Module1
 
     internal unsafe static std.ti* GetTreeHeadPointer(std.th* c, std.ti* e)
     {
-        *(IntPtr*)e = *(IntPtr*)((IntPtr)c + 4);
+        *(int*)e = *(int*)((IntPtr)c + 4);
         return e;
     }
 
@@ -510,7 +510,7 @@ internal partial class Module1
 
     internal unsafe static std.tk* GetTreeHeaderField(std.ti* c)
     {
-        return (std.tk*)(*(IntPtr*)c + 12);
+        return (std.tk*)(*(int*)c + 12);
     }
 
     internal unsafe static std.ti* ClearTreeIterator(std.ti* c)
@@ -522,17 +522,17 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal unsafe static bool IsNotEqualIterator(std.tc* c, std.tc* _Right)
     {
-        return !(*(IntPtr*)c == *(IntPtr*)_Right);
+        return !(*(int*)c == *(int*)_Right);
     }
 
     internal unsafe static std.tp._Node** GetTreeRootNodeSlot(std.th* c)
     {
-        return (std.tp._Node**)(*(IntPtr*)((IntPtr)c + 4));
+        return (std.tp._Node**)(*(int*)((IntPtr)c + 4));
     }
 
     internal unsafe static void FreeTreeRoot(std.tq* c)
     {
-        delete((void*)(*(IntPtr*)((IntPtr)c + 4)));
+        delete((void*)(*(int*)((IntPtr)c + 4)));
     }
 
     internal unsafe static std.tl* PassThroughTreeAllocator(std.tl* c)
@@ -542,13 +542,13 @@ internal partial class Module1
 
     internal unsafe static std.ti* InitTreeIteratorAtNode(std.ti* c, std.tp._Node* _Pnode, std.tq* _Plist)
     {
-        *(IntPtr*)c = (IntPtr)_Pnode;
+        *(int*)c = (int)_Pnode;
         return c;
     }
 
     internal unsafe static std.tk* GetTreeHeaderAddress(std.ti* c)
     {
-        return (std.tk*)(*(IntPtr*)c + 12);
+        return (std.tk*)(*(int*)c + 12);
     }
 
     internal unsafe static std.tc* ClearConstTreeIterator(std.tc* c)
@@ -560,12 +560,12 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal unsafe static bool IsEqualIterator(std.tc* c, std.tc* _Right)
     {
-        return *(IntPtr*)c == *(IntPtr*)_Right;
+        return *(int*)c == *(int*)_Right;
     }
 
     internal unsafe static std.tp._Node** GetTreeLeftSlot(std.th* c)
     {
-        return (std.tp._Node**)(*(IntPtr*)((IntPtr)c + 4) + 4);
+        return (std.tp._Node**)(*(int*)((IntPtr)c + 4) + 4);
     }
 
     internal unsafe static sbyte* GetTreeNodeIsNilFlag(std.tp._Node* _Pnode)
@@ -601,13 +601,13 @@ internal partial class Module1
 
     internal unsafe static std.tc* InitConstTreeIterator(std.tc* c, std.tp._Node* _Pnode, std.tq* _Plist)
     {
-        *(IntPtr*)c = (IntPtr)_Pnode;
+        *(int*)c = (int)_Pnode;
         return c;
     }
 
     internal unsafe static std.tk* GetConstTreeHeaderAddress(std.tc* c)
     {
-        return (std.tk*)(*(IntPtr*)c + 12);
+        return (std.tk*)(*(int*)c + 12);
     }
 
     internal unsafe static sbyte* GetTreeNodeNilFlagAlt(std.tp._Node* _Pnode)
@@ -633,7 +633,7 @@ internal partial class Module1
 
     internal unsafe static std.ts* InitTreeBaseAtNode(std.ts* c, std.tp._Node* _Pnode, std.tq* _Plist)
     {
-        *(IntPtr*)c = (IntPtr)_Pnode;
+        *(int*)c = (int)_Pnode;
         return c;
     }
 
@@ -643,8 +643,8 @@ internal partial class Module1
         if (*(sbyte*)((IntPtr)_Rootnode + 69) == 0)
             do
             {
-                DestroyTreeSubtree(c, (std.tp._Node*)(*(IntPtr*)((IntPtr)_Pnode + 8)));
-                _Pnode = (std.tp._Node*)(*(IntPtr*)_Pnode);
+                DestroyTreeSubtree(c, (std.tp._Node*)(*(int*)((IntPtr)_Pnode + 8)));
+                _Pnode = (std.tp._Node*)(*(int*)_Pnode);
                 {
                     std.tk* _Pair_ptr = (std.tk*)((IntPtr)_Rootnode + 12);
                     lxp((std.tw*)_Pair_ptr);
@@ -657,7 +657,7 @@ internal partial class Module1
 
     internal unsafe static std.tp._Node** GetTreeRootLink(std.th* c)
     {
-        return (std.tp._Node**)(*(IntPtr*)((IntPtr)c + 4) + 8);
+        return (std.tp._Node**)(*(int*)((IntPtr)c + 4) + 8);
     }
 
     internal unsafe static std.tt* PassThroughTreeIterator(std.tt* c, std.rp _Parg)
@@ -667,7 +667,7 @@ internal partial class Module1
 
     internal unsafe static std.tp._Node* GetTreeBaseNode(std.ts* c)
     {
-        return (std.tp._Node*)(*(IntPtr*)c);
+        return (std.tp._Node*)(*(int*)c);
     }
 
     internal unsafe static std.tf* InsertRangeIntoVector(std.tf* c, std.du* _Val1, std.du* _Val2)
