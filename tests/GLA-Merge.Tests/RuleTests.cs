@@ -61,9 +61,11 @@ public unsafe class RuleTests
     public void AnimationsMatchComparesTheFramesOfBothConfigs()
     {
         Ghoul2.GLAFile* gla = Build(2, new[] { 1, 2, 3, 4, 5, 6, 9 }, "SAME", 0, 2, 20, "OTHER", 3, 5, 20, "REVERSED", 0, 2, -20);
-        Ghoul2.GLAFile* other = Build(2, new[] { 9, 1, 2, 3, 7, 8, 3, 2, 1 }, "SAME", 1, 3, 20, "OTHER", 4, 6, 20, "REVERSED", 6, 8, 20, "ONLYHERE", 1, 3, 20);
+        Ghoul2.GLAFile* other = Build(2, new[] { 9, 1, 2, 3, 7, 8, 3, 2, 1, 4, 5, 7 }, "SAME", 1, 3, 20, "OTHER", 4, 6, 20, "REVERSED", 6, 8, 20, "ONLYHERE", 1, 3, 20, "LAST", 9, 11, 20);
+        AddAnimEntry(GetAnimConfig(gla), NewEntry("LAST", 3, 5, 20, ""));
         Assert.True(AnimationsMatch(gla, other, Text("SAME")));
         Assert.False(AnimationsMatch(gla, other, Text("OTHER")));
+        Assert.False(AnimationsMatch(gla, other, Text("LAST")));
         Assert.True(AnimationsMatch(gla, other, Text("REVERSED")));
         Assert.False(AnimationsMatch(gla, other, Text("ONLYHERE")));
         ReleaseGLAFile(gla);

@@ -1143,8 +1143,8 @@ internal partial class Module1
 				AnimEntry_s* ptr2 = GetAnimEntrySlot((rw*)(*(int*)((int)c + 292) + 8), name);
 				int num3 = *(int*)((int)ptr2 + 32);
 				int num4 = *(int*)((int)ptr2 + 36);
-				int num5 = num4 - num3;
-				if (num5 != num2 - num)
+				int num5 = num4 - num3 + 1;
+				if (num5 != num2 - num + 1)
 				{
 					return false;
 				}
