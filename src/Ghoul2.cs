@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Runtime.InteropServices;
 using System.Text;
 
 // GLA-Merge's own work: load a Ghoul2 animation file (.gla) with its animation.cfg and
@@ -10,14 +11,14 @@ internal partial class Module1
     internal static readonly Encoding Latin1 = Encoding.GetEncoding(28591);
 
     // the two frames (addresses of Frame_s) hold the same bones
-    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+    [return: MarshalAs(UnmanagedType.U1)]
     internal unsafe static bool kno(Ghoul2.GLAFile* c, int otherFrame, int otherNumBones, int frame, int numBones)
     {
         return otherNumBones == numBones && CompareBuffers((sbyte*)(*(int*)otherFrame), (sbyte*)(*(int*)frame), (uint)numBones * 14u) == 0;
     }
 
     // the config holds that animation
-    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+    [return: MarshalAs(UnmanagedType.U1)]
     internal unsafe static bool ljr(int animConfig, std.du* name)
     {
         std.sf._Node* node = FindLowerBoundString((std.rx*)((IntPtr)animConfig + 8), name);
@@ -476,7 +477,7 @@ internal partial class Module1
                     *(int*)((IntPtr)pair + 16) = poolIndex;
                     std.qy inserted;
                     InsertValue(map, &inserted, pair);
-                    System.Runtime.InteropServices.Marshal.Copy((IntPtr)key, bytes, 0, 14);
+                    Marshal.Copy((IntPtr)key, bytes, 0, 14);
                     pool.Write(bytes, 0, 14);
                 }
                 else
@@ -492,7 +493,7 @@ internal partial class Module1
         int ofsFrames = 100 + (int)skeleton.Length;
         int ofsPool = ofsFrames + ((int)frames.Length + 3 & ~3);
         byte[] header = new byte[100];
-        System.Runtime.InteropServices.Marshal.Copy((IntPtr)c, header, 0, 76);
+        Marshal.Copy((IntPtr)c, header, 0, 76);
         int[] fields = { 6, numFrames, ofsFrames, numBones, ofsPool, 100, ofsPool + (int)pool.Length };
         for (int field = 0; field < 7; field++)
         {
@@ -542,7 +543,7 @@ internal partial class Module1
         byte[] bytes = new byte[172];
         foreach (Ghoul2.Bone_s* bone in bones)
         {
-            System.Runtime.InteropServices.Marshal.Copy((IntPtr)bone, bytes, 0, 172);
+            Marshal.Copy((IntPtr)bone, bytes, 0, 172);
             writer.Write(bytes);
             for (int child = 0; child < *(int*)((IntPtr)bone + 168); child++)
             {
