@@ -128,9 +128,7 @@ internal partial class Module1
         {
             *(int*)((IntPtr)c + 296) = (int)NewAnimEvent();
         }
-        AnimEntry_s* entry = (AnimEntry_s*)@new(72u);
-        AssignStringRange((std.du*)entry, null, 0u);
-        AssignStringRange((std.du*)((IntPtr)entry + 44), null, 0u);
+        AnimEntry_s* entry = NewAnimEntry();
         Ghoul2.Frame_s* frame = (Ghoul2.Frame_s*)@new(12u);
         uint boneBytes = (uint)*(int*)((IntPtr)c + 84) * 14u;
         for (int name = *(int*)names; name != *(int*)((IntPtr)names + 4); name += 28)
@@ -168,9 +166,7 @@ internal partial class Module1
             }
             counts[0]++;
         }
-        ReleaseString((std.du*)entry);
-        ReleaseString((std.du*)((IntPtr)entry + 44));
-        delete(entry);
+        DeleteAnimEntry(entry);
         delete(frame);
         return counts;
     }
@@ -372,9 +368,7 @@ internal partial class Module1
             Ghoul2.AnimConfig* config = NewAnimConfig();
             *(int*)((IntPtr)c + 292) = (int)config;
             std.du* line = NewString();
-            AnimEntry_s* entry = (AnimEntry_s*)@new(72u);
-            AssignStringRange((std.du*)entry, null, 0u);
-            AssignStringRange((std.du*)((IntPtr)entry + 44), null, 0u);
+            AnimEntry_s* entry = NewAnimEntry();
             while (ReadLine(file, line))
             {
                 string text = ManagedText(line);
@@ -397,9 +391,7 @@ internal partial class Module1
                 }
                 AddAnimEntry(config, entry);
             }
-            ReleaseString((std.du*)entry);
-            ReleaseString((std.du*)((IntPtr)entry + 44));
-            delete(entry);
+            DeleteAnimEntry(entry);
             DeleteString(line);
             CloseFileBuf(file);
         }
@@ -654,6 +646,22 @@ internal partial class Module1
         {
             CopyCString(c, (sbyte*)bytes, (uint)text.Length);
         }
+    }
+
+    // an AnimEntry_s with empty name and rest
+    internal unsafe static AnimEntry_s* NewAnimEntry()
+    {
+        AnimEntry_s* c = (AnimEntry_s*)@new(72u);
+        AssignStringRange((std.du*)c, null, 0u);
+        AssignStringRange((std.du*)((IntPtr)c + 44), null, 0u);
+        return c;
+    }
+
+    internal unsafe static void DeleteAnimEntry(AnimEntry_s* c)
+    {
+        ReleaseString((std.du*)c);
+        ReleaseString((std.du*)((IntPtr)c + 44));
+        delete(c);
     }
 
     internal unsafe static std.du* NewString()

@@ -37,9 +37,7 @@ public unsafe class RuleTests
 
     internal static AnimEntry_s* NewEntry(string name, int first, int last, int fps, string rest)
     {
-        AnimEntry_s* entry = (AnimEntry_s*)@new(72u);
-        AssignStringRange((std.du*)entry, null, 0u);
-        AssignStringRange((std.du*)((IntPtr)entry + 44), null, 0u);
+        AnimEntry_s* entry = NewAnimEntry();
         AssignManaged((std.du*)entry, name);
         AssignManaged((std.du*)((IntPtr)entry + 44), rest);
         int[] fields = { fps, first, last, 0 };
