@@ -451,6 +451,8 @@ internal partial class Module1
         WriteBones(skeleton, (Ghoul2.Bone_s*)((IntPtr)c + 88), numBones);
         std.qh* map = (std.qh*)@new(16u);
         InitTreeHead(map, 36u, 32);
+        std.qi head;
+        CopyHeadIterator(map, &head);
         std.qx* pair = (std.qx*)@new(20u);
         byte[] bytes = new byte[14];
         for (uint index = 0u; index < (uint)numFrames; index++)
@@ -459,9 +461,8 @@ internal partial class Module1
             for (int bone = 0; bone < numBones; bone++)
             {
                 mdxaCompQuatBone_t* key = (mdxaCompQuatBone_t*)(bones + bone * 14);
-                std.qi found, head;
+                std.qi found;
                 LocateNodeByKey(map, &found, key);
-                CopyHeadIterator(map, &head);
                 int poolIndex = (int)GetSizeQh(map);
                 if (*(int*)&found == *(int*)&head || CompareQuatBoneLess(key, (mdxaCompQuatBone_t*)GetIteratorElement(&found)))
                 {

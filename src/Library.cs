@@ -574,7 +574,7 @@ internal partial class Module1
 
     internal unsafe static void ClearMap(std.rx* c)
     {
-        EraseAnimEntryNodes(c, (std.sf._Node*)(*(int*)(*(int*)((IntPtr)c + 4) + 4)));
+        EraseAnimEntryNodes(c, (std.sf._Node*)(*(int*)GetMapHeadLink(c)));
         ResetTreeHead(c);
     }
 
@@ -606,7 +606,7 @@ internal partial class Module1
     // map<string, string> (std.th / te): nodes of 72 bytes, colour at +68
     internal unsafe static void lvb(std.th* c)
     {
-        DestroyTreeSubtree(c, (std.tp._Node*)(*(int*)(*(int*)((IntPtr)c + 4) + 4)));
+        DestroyTreeSubtree(c, (std.tp._Node*)(*(int*)GetTreeLeftSlot(c)));
         ResetTreeHead(c);
     }
 
@@ -706,7 +706,7 @@ internal partial class Module1
 
     internal unsafe static void koc(std.qh* c)
     {
-        FreeTree(c, (std.qs._Node*)(*(int*)(*(int*)((IntPtr)c + 4) + 4)));
+        FreeTree(c, (std.qs._Node*)(*(int*)GetNilNodeLink(c)));
         FreeListHead((std.qt*)c);
     }
 }
