@@ -176,11 +176,11 @@ internal partial class Module1
     {
         std.tj found, own;
         InsertKeyValue(other, &found, name);
-        InsertKeyValue(c, &own, name);
         if (*(int*)&found == *(int*)((IntPtr)other + 4))
         {
             return;
         }
+        InsertKeyValue(c, &own, name);
         if (*(int*)&own == *(int*)((IntPtr)c + 4))
         {
             std.tu inserted;
