@@ -1200,7 +1200,7 @@ internal partial class Module1
     internal static void Main()
     {
         Application.EnableVisualStyles();
-        Form form = new Form { Text = "GLA-Merge", Width = 540, Height = 210, FormBorderStyle = FormBorderStyle.FixedDialog, MaximizeBox = false };
+        Form form = new Form { Text = "GLA-Merge", Width = 540, Height = 235, FormBorderStyle = FormBorderStyle.FixedDialog, MaximizeBox = false };
         string[] captions = { "Base GLA", "GLA to merge in", "Output GLA" };
         TextBox[] paths = new TextBox[3];
         for (int i = 0; i < 3; i++)
@@ -1209,7 +1209,7 @@ internal partial class Module1
             paths[i] = new TextBox { Left = 125, Top = 12 + i * 30, Width = 385 };
             form.Controls.Add(paths[i]);
         }
-        Label status = new Label { Left = 12, Top = 140, Width = 500, Text = "Choose the files, then Merge." };
+        Label status = new Label { Left = 12, Top = 140, Width = 500, Height = 45, Text = "Choose the files, then Merge." };
         Button merge = new Button { Text = "Merge", Left = 435, Top = 102 };
         merge.Click += (sender, e) => status.Text = MergeFromWindow(paths[0].Text, paths[1].Text, paths[2].Text);
         form.Controls.Add(merge);
