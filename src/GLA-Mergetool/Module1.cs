@@ -1118,7 +1118,10 @@ namespace msclr
             protected virtual unsafe void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
             {
                 if (disposing)
+                {
                     Module1.feu((void*)_ptr);
+                    _ptr = null;
+                }
                 else
                     FinalizeAux();
             }

@@ -82,7 +82,7 @@ public unsafe class MergeTests
     public void MergeAppendsNewAnimationsWithTheirEvents()
     {
         string a = WriteSet("a", 6, 2, new[] { 1, 2, 3, 4 }, "// a\nBOTH_STAND1\t0\t2\t-1\t20\nBOTH_RUN\t2\t2\t0\t-15 // backwards\n",
-            "UPPEREVENTS\n{\nAEV_SOUND\tBOTH_RUN\t1\ta.wav\n}\nLOWEREVENTS\n{\nAEV_FOOTSTEP\tBOTH_NEW\t1\n}\n");
+            "UPPEREVENTS\n{\nAEV_SOUND\tBOTH_RUN\t1\ta.wav\nAEV_SOUND\tBOTH_NEW\t5\told.wav\n}\nLOWEREVENTS\n{\nAEV_FOOTSTEP\tBOTH_NEW\t1\n}\n");
         string b = WriteSet("b", 6, 2, new[] { 1, 2, 7, 8, 9 }, "BOTH_STAND1\t0\t2\t-1\t20\nBOTH_NEW\t2\t3\t0\t20\nBOTH_FAR\t3\t9\t0\t20\n",
             "// b\nUPPEREVENTS\n{\nAEV_SOUND\tBOTH_NEW\t1\tb.wav\nAEV_SOUND\tBOTH_NEW\t2\tc.wav\n}\n");
         string output = Path.Combine(Root, "merged", "x.gla");

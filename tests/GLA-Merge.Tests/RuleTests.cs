@@ -146,4 +146,21 @@ public unsafe class RuleTests
         Assert.Equal(2, *(int*)((IntPtr)events + 16));
         Assert.Equal(0, *(int*)((IntPtr)events + 32));
     }
+
+    [Fact]
+    public void DisposingMarshaledTextTwiceFreesItOnce()
+    {
+        msclr.interop.marshal_context context = new msclr.interop.marshal_context();
+        context.marshal_as("abc");
+        context.Dispose();
+        context.Dispose();
+        using (msclr.interop.marshal_context next = new msclr.interop.marshal_context())
+        {
+            Assert.NotEqual((IntPtr)next.marshal_as("def"), (IntPtr)next.marshal_as("ghi"));
+        }
+        char* text;
+        msclr.interop.MarshaledString wide = new msclr.interop.MarshaledString(&text, "abc");
+        wide.Dispose();
+        wide.Dispose();
+    }
 }
