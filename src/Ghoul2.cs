@@ -12,23 +12,23 @@ internal partial class Module1
 
     // the two frames (addresses of Frame_s) hold the same bones
     [return: MarshalAs(UnmanagedType.U1)]
-    internal unsafe static bool kno(Ghoul2.GLAFile* c, int otherFrame, int otherNumBones, int frame, int numBones)
+    internal unsafe static bool FramesMatch(Ghoul2.GLAFile* c, int otherFrame, int otherNumBones, int frame, int numBones)
     {
         return otherNumBones == numBones && CompareBuffers((sbyte*)(*(int*)otherFrame), (sbyte*)(*(int*)frame), (uint)numBones * 14u) == 0;
     }
 
     // the config holds that animation
     [return: MarshalAs(UnmanagedType.U1)]
-    internal unsafe static bool ljr(int animConfig, std.du* name)
+    internal unsafe static bool HasAnimEntry(int animConfig, std.du* name)
     {
         std.sf._Node* node = FindLowerBoundString((std.rx*)((IntPtr)animConfig + 8), name);
         return (int)node != *(int*)((IntPtr)animConfig + 12) && !IsLessString(null, name, GetNodeKey(node));
     }
 
     // writes animation.cfg: name, first frame, frame count, loop frames, fps and the rest, in file order
-    internal unsafe static void ljk(uint animConfig, std.du* fname)
+    internal unsafe static void WriteAnimConfig(uint animConfig, std.du* fname)
     {
-        std.rz* file = OpenFileBuf(eee(fname), "w");
+        std.rz* file = OpenFileBuf(GetStringData(fname), "w");
         std.ba* names = GetAnimEntryMap((Ghoul2.AnimConfig*)animConfig);
         for (int name = *(int*)names; name != *(int*)((IntPtr)names + 4); name += 28)
         {
@@ -41,12 +41,12 @@ internal partial class Module1
     }
 
     // fills a section's map: each line under its animation, the event's second field; one animation's lines joined by '\n'
-    internal unsafe static void luz(Ghoul2.AnimEvent* c, std.te* events, std.ba* lines)
+    internal unsafe static void FillEventMap(Ghoul2.AnimEvent* c, std.te* events, std.ba* lines)
     {
         std.du* key = NewString();
         for (int line = *(int*)lines; line != *(int*)((IntPtr)lines + 4); line += 28)
         {
-            sbyte* text = eee((std.du*)line);
+            sbyte* text = GetStringData((std.du*)line);
             uint size = *(uint*)((IntPtr)line + 16);
             uint start = 0u;
             for (; start < size && text[start] != 32 && text[start] != 9; start++)
@@ -155,7 +155,7 @@ internal partial class Module1
             *(int*)((IntPtr)c + 80) = (int)GetElementCount((std.qg*)((IntPtr)c + 276));
             *(int*)((IntPtr)entry + 36) += first - *(int*)((IntPtr)entry + 32);
             *(int*)((IntPtr)entry + 32) = first;
-            if (!ljr((int)config, (std.du*)name))
+            if (!HasAnimEntry((int)config, (std.du*)name))
             {
                 InsertStringElement(GetAnimEntryMap(config), (std.du*)name);
             }
@@ -231,7 +231,7 @@ internal partial class Module1
         FreeBoneChildren(c, (Ghoul2.Bone_s*)((IntPtr)c + 88));
         for (uint frame = 0u; frame < GetElementCount((std.qg*)((IntPtr)c + 276)); frame++)
         {
-            feu(*(int*)GetFrameAt((std.qg*)((IntPtr)c + 276), frame));
+            delete_array(*(int*)GetFrameAt((std.qg*)((IntPtr)c + 276), frame));
         }
         ReleaseVectorQg((std.qg*)((IntPtr)c + 276));
         Ghoul2.AnimConfig* config = GetAnimConfig(c);
@@ -385,7 +385,7 @@ internal partial class Module1
                 *(int*)((IntPtr)entry + 32) = first;
                 *(int*)((IntPtr)entry + 36) = first + count - 1;
                 *(int*)((IntPtr)entry + 40) = loop;
-                if (!ljr((int)config, (std.du*)entry))
+                if (!HasAnimEntry((int)config, (std.du*)entry))
                 {
                     InsertStringElement(GetAnimEntryMap(config), (std.du*)entry);
                 }
@@ -638,7 +638,7 @@ internal partial class Module1
 
     internal unsafe static string ManagedText(std.du* c)
     {
-        return new string(eee(c), 0, *(int*)((IntPtr)c + 16), Latin1);
+        return new string(GetStringData(c), 0, *(int*)((IntPtr)c + 16), Latin1);
     }
 
     internal unsafe static void AssignManaged(std.du* c, string text)

@@ -11,7 +11,7 @@ internal partial class Module1
     internal static readonly object MutexLock = new object();
 
     // std::string (std.du): +0 inline characters, or their buffer once the capacity (+20) reaches 16; +16 size
-    internal unsafe static sbyte* eee(std.du* c)
+    internal unsafe static sbyte* GetStringData(std.du* c)
     {
         return 16u <= *(uint*)((IntPtr)c + 20) ? (sbyte*)(*(int*)c) : (sbyte*)c;
     }
@@ -25,7 +25,7 @@ internal partial class Module1
         }
         uint newCapacity = Math.Max(_Newsize | 15u, capacity + capacity / 2u);
         sbyte* buffer = (sbyte*)@new(newCapacity + 1u);
-        memcpy(buffer, eee(c), *(uint*)((IntPtr)c + 16) + 1u);
+        memcpy(buffer, GetStringData(c), *(uint*)((IntPtr)c + 16) + 1u);
         if (16u <= capacity)
         {
             delete((void*)(*(int*)c));
@@ -48,7 +48,7 @@ internal partial class Module1
     {
         uint size = *(uint*)((IntPtr)c + 16);
         ReserveString(c, size + _Count);
-        sbyte* text = eee(c) + size;
+        sbyte* text = GetStringData(c) + size;
         for (uint i = 0u; i < _Count; i++)
         {
             text[i] = _Ptr[i];
@@ -69,23 +69,23 @@ internal partial class Module1
     internal unsafe static std.du* CopyStringRange(std.du* c, std.du* _Right, uint _Roff, uint _Count)
     {
         uint size = *(uint*)((IntPtr)_Right + 16);
-        return CopyCString(c, eee(_Right) + _Roff, Math.Min(_Count, size - _Roff));
+        return CopyCString(c, GetStringData(_Right) + _Roff, Math.Min(_Count, size - _Roff));
     }
 
     internal unsafe static int CompareStrings(std.du* c, uint _Off, uint _N0, sbyte* _Ptr, uint _Count)
     {
         uint length = Math.Min(_N0, *(uint*)((IntPtr)c + 16) - _Off);
-        int result = CompareBuffers(eee(c) + _Off, _Ptr, Math.Min(length, _Count));
+        int result = CompareBuffers(GetStringData(c) + _Off, _Ptr, Math.Min(length, _Count));
         return result != 0 ? result : length.CompareTo(_Count);
     }
 
     // find
-    internal unsafe static uint ltl(std.du* c, sbyte* _Ptr, uint _Off, uint _Count)
+    internal unsafe static uint FindSubstring(std.du* c, sbyte* _Ptr, uint _Off, uint _Count)
     {
         uint size = *(uint*)((IntPtr)c + 16);
         for (uint i = _Off; i <= size && _Count <= size - i; i++)
         {
-            if (CompareBuffers(eee(c) + i, _Ptr, _Count) == 0)
+            if (CompareBuffers(GetStringData(c) + i, _Ptr, _Count) == 0)
             {
                 return i;
             }
@@ -94,14 +94,14 @@ internal partial class Module1
     }
 
     // rfind
-    internal unsafe static uint ltm(std.du* c, sbyte* _Ptr, uint _Off, uint _Count)
+    internal unsafe static uint ReverseFindSubstring(std.du* c, sbyte* _Ptr, uint _Off, uint _Count)
     {
         uint size = *(uint*)((IntPtr)c + 16);
         if (_Count <= size)
         {
             for (uint i = Math.Min(_Off, size - _Count); i != uint.MaxValue; i--)
             {
-                if (CompareBuffers(eee(c) + i, _Ptr, _Count) == 0)
+                if (CompareBuffers(GetStringData(c) + i, _Ptr, _Count) == 0)
                 {
                     return i;
                 }
@@ -111,11 +111,11 @@ internal partial class Module1
     }
 
     // find_first_of
-    internal unsafe static uint ltn(std.du* c, sbyte* _Ptr, uint _Off, uint _Count)
+    internal unsafe static uint FindFirstOfChars(std.du* c, sbyte* _Ptr, uint _Off, uint _Count)
     {
         for (uint i = _Off; i < *(uint*)((IntPtr)c + 16); i++)
         {
-            if (FindCharInBuffer(_Ptr, _Count, eee(c) + i) != null)
+            if (FindCharInBuffer(_Ptr, _Count, GetStringData(c) + i) != null)
             {
                 return i;
             }
@@ -124,12 +124,12 @@ internal partial class Module1
     }
 
     // find_last_of
-    internal unsafe static uint AppendCStringAt(std.du* c, sbyte* _Ptr, uint _Off, uint _Count)
+    internal unsafe static uint FindLastOfChars(std.du* c, sbyte* _Ptr, uint _Off, uint _Count)
     {
         uint size = *(uint*)((IntPtr)c + 16);
         for (uint i = Math.Min(_Off, size - 1u); size != 0u && i != uint.MaxValue; i--)
         {
-            if (FindCharInBuffer(_Ptr, _Count, eee(c) + i) != null)
+            if (FindCharInBuffer(_Ptr, _Count, GetStringData(c) + i) != null)
             {
                 return i;
             }
@@ -138,7 +138,7 @@ internal partial class Module1
     }
 
     // operator>>(istream&, string&): one word; the istream's basic_ios lies where its vbtable says
-    internal unsafe static std.eb* mcl(std.eb* _Istr, std.du* _Str)
+    internal unsafe static std.eb* ReadWord(std.eb* _Istr, std.du* _Str)
     {
         std.ek* ios = (std.ek*)((IntPtr)_Istr + *(int*)((IntPtr)(*(int*)_Istr) + 4));
         std.el* streambuf = GetStreamBuf(ios);
@@ -168,7 +168,7 @@ internal partial class Module1
     }
 
     // istreambuf_iterator<char>::_Peek: +0 streambuf, null at the end; +4 got; +5 the character
-    internal unsafe static void ijd(std.lp* c)
+    internal unsafe static void PeekNarrowChar(std.lp* c)
     {
         int ch = PeekStreamChar((std.el*)(*(int*)c));
         if (ch == -1)
@@ -180,7 +180,7 @@ internal partial class Module1
     }
 
     // istreambuf_iterator<wchar_t>::_Peek: the character at +6
-    internal unsafe static void ijm(std.ma* c)
+    internal unsafe static void PeekWideChar(std.ma* c)
     {
         int ch = PeekStreamChar((std.el*)(*(int*)c));
         if (ch == -1)
@@ -238,7 +238,7 @@ internal partial class Module1
     }
 
     // the global locale: one _Locimp, a facet with its reference count at +4
-    internal unsafe static int fxp()
+    internal unsafe static int InitGlobalLocale()
     {
         lock (MutexLock)
         {
@@ -251,17 +251,17 @@ internal partial class Module1
         }
     }
 
-    internal unsafe static std.locale.facet* fxc()
+    internal unsafe static std.locale.facet* GetGlobalLocale()
     {
-        return (std.locale.facet*)fxp();
+        return (std.locale.facet*)InitGlobalLocale();
     }
 
-    internal unsafe static void dvz(std.locale.facet* c)
+    internal unsafe static void AddFacetReference(std.locale.facet* c)
     {
         Interlocked.Increment(ref *(int*)((IntPtr)c + 4));
     }
 
-    internal unsafe static std.error_category* hbp()
+    internal unsafe static std.error_category* GetIostreamCategory()
     {
         lock (MutexLock)
         {
@@ -274,7 +274,7 @@ internal partial class Module1
         }
     }
 
-    internal unsafe static void euu(std._Mutex* c)
+    internal unsafe static void EnterMutex(std._Mutex* c)
     {
         Monitor.Enter(MutexLock);
     }
@@ -300,7 +300,7 @@ internal partial class Module1
         *(int*)((IntPtr)c + 8) = (int)array + (int)capacity * 28;
     }
 
-    internal unsafe static void lvg(std.ba* dst, std.ba* src)
+    internal unsafe static void CopyStringVector(std.ba* dst, std.ba* src)
     {
         int bytes = *(int*)((IntPtr)src + 4) - *(int*)src;
         void* array = bytes == 0 ? null : @new((uint)bytes);
@@ -309,7 +309,7 @@ internal partial class Module1
         *(int*)((IntPtr)dst + 8) = (int)array + bytes;
     }
 
-    internal unsafe static std.du* lya(std.du* _First, std.du* _Last, std.du* _Dest, std.fb* _Al, std._Nonscalar_ptr_iterator_tag _Tag)
+    internal unsafe static std.du* ConstructStringCopies(std.du* _First, std.du* _Last, std.du* _Dest, std.fb* _Al, std._Nonscalar_ptr_iterator_tag _Tag)
     {
         for (; _First != _Last; _First = (std.du*)((IntPtr)_First + 28), _Dest = (std.du*)((IntPtr)_Dest + 28))
         {
@@ -540,7 +540,7 @@ internal partial class Module1
         ReleaseString((std.du*)((IntPtr)c + 72));
     }
 
-    internal unsafe static std.sf._Node* loy(std.sg* c, std.sa* _Val)
+    internal unsafe static std.sf._Node* CreateAnimEntryNode(std.sg* c, std.sa* _Val)
     {
         std.sf._Node* node = (std.sf._Node*)@new(116u);
         ConstructValueFromSource(null, GetNodeValueView(node), _Val);
@@ -548,7 +548,7 @@ internal partial class Module1
     }
 
     // insert with a hint: the hint only saves a search, so the node goes where its key belongs
-    internal unsafe static void loj(std.rx* c, std.ry* e, std.ro _Where, std.sf._Node* _Node)
+    internal unsafe static void InsertAnimEntryNode(std.rx* c, std.ry* e, std.ro _Where, std.sf._Node* _Node)
     {
         IntPtr head = (IntPtr)(*(int*)((IntPtr)c + 4));
         IntPtr where = (IntPtr)FindLowerBoundString(c, GetNodeKey(_Node));
@@ -564,7 +564,7 @@ internal partial class Module1
         *(int*)e = (int)where;
     }
 
-    internal unsafe static void lpo(std.sa* dst, std.sa* src)
+    internal unsafe static void CopyAnimEntryPair(std.sa* dst, std.sa* src)
     {
         AssignStringCopy((std.du*)dst, (std.du*)src);
         AssignStringRange((std.du*)((IntPtr)dst + 28), null, 0u);
@@ -595,7 +595,7 @@ internal partial class Module1
     {
     }
 
-    internal unsafe static void lwf(std.ts* c)
+    internal unsafe static void ReleaseNodeIterator(std.ts* c)
     {
     }
 
@@ -604,42 +604,42 @@ internal partial class Module1
     }
 
     // map<string, string> (std.th / te): nodes of 72 bytes, colour at +68
-    internal unsafe static void lvb(std.th* c)
+    internal unsafe static void ClearStringMap(std.th* c)
     {
         DestroyTreeSubtree(c, (std.tp._Node*)(*(int*)GetTreeLeftSlot(c)));
         ResetTreeHead(c);
     }
 
-    internal unsafe static void luw(std.tg* c)
+    internal unsafe static void ReleaseStringPairBase(std.tg* c)
     {
         ReleaseString((std.du*)c);
         ReleaseString((std.du*)((IntPtr)c + 28));
     }
 
-    internal unsafe static void lxg(std.tg* c, std.du* _Val1, std.du* _Val2)
+    internal unsafe static void InitStringPairBase(std.tg* c, std.du* _Val1, std.du* _Val2)
     {
         AssignStringCopy((std.du*)c, _Val1);
         AssignStringCopy((std.du*)((IntPtr)c + 28), _Val2);
     }
 
-    internal unsafe static void lxp(std.tw* c)
+    internal unsafe static void ReleaseStringMapValue(std.tw* c)
     {
-        luw((std.tg*)c);
+        ReleaseStringPairBase((std.tg*)c);
     }
 
-    internal unsafe static void lyh(std.tk* c, std.tf* _Val)
+    internal unsafe static void InitStringMapValue(std.tk* c, std.tf* _Val)
     {
-        lxg((std.tg*)c, (std.du*)_Val, (std.du*)((IntPtr)_Val + 28));
+        InitStringPairBase((std.tg*)c, (std.du*)_Val, (std.du*)((IntPtr)_Val + 28));
     }
 
-    internal unsafe static std.tp._Node* lxz(std.tq* c, std.tf* _Val)
+    internal unsafe static std.tp._Node* CreateStringMapNode(std.tq* c, std.tf* _Val)
     {
         std.tp._Node* node = (std.tp._Node*)@new(72u);
         ConstructTreeValueFromSource(null, GetTreeNodeValueAddress(node), _Val);
         return node;
     }
 
-    internal unsafe static void lxq(std.th* c, std.tu* e, std.tp._Node* _Node, bool _Leftish)
+    internal unsafe static void InsertStringMapNode(std.th* c, std.tu* e, std.tp._Node* _Node, bool _Leftish)
     {
         IntPtr where = (IntPtr)FindLowerBoundString((std.rx*)c, GetTreeNodeValue(_Node));
         bool inserted = where == (IntPtr)(*(int*)((IntPtr)c + 4)) || IsLessString(null, GetTreeNodeValue(_Node), (std.du*)(where + 12));
@@ -657,7 +657,7 @@ internal partial class Module1
     }
 
     // find: the head node when absent
-    internal unsafe static void lvl(std.th* c, std.tj* e, std.du* _Keyval)
+    internal unsafe static void FindInStringMap(std.th* c, std.tj* e, std.du* _Keyval)
     {
         IntPtr where = (IntPtr)FindLowerBoundString((std.rx*)c, _Keyval);
         if (where != (IntPtr)(*(int*)((IntPtr)c + 4)) && IsLessString(null, _Keyval, (std.du*)(where + 12)))
@@ -704,7 +704,7 @@ internal partial class Module1
         *(bool*)((IntPtr)e + 4) = inserted;
     }
 
-    internal unsafe static void koc(std.qh* c)
+    internal unsafe static void ReleaseBoneTree(std.qh* c)
     {
         FreeTree(c, (std.qs._Node*)(*(int*)GetNilNodeLink(c)));
         FreeListHead((std.qt*)c);

@@ -32,11 +32,11 @@ internal partial class Module1
 	{
 		if (*(sbyte*)((int)c + 4) == 0)
 		{
-			ijd(c);
+			PeekNarrowChar(c);
 		}
 		if (*(sbyte*)((int)_Right + 4) == 0)
 		{
-			ijd(_Right);
+			PeekNarrowChar(_Right);
 		}
 		return (*(int*)c == 0) == (*(int*)_Right == 0);
 	}
@@ -46,11 +46,11 @@ internal partial class Module1
 	{
 		if (*(sbyte*)((int)c + 4) == 0)
 		{
-			ijm(c);
+			PeekWideChar(c);
 		}
 		if (*(sbyte*)((int)_Right + 4) == 0)
 		{
-			ijm(_Right);
+			PeekWideChar(_Right);
 		}
 		return (*(int*)c == 0) == (*(int*)_Right == 0);
 	}
@@ -327,7 +327,7 @@ internal partial class Module1
 
 	internal unsafe static fd* ComputePosition(du* c, fd* e)
 	{
-		*(int*)e = (int)eee(c) + *(int*)((int)c + 16);
+		*(int*)e = (int)GetStringData(c) + *(int*)((int)c + 16);
 		return e;
 	}
 
@@ -337,16 +337,16 @@ internal partial class Module1
 
 	internal unsafe static void ReleaseFacetsPh(ph* c)
 	{
-		feu(*(int*)((int)c + 8));
-		feu(*(int*)((int)c + 16));
-		feu(*(int*)((int)c + 20));
-		feu(*(int*)((int)c + 24));
+		delete_array(*(int*)((int)c + 8));
+		delete_array(*(int*)((int)c + 16));
+		delete_array(*(int*)((int)c + 20));
+		delete_array(*(int*)((int)c + 24));
 	}
 
 	internal unsafe static void ReleasePj(pj* c)
 	{
-		feu(*(int*)((int)c + 8));
-		feu(*(int*)((int)c + 12));
+		delete_array(*(int*)((int)c + 8));
+		delete_array(*(int*)((int)c + 12));
 	}
 
 	internal unsafe static bd* IncrementBd(bd* c)
@@ -932,7 +932,7 @@ internal partial class Module1
 
 	internal unsafe static _Mutex* LockMutex(_Mutex* c)
 	{
-		euu(c);
+		EnterMutex(c);
 		return c;
 	}
 
@@ -1006,7 +1006,7 @@ internal partial class Module1
 
 	internal unsafe static error_code* InitErrorCodeFromIoErrc(error_code* c, io_errc.io_errc _Errno)
 	{
-		error_category* val = hbp();
+		error_category* val = GetIostreamCategory();
 		*(int*)c = (int)_Errno;
 		*(int*)((int)c + 4) = (int)val;
 		return c;
@@ -1055,8 +1055,8 @@ internal partial class Module1
 		locale* intPtr;
 		if (ptr != null)
 		{
-			*(int*)ptr = fxp();
-			dvz((locale.facet*)fxc());
+			*(int*)ptr = InitGlobalLocale();
+			AddFacetReference((locale.facet*)GetGlobalLocale());
 			intPtr = ptr;
 		}
 		else
@@ -1076,13 +1076,13 @@ internal partial class Module1
 		uint num = *(uint*)((int)c + 292);
 		if (num != 0)
 		{
-			ljk(num, fname);
+			WriteAnimConfig(num, fname);
 		}
 	}
 
 	internal unsafe static void ReleaseQe(qe* c)
 	{
-		koc((qh*)c);
+		ReleaseBoneTree((qh*)c);
 	}
 
 	internal unsafe static void FreeBoneChildren(Ghoul2.GLAFile* c, Ghoul2.Bone_s* bone)
@@ -1102,7 +1102,7 @@ internal partial class Module1
 		}
 		if (*(int*)((int)bone + 168) != 0)
 		{
-			feu(*(int*)((int)bone + 172));
+			delete_array(*(int*)((int)bone + 172));
 		}
 		*(int*)((int)bone + 172) = 0;
 		*(int*)((int)bone + 168) = 0;
@@ -1138,7 +1138,7 @@ internal partial class Module1
 			AnimEntry_s* ptr = GetAnimEntrySlot((rw*)((int)other2 + 8), name);
 			int num = *(int*)((int)ptr + 32);
 			int num2 = *(int*)((int)ptr + 36);
-			if (ljr(*(int*)((int)c + 292), name))
+			if (HasAnimEntry(*(int*)((int)c + 292), name))
 			{
 				AnimEntry_s* ptr2 = GetAnimEntrySlot((rw*)(*(int*)((int)c + 292) + 8), name);
 				int num3 = *(int*)((int)ptr2 + 32);
@@ -1161,7 +1161,7 @@ internal partial class Module1
 							int num11 = num4 * 12 + *(int*)((int)c + 276);
 							do
 							{
-								if (!kno(c, num10, num9, num11, num8))
+								if (!FramesMatch(c, num10, num9, num11, num8))
 								{
 									return false;
 								}
@@ -1182,7 +1182,7 @@ internal partial class Module1
 						int num15 = num3 * 12 + *(int*)((int)c + 276);
 						do
 						{
-							if (!kno(c, num14, num13, num15, num12))
+							if (!FramesMatch(c, num14, num13, num15, num12))
 							{
 								return false;
 							}

@@ -47,14 +47,14 @@ internal partial class Module1
         return c;
     }
 
-    internal unsafe static std.eb* ForwardStringCall(std.eb* _Istr, std.du* _Str)
+    internal unsafe static std.eb* ExtractWord(std.eb* _Istr, std.du* _Str)
     {
-        return mcl(_Istr, _Str);
+        return ReadWord(_Istr, _Str);
     }
 
     internal unsafe static std.ry* InsertValueAtPosition(std.rx* c, std.ry* e, std.ro _Where, std.sa* _Val)
     {
-        loj(c, e, _Where, loy((std.sg*)c, _Val));
+        InsertAnimEntryNode(c, e, _Where, CreateAnimEntryNode((std.sg*)c, _Val));
         return e;
     }
 
@@ -278,7 +278,7 @@ internal partial class Module1
         try
         {
             if (_Pdest != null)
-                lpo(_Pdest, _Src);
+                CopyAnimEntryPair(_Pdest, _Src);
             _Success = true;
         }
         finally
@@ -300,7 +300,7 @@ internal partial class Module1
         try
         {
             if (_Ptr != null)
-                lpo(_Ptr, _Val);
+                CopyAnimEntryPair(_Ptr, _Val);
             _Success = true;
         }
         finally
@@ -368,34 +368,34 @@ internal partial class Module1
     {
         dpr = dpo;
     }
-    internal unsafe static uint AssignFromCString(std.du* c, sbyte* _Ptr, uint _Off)
+    internal unsafe static uint FindSubstring(std.du* c, sbyte* _Ptr, uint _Off)
     {
         sbyte* _Endptr = _Ptr;
         if (*_Ptr != 0)
             do
                 ++_Endptr; while (*_Endptr != 0);
         int _Count = (int)(_Endptr - _Ptr);
-        return ltl(c, _Ptr, _Off, (uint)_Count);
+        return FindSubstring(c, _Ptr, _Off, (uint)_Count);
     }
 
-    internal unsafe static uint AppendFromCString(std.du* c, sbyte* _Ptr, uint _Off)
+    internal unsafe static uint ReverseFindSubstring(std.du* c, sbyte* _Ptr, uint _Off)
     {
         sbyte* _Endptr = _Ptr;
         if (*_Ptr != 0)
             do
                 ++_Endptr; while (*_Endptr != 0);
         int _Count = (int)(_Endptr - _Ptr);
-        return ltm(c, _Ptr, _Off, (uint)_Count);
+        return ReverseFindSubstring(c, _Ptr, _Off, (uint)_Count);
     }
 
-    internal unsafe static uint InsertFromCString(std.du* c, sbyte* _Ptr, uint _Off)
+    internal unsafe static uint FindFirstOfChars(std.du* c, sbyte* _Ptr, uint _Off)
     {
         sbyte* _Endptr = _Ptr;
         if (*_Ptr != 0)
             do
                 ++_Endptr; while (*_Endptr != 0);
         int _Count = (int)(_Endptr - _Ptr);
-        return ltn(c, _Ptr, _Off, (uint)_Count);
+        return FindFirstOfChars(c, _Ptr, _Off, (uint)_Count);
     }
 
     internal unsafe static std.du* ConstructStringWithAllocator(std.du* c, std.du* _Right, uint _Roff, uint _Count, std.ex* _Al)
@@ -469,24 +469,24 @@ internal partial class Module1
 
     internal unsafe static void ClearMapTree(std.te* c)
     {
-        lvb((std.th*)c);
+        ClearStringMap((std.th*)c);
     }
 
     internal unsafe static std.ba* CopyAnimEventBase(Ghoul2.AnimEvent* c, std.ba* dst)
     {
-        lvg(dst, (std.ba*)((IntPtr)c + 40));
+        CopyStringVector(dst, (std.ba*)((IntPtr)c + 40));
         return dst;
     }
 
     internal unsafe static void ClearTreeWrapper(std.tf* c)
     {
-        luw((std.tg*)c);
+        ReleaseStringPairBase((std.tg*)c);
     }
 
     internal unsafe static void SetAnimEventBounds(Ghoul2.AnimEvent* c, std.ba* upper, std.ba* lower)
     {
-        luz(c, (std.te*)((IntPtr)c + 8), upper);
-        luz(c, (std.te*)((IntPtr)c + 24), lower);
+        FillEventMap(c, (std.te*)((IntPtr)c + 8), upper);
+        FillEventMap(c, (std.te*)((IntPtr)c + 24), lower);
     }
 
     internal unsafe static std.ti* GetTreeHeadPointer(std.th* c, std.ti* e)
@@ -502,7 +502,7 @@ internal partial class Module1
 
     internal unsafe static std.tj* InsertKeyValue(std.th* c, std.tj* e, std.du* _Keyval)
     {
-        lvl(c, e, _Keyval);
+        FindInStringMap(c, e, _Keyval);
         return e;
     }
 
@@ -513,7 +513,7 @@ internal partial class Module1
 
     internal unsafe static std.ti* ClearTreeIterator(std.ti* c)
     {
-        lwf((std.ts*)c);
+        ReleaseNodeIterator((std.ts*)c);
         return c;
     }
 
@@ -551,7 +551,7 @@ internal partial class Module1
 
     internal unsafe static std.tc* ClearConstTreeIterator(std.tc* c)
     {
-        lwf((std.ts*)c);
+        ReleaseNodeIterator((std.ts*)c);
         return c;
     }
 
@@ -645,7 +645,7 @@ internal partial class Module1
                 _Pnode = (std.tp._Node*)(*(int*)_Pnode);
                 {
                     std.tk* _Pair_ptr = (std.tk*)((IntPtr)_Rootnode + 12);
-                    lxp((std.tw*)_Pair_ptr);
+                    ReleaseStringMapValue((std.tw*)_Pair_ptr);
                 }
                 delete((void*)_Rootnode);
                 _Rootnode = _Pnode;
@@ -670,7 +670,7 @@ internal partial class Module1
 
     internal unsafe static std.tf* InsertRangeIntoVector(std.tf* c, std.du* _Val1, std.du* _Val2)
     {
-        lxg((std.tg*)c, _Val1, _Val2);
+        InitStringPairBase((std.tg*)c, _Val1, _Val2);
         return c;
     }
 
@@ -693,7 +693,7 @@ internal partial class Module1
     internal unsafe static std.du* CopyRangeWithAllocator(std.ba* c, std.du* _First, std.du* _Last, std.du* _Ptr)
     {
         std._Nonscalar_ptr_iterator_tag _Tag_ = default(std._Nonscalar_ptr_iterator_tag);
-        return lya(_First, _Last, _Ptr, (std.fb*)((IntPtr)c + 12), _Tag_);
+        return ConstructStringCopies(_First, _Last, _Ptr, (std.fb*)((IntPtr)c + 12), _Tag_);
     }
 
     internal unsafe static std.du* CastToTreeValuePointer(std.tk* _Val)
@@ -708,7 +708,7 @@ internal partial class Module1
 
     internal unsafe static void DestroyTreeValue(std.tl* _Alval, std.tk* _Pdest)
     {
-        lxp((std.tw*)_Pdest);
+        ReleaseStringMapValue((std.tw*)_Pdest);
     }
 
     internal unsafe static std.tr* PassThroughNodeAllocator(std.tr* c, std.tl* e)
@@ -718,7 +718,7 @@ internal partial class Module1
 
     internal unsafe static void DestroyTreeValueInPlace(std.tl* c, std.tk* _Ptr)
     {
-        lxp((std.tw*)_Ptr);
+        ReleaseStringMapValue((std.tw*)_Ptr);
     }
 
     internal unsafe static std.tf* PassThroughVectorArg(std.tf* _Arg)
@@ -728,7 +728,7 @@ internal partial class Module1
 
     internal unsafe static std.tu* InsertVectorValue(std.th* c, std.tu* e, std.tf* _Val)
     {
-        lxq(c, e, lxz((std.tq*)c, _Val), false);
+        InsertStringMapNode(c, e, CreateStringMapNode((std.tq*)c, _Val), false);
         return e;
     }
 
@@ -750,7 +750,7 @@ internal partial class Module1
     internal unsafe static std.du* CopyRangeToDestination(std.du* _First, std.du* _Last, std.du* _Dest, std.fb* _Al)
     {
         std._Nonscalar_ptr_iterator_tag _Tag_ = default(std._Nonscalar_ptr_iterator_tag);
-        return lya(_First, _Last, _Dest, _Al, _Tag_);
+        return ConstructStringCopies(_First, _Last, _Dest, _Al, _Tag_);
     }
 
     internal unsafe static std.ti* PassThroughTreeBase(std.ti* _Arg)
@@ -760,12 +760,12 @@ internal partial class Module1
 
     internal unsafe static void DestroyTreeValueCopy(std.tk* _Ptr)
     {
-        lxp((std.tw*)_Ptr);
+        ReleaseStringMapValue((std.tw*)_Ptr);
     }
 
     internal unsafe static void* DestroyTreeValueAndFree(std.tk* c, uint e)
     {
-        lxp((std.tw*)c);
+        ReleaseStringMapValue((std.tw*)c);
 
         if ((e & 1u) != 0u)
             delete((void*)c);
@@ -774,12 +774,12 @@ internal partial class Module1
 
     internal unsafe static void DestroyTreeValueOnly(std.tk* c)
     {
-        lxp((std.tw*)c);
+        ReleaseStringMapValue((std.tw*)c);
     }
 
     internal unsafe static std.ti* ClearTreeBase(std.ti* c)
     {
-        lwf((std.ts*)c);
+        ReleaseNodeIterator((std.ts*)c);
         return c;
     }
 
@@ -790,7 +790,7 @@ internal partial class Module1
 
     internal unsafe static std.tc* ClearConstTreeBase(std.tc* c)
     {
-        lwf((std.ts*)c);
+        ReleaseNodeIterator((std.ts*)c);
         return c;
     }
 
@@ -811,7 +811,7 @@ internal partial class Module1
         try
         {
             if (_Pdest != null)
-                lyh(_Pdest, _Src);
+                InitStringMapValue(_Pdest, _Src);
             _Success = true;
         }
         finally
@@ -827,7 +827,7 @@ internal partial class Module1
         try
         {
             if (_Ptr != null)
-                lyh(_Ptr, _Val);
+                InitStringMapValue(_Ptr, _Val);
             _Success = true;
         }
         finally

@@ -820,7 +820,7 @@ internal partial class Module1
         return Module1.CopyStringRange(_Ptr, _Ptssx, (uint)count);
     }
 
-    internal unsafe static uint AppendCStringAt(std.du* c, sbyte* _Ptr, uint _Off)
+    internal unsafe static uint FindLastOfChars(std.du* c, sbyte* _Ptr, uint _Off)
     {
         sbyte* end = _Ptr;
         if (*_Ptr != 0)
@@ -832,7 +832,7 @@ internal partial class Module1
             while (*end != 0);
         }
         int length = (int)(end - _Ptr);
-        return Module1.AppendCStringAt(c, _Ptr, _Off, (uint)length);
+        return Module1.FindLastOfChars(c, _Ptr, _Off, (uint)length);
     }
 
     internal unsafe static int CompareStrings(std.du* c, std.du* _Right)

@@ -85,8 +85,8 @@ internal partial class Module1
     internal unsafe static void delete(void* p) { free(p); }
     internal unsafe static void delete(uint p) { free((void*)p); }
     internal unsafe static void delete(void* p, void* place) { }
-    internal unsafe static void feu(void* p) { free(p); }
-    internal unsafe static void feu(int p) { free((void*)p); }
+    internal unsafe static void delete_array(void* p) { free(p); }
+    internal unsafe static void delete_array(int p) { free((void*)p); }
 
     internal unsafe static void* memcpy(void* dst, void* src, uint count)
     {

@@ -93,10 +93,10 @@ public unsafe class RuleTests
         Assert.Equal(300, *(int*)((IntPtr)config + 16));
         for (int i = 0; i < 300; i++)
         {
-            Assert.True(ljr((int)config, Text("BOTH_" + i)));
+            Assert.True(HasAnimEntry((int)config, Text("BOTH_" + i)));
             Assert.Equal(i, *(int*)((IntPtr)FindAnimEntry(config, Text("BOTH_" + i)) + 32));
         }
-        Assert.False(ljr((int)config, Text("BOTH_300")));
+        Assert.False(HasAnimEntry((int)config, Text("BOTH_300")));
         ReleaseGLAFile(gla);
     }
 

@@ -135,12 +135,12 @@ namespace msclr
 
             private unsafe void DisposeAux()
             {
-                Module1.feu((void*)_ptr);
+                Module1.delete_array((void*)_ptr);
             }
 
             private unsafe void FinalizeAux()
             {
-                Module1.feu((void*)_ptr);
+                Module1.delete_array((void*)_ptr);
             }
 
             [HandleProcessCorruptedStateExceptions]
@@ -148,7 +148,7 @@ namespace msclr
             {
                 if (disposing)
                 {
-                    Module1.feu((void*)_ptr);
+                    Module1.delete_array((void*)_ptr);
                     _ptr = null;
                 }
                 else
