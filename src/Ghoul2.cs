@@ -29,7 +29,7 @@ internal partial class Module1
     internal unsafe static void WriteAnimConfig(uint animConfig, std.du* fname)
     {
         std.rz* file = OpenFileBuf(GetStringData(fname), "w");
-        std.ba* names = GetAnimEntryMap((Ghoul2.AnimConfig*)animConfig);
+        std.ba* names = GetAnimNames((Ghoul2.AnimConfig*)animConfig);
         for (int name = *(int*)names; name != *(int*)((IntPtr)names + 4); name += 28)
         {
             AnimEntry_s* entry = FindAnimEntry((Ghoul2.AnimConfig*)animConfig, (std.du*)name);
@@ -61,22 +61,22 @@ internal partial class Module1
             }
             CopyCString(key, text + start, end - start);
             std.tj found;
-            InsertKeyValue((std.th*)events, &found, key);
+            FindStringMapKey((std.th*)events, &found, key);
             if (*(int*)&found == *(int*)((IntPtr)events + 4))
             {
                 std.tf* pair = (std.tf*)@new(56u);
-                InsertRangeIntoVector(pair, key, (std.du*)line);
+                InitStringPair(pair, key, (std.du*)line);
                 std.tu inserted;
-                InsertVectorValue((std.th*)events, &inserted, pair);
-                ClearTreeWrapper(pair);
+                InsertStringPair((std.th*)events, &inserted, pair);
+                ReleaseStringPair(pair);
                 delete(pair);
             }
             else
             {
                 sbyte newline = 10;
                 std.du* value = (std.du*)(*(int*)&found + 40);
-                CopyStringRange(value, &newline, 1u);
-                CopyStringRange(value, text, size);
+                AppendString(value, &newline, 1u);
+                AppendString(value, text, size);
             }
         }
         DeleteString(key);
@@ -123,7 +123,7 @@ internal partial class Module1
     {
         int[] counts = new int[3];
         Ghoul2.AnimConfig* config = GetAnimConfig(c);
-        std.ba* names = GetAnimEntryMap(GetAnimConfig(other));
+        std.ba* names = GetAnimNames(GetAnimConfig(other));
         if (GetAnimEvents(other) != null && GetAnimEvents(c) == null)
         {
             *(int*)((IntPtr)c + 296) = (int)NewAnimEvent();
@@ -157,7 +157,7 @@ internal partial class Module1
             *(int*)((IntPtr)entry + 32) = first;
             if (!HasAnimEntry((int)config, (std.du*)name))
             {
-                InsertStringElement(GetAnimEntryMap(config), (std.du*)name);
+                InsertStringElement(GetAnimNames(config), (std.du*)name);
             }
             AddAnimEntry(config, entry);
             for (int section = 8; section <= 24 && GetAnimEvents(other) != null; section += 16)
@@ -175,16 +175,16 @@ internal partial class Module1
     internal unsafe static void ReplaceEvents(std.th* c, std.th* other, std.du* name)
     {
         std.tj found, own;
-        InsertKeyValue(other, &found, name);
+        FindStringMapKey(other, &found, name);
         if (*(int*)&found == *(int*)((IntPtr)other + 4))
         {
             return;
         }
-        InsertKeyValue(c, &own, name);
+        FindStringMapKey(c, &own, name);
         if (*(int*)&own == *(int*)((IntPtr)c + 4))
         {
             std.tu inserted;
-            InsertVectorValue(c, &inserted, (std.tf*)(*(int*)&found + 12));
+            InsertStringPair(c, &inserted, (std.tf*)(*(int*)&found + 12));
         }
         else
         {
@@ -239,7 +239,7 @@ internal partial class Module1
         {
             ClearAnimEntries((std.rw*)((IntPtr)config + 8));
             FreeMapHead((std.sg*)((IntPtr)config + 8));
-            ReleaseStringVector(GetAnimEntryMap(config));
+            ReleaseStringVector(GetAnimNames(config));
             delete(config);
         }
         Ghoul2.AnimEvent* events = GetAnimEvents(c);
@@ -248,7 +248,7 @@ internal partial class Module1
             for (int section = 8; section <= 24; section += 16)
             {
                 ClearMapTree((std.te*)((IntPtr)events + section));
-                FreeTreeRoot((std.tq*)((IntPtr)events + section));
+                FreeMapHead((std.tq*)((IntPtr)events + section));
             }
             ReleaseStringVector((std.ba*)((IntPtr)events + 40));
             delete(events);
@@ -387,7 +387,7 @@ internal partial class Module1
                 *(int*)((IntPtr)entry + 40) = loop;
                 if (!HasAnimEntry((int)config, (std.du*)entry))
                 {
-                    InsertStringElement(GetAnimEntryMap(config), (std.du*)entry);
+                    InsertStringElement(GetAnimNames(config), (std.du*)entry);
                 }
                 AddAnimEntry(config, entry);
             }
@@ -432,7 +432,7 @@ internal partial class Module1
                     InsertStringElement((std.ba*)(inside ? (IntPtr)sections + section : (IntPtr)events + 40), line);
                 }
             }
-            SetAnimEventBounds(events, sections, (std.ba*)((IntPtr)sections + 16));
+            FillAnimEvents(events, sections, (std.ba*)((IntPtr)sections + 16));
             ReleaseStringVector(sections);
             ReleaseStringVector((std.ba*)((IntPtr)sections + 16));
             delete(sections);
@@ -480,7 +480,7 @@ internal partial class Module1
                 frames.Write(BitConverter.GetBytes(poolIndex), 0, 3);
             }
         }
-        ReleaseQe((std.qe*)map);
+        ReleaseBoneMap((std.qe*)map);
         delete(map);
         delete(pair);
         int ofsFrames = 100 + (int)skeleton.Length;
@@ -512,7 +512,7 @@ internal partial class Module1
         {
             std.du* name = NewString();
             AssignCString(name, context.marshal_as(Path.Combine(folder, "animation.cfg")));
-            ReleaseAnimConfigFile(c, name);
+            SaveAnimConfig(c, name);
             DeleteString(name);
             if (GetAnimEvents(c) != null)
             {
@@ -622,7 +622,7 @@ internal partial class Module1
         {
             if (ch != 13)
             {
-                CopyStringRange(line, &ch, 1u);
+                AppendString(line, &ch, 1u);
             }
         }
         return any;

@@ -44,7 +44,7 @@ internal partial class Module1
     }
 
     // append _Count characters
-    internal unsafe static std.du* CopyStringRange(std.du* c, sbyte* _Ptr, uint _Count)
+    internal unsafe static std.du* AppendString(std.du* c, sbyte* _Ptr, uint _Count)
     {
         uint size = *(uint*)((IntPtr)c + 16);
         ReserveString(c, size + _Count);
@@ -62,7 +62,7 @@ internal partial class Module1
     internal unsafe static std.du* CopyCString(std.du* c, sbyte* _Ptr, uint _Count)
     {
         *(int*)((IntPtr)c + 16) = 0;
-        return CopyStringRange(c, _Ptr, _Count);
+        return AppendString(c, _Ptr, _Count);
     }
 
     // assign _Count characters of _Right from _Roff
@@ -152,7 +152,7 @@ internal partial class Module1
         for (; ch != -1 && ch != 32 && (uint)(ch - 9) >= 5u; ch = PeekStreamChar(streambuf))
         {
             sbyte value = (sbyte)ch;
-            CopyStringRange(_Str, &value, 1u);
+            AppendString(_Str, &value, 1u);
             fgetc(file);
         }
         SetIosStateWithReraise(ios, (ch == -1 ? 1 : 0) | (*(int*)((IntPtr)_Str + 16) == 0 ? 2 : 0), false);
@@ -574,7 +574,7 @@ internal partial class Module1
 
     internal unsafe static void ClearMap(std.rx* c)
     {
-        EraseAnimEntryNodes(c, (std.sf._Node*)(*(int*)GetMapHeadLink(c)));
+        EraseAnimEntryNodes(c, (std.sf._Node*)(*(int*)GetRootLink(c)));
         ResetTreeHead(c);
     }
 
@@ -599,14 +599,14 @@ internal partial class Module1
     {
     }
 
-    internal unsafe static void ReleaseListHead(std.qu* c)
+    internal unsafe static void ReleaseNodeIterator(std.qu* c)
     {
     }
 
     // map<string, string> (std.th / te): nodes of 72 bytes, colour at +68
     internal unsafe static void ClearStringMap(std.th* c)
     {
-        DestroyTreeSubtree(c, (std.tp._Node*)(*(int*)GetTreeLeftSlot(c)));
+        DestroyTreeSubtree(c, (std.tp._Node*)(*(int*)GetRootLink(c)));
         ResetTreeHead(c);
     }
 
@@ -706,7 +706,7 @@ internal partial class Module1
 
     internal unsafe static void ReleaseBoneTree(std.qh* c)
     {
-        FreeTree(c, (std.qs._Node*)(*(int*)GetNilNodeLink(c)));
-        FreeListHead((std.qt*)c);
+        FreeTree(c, (std.qs._Node*)(*(int*)GetRootLink(c)));
+        FreeMapHead((std.qt*)c);
     }
 }

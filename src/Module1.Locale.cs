@@ -325,7 +325,7 @@ internal partial class Module1
 		return c;
 	}
 
-	internal unsafe static fd* ComputePosition(du* c, fd* e)
+	internal unsafe static fd* GetStringEnd(du* c, fd* e)
 	{
 		*(int*)e = (int)GetStringData(c) + *(int*)((int)c + 16);
 		return e;
@@ -1071,7 +1071,7 @@ internal partial class Module1
 		dkg = 32;
 	}
 
-	internal unsafe static void ReleaseAnimConfigFile(Ghoul2.GLAFile* c, du* fname)
+	internal unsafe static void SaveAnimConfig(Ghoul2.GLAFile* c, du* fname)
 	{
 		uint num = *(uint*)((int)c + 292);
 		if (num != 0)
@@ -1080,7 +1080,7 @@ internal partial class Module1
 		}
 	}
 
-	internal unsafe static void ReleaseQe(qe* c)
+	internal unsafe static void ReleaseBoneMap(qe* c)
 	{
 		ReleaseBoneTree((qh*)c);
 	}

@@ -14,7 +14,7 @@ internal partial class Module1
         return c;
     }
 
-    internal unsafe static std.sa* GetHeaderPointer(std.ro* c)
+    internal unsafe static std.sa* GetConstIteratorValue(std.ro* c)
     {
         return (std.sa*)(*(int*)c + 12);
     }
@@ -25,7 +25,7 @@ internal partial class Module1
         return c;
     }
 
-    internal unsafe static sbyte* GetNodeFlagsAddress(std.sf._Node* _Pnode)
+    internal unsafe static sbyte* GetColorFlag(std.sf._Node* _Pnode)
     {
         return (sbyte*)((IntPtr)_Pnode + 112);
     }
@@ -196,7 +196,7 @@ internal partial class Module1
         return _Arg;
     }
 
-    internal static void ResetBufferCounter()
+    internal static void ResetBuu()
     {
         buu = 0;
     }
@@ -238,7 +238,7 @@ internal partial class Module1
         return _Arg;
     }
 
-    internal static void ResetSecondaryCounter()
+    internal static void ResetBvu()
     {
         bvu = 0;
     }
@@ -478,12 +478,12 @@ internal partial class Module1
         return dst;
     }
 
-    internal unsafe static void ClearTreeWrapper(std.tf* c)
+    internal unsafe static void ReleaseStringPair(std.tf* c)
     {
         ReleaseStringPairBase((std.tg*)c);
     }
 
-    internal unsafe static void SetAnimEventBounds(Ghoul2.AnimEvent* c, std.ba* upper, std.ba* lower)
+    internal unsafe static void FillAnimEvents(Ghoul2.AnimEvent* c, std.ba* upper, std.ba* lower)
     {
         FillEventMap(c, (std.te*)((IntPtr)c + 8), upper);
         FillEventMap(c, (std.te*)((IntPtr)c + 24), lower);
@@ -500,13 +500,13 @@ internal partial class Module1
         return (uint)(*(int*)((IntPtr)c + 8));
     }
 
-    internal unsafe static std.tj* InsertKeyValue(std.th* c, std.tj* e, std.du* _Keyval)
+    internal unsafe static std.tj* FindStringMapKey(std.th* c, std.tj* e, std.du* _Keyval)
     {
         FindInStringMap(c, e, _Keyval);
         return e;
     }
 
-    internal unsafe static std.tk* GetTreeHeaderField(std.ti* c)
+    internal unsafe static std.tk* GetTreeIteratorPointer(std.ti* c)
     {
         return (std.tk*)(*(int*)c + 12);
     }
@@ -523,12 +523,12 @@ internal partial class Module1
         return !(*(int*)c == *(int*)_Right);
     }
 
-    internal unsafe static std.tp._Node** GetTreeRootNodeSlot(std.th* c)
+    internal unsafe static std.tp._Node** GetLeftmostLink(std.th* c)
     {
         return (std.tp._Node**)(*(int*)((IntPtr)c + 4));
     }
 
-    internal unsafe static void FreeTreeRoot(std.tq* c)
+    internal unsafe static void FreeMapHead(std.tq* c)
     {
         delete((void*)(*(int*)((IntPtr)c + 4)));
     }
@@ -544,7 +544,7 @@ internal partial class Module1
         return c;
     }
 
-    internal unsafe static std.tk* GetTreeHeaderAddress(std.ti* c)
+    internal unsafe static std.tk* GetTreeIteratorValue(std.ti* c)
     {
         return (std.tk*)(*(int*)c + 12);
     }
@@ -561,12 +561,12 @@ internal partial class Module1
         return *(int*)c == *(int*)_Right;
     }
 
-    internal unsafe static std.tp._Node** GetTreeLeftSlot(std.th* c)
+    internal unsafe static std.tp._Node** GetRootLink(std.th* c)
     {
         return (std.tp._Node**)(*(int*)((IntPtr)c + 4) + 4);
     }
 
-    internal unsafe static sbyte* GetTreeNodeIsNilFlag(std.tp._Node* _Pnode)
+    internal unsafe static sbyte* GetIsNilFlag(std.tp._Node* _Pnode)
     {
         return (sbyte*)((IntPtr)_Pnode + 69);
     }
@@ -576,12 +576,12 @@ internal partial class Module1
         return (std.du*)((IntPtr)_Pnode + 12);
     }
 
-    internal unsafe static std.tp._Node** CastToTreeNodeLink(std.tp._Node* _Pnode)
+    internal unsafe static std.tp._Node** GetLeftLink(std.tp._Node* _Pnode)
     {
         return (std.tp._Node**)_Pnode;
     }
 
-    internal unsafe static std.tp._Node** GetTreeNodeRightLink(std.tp._Node* _Pnode)
+    internal unsafe static std.tp._Node** GetRightLink(std.tp._Node* _Pnode)
     {
         return (std.tp._Node**)((IntPtr)_Pnode + 8);
     }
@@ -603,17 +603,17 @@ internal partial class Module1
         return c;
     }
 
-    internal unsafe static std.tk* GetConstTreeHeaderAddress(std.tc* c)
+    internal unsafe static std.tk* GetConstTreeIteratorValue(std.tc* c)
     {
         return (std.tk*)(*(int*)c + 12);
     }
 
-    internal unsafe static sbyte* GetTreeNodeNilFlagAlt(std.tp._Node* _Pnode)
+    internal unsafe static sbyte* GetColorFlag(std.tp._Node* _Pnode)
     {
         return (sbyte*)((IntPtr)_Pnode + 68);
     }
 
-    internal unsafe static std.tp._Node** GetTreeNodeLeftLink(std.tp._Node* _Pnode)
+    internal unsafe static std.tp._Node** GetParentLink(std.tp._Node* _Pnode)
     {
         return (std.tp._Node**)((IntPtr)_Pnode + 4);
     }
@@ -629,7 +629,7 @@ internal partial class Module1
         return c;
     }
 
-    internal unsafe static std.ts* InitTreeBaseAtNode(std.ts* c, std.tp._Node* _Pnode, std.tq* _Plist)
+    internal unsafe static std.ts* InitIteratorToNode(std.ts* c, std.tp._Node* _Pnode, std.tq* _Plist)
     {
         *(int*)c = (int)_Pnode;
         return c;
@@ -653,7 +653,7 @@ internal partial class Module1
             while (*(sbyte*)((IntPtr)_Pnode + 69) == 0);
     }
 
-    internal unsafe static std.tp._Node** GetTreeRootLink(std.th* c)
+    internal unsafe static std.tp._Node** GetRightmostLink(std.th* c)
     {
         return (std.tp._Node**)(*(int*)((IntPtr)c + 4) + 8);
     }
@@ -663,12 +663,12 @@ internal partial class Module1
         return c;
     }
 
-    internal unsafe static std.tp._Node* GetTreeBaseNode(std.ts* c)
+    internal unsafe static std.tp._Node* GetIteratorNode(std.ts* c)
     {
         return (std.tp._Node*)(*(int*)c);
     }
 
-    internal unsafe static std.tf* InsertRangeIntoVector(std.tf* c, std.du* _Val1, std.du* _Val2)
+    internal unsafe static std.tf* InitStringPair(std.tf* c, std.du* _Val1, std.du* _Val2)
     {
         InitStringPairBase((std.tg*)c, _Val1, _Val2);
         return c;
@@ -721,12 +721,12 @@ internal partial class Module1
         ReleaseStringMapValue((std.tw*)_Ptr);
     }
 
-    internal unsafe static std.tf* PassThroughVectorArg(std.tf* _Arg)
+    internal unsafe static std.tf* PassThroughPairArg(std.tf* _Arg)
     {
         return _Arg;
     }
 
-    internal unsafe static std.tu* InsertVectorValue(std.th* c, std.tu* e, std.tf* _Val)
+    internal unsafe static std.tu* InsertStringPair(std.th* c, std.tu* e, std.tf* _Val)
     {
         InsertStringMapNode(c, e, CreateStringMapNode((std.tq*)c, _Val), false);
         return e;

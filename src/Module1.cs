@@ -70,12 +70,12 @@ internal partial class Module1
         return _Pnode;
     }
 
-    internal unsafe static std.qs._Node** GetHeadNodeLink(std.qh* c)
+    internal unsafe static std.qs._Node** GetLeftmostLink(std.qh* c)
     {
         return (std.qs._Node**)(*(int*)((IntPtr)c + 4));
     }
 
-    internal unsafe static void FreeListHead(std.qt* c)
+    internal unsafe static void FreeMapHead(std.qt* c)
     {
         delete((void*)(*(int*)((IntPtr)c + 4)));
     }
@@ -91,7 +91,7 @@ internal partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal unsafe static bool IsKeyEqual(std.px* c, mdxaCompQuatBone_t* _Left, mdxaCompQuatBone_t* _Right)
+    internal unsafe static bool IsBoneLess(std.px* c, mdxaCompQuatBone_t* _Left, mdxaCompQuatBone_t* _Right)
     {
         return CompareQuatBoneLess(_Left, _Right);
     }
@@ -104,7 +104,7 @@ internal partial class Module1
 
     internal unsafe static std.qi* ResetIterator(std.qi* c)
     {
-        ReleaseListHead((std.qu*)c);
+        ReleaseNodeIterator((std.qu*)c);
         return c;
     }
 
@@ -119,7 +119,7 @@ internal partial class Module1
         return (std.qj*)(*(int*)c + 12);
     }
 
-    internal unsafe static std.qs._Node* GetListHead(std.qu* c)
+    internal unsafe static std.qs._Node* GetIteratorNode(std.qu* c)
     {
         return (std.qs._Node*)(*(int*)c);
     }
@@ -159,7 +159,7 @@ internal partial class Module1
         return *(int*)c == *(int*)_Right;
     }
 
-    internal unsafe static std.iw* InitStreamBuf(std.iw* _Ptr, std.el* _Sb)
+    internal unsafe static std.iw* InitOutputIterator(std.iw* _Ptr, std.el* _Sb)
     {
         *(sbyte*)((byte*)_Ptr) = 0;
         *(int*)((IntPtr)_Ptr + 4) = (int)_Sb;
@@ -167,7 +167,7 @@ internal partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal unsafe static bool HasStreamBuf(std.iw* c)
+    internal unsafe static bool OutputIteratorFailed(std.iw* c)
     {
         return *(byte*)c != 0;
     }
@@ -177,7 +177,7 @@ internal partial class Module1
         return (int)(*(long*)((byte*)c + 8)) + (*(long*)((byte*)c));
     }
 
-    internal unsafe static std.ej* GetStreamBufferPointer(std.ek* c)
+    internal unsafe static std.ej* GetTiedStream(std.ek* c)
     {
         return (std.ej*)(*(int*)((IntPtr)c + 60));
     }
@@ -222,7 +222,7 @@ internal partial class Module1
         delete((void*)_Ptr);
     }
 
-    internal unsafe static std.qs._Node** GetNodeLinks(std.qs._Node* _Pnode)
+    internal unsafe static std.qs._Node** GetLeftLink(std.qs._Node* _Pnode)
     {
         return (std.qs._Node**)_Pnode;
     }
@@ -251,11 +251,11 @@ internal partial class Module1
 
     internal unsafe static std.pv* ResetPairIterator(std.pv* c)
     {
-        ReleaseListHead((std.qu*)c);
+        ReleaseNodeIterator((std.qu*)c);
         return c;
     }
 
-    internal unsafe static std.qu* InitEmptyHead(std.qu* c)
+    internal unsafe static std.qu* InitEmptyIterator(std.qu* c)
     {
         *(int*)c = 0;
         return c;
@@ -276,7 +276,7 @@ internal partial class Module1
     {
     }
 
-    internal unsafe static int ComputeOpenFlags(std.ql* c, int _Mode)
+    internal unsafe static int GetStringBufState(std.ql* c, int _Mode)
     {
         int flags = 0;
         if ((_Mode & 1) == 0)
@@ -320,22 +320,22 @@ internal partial class Module1
         return 357913941u;
     }
 
-    internal unsafe static std.qs._Node** GetNilNodeLink(std.qh* c)
+    internal unsafe static std.qs._Node** GetRootLink(std.qh* c)
     {
         return (std.qs._Node**)(*(int*)((IntPtr)c + 4) + 4);
     }
 
-    internal unsafe static sbyte* GetNodeFlag(std.qs._Node* _Pnode)
+    internal unsafe static sbyte* GetColorFlag(std.qs._Node* _Pnode)
     {
         return (sbyte*)((IntPtr)_Pnode + 32);
     }
 
-    internal unsafe static sbyte* GetSecondaryNodeFlag(std.qs._Node* _Pnode)
+    internal unsafe static sbyte* GetIsNilFlag(std.qs._Node* _Pnode)
     {
         return (sbyte*)((IntPtr)_Pnode + 33);
     }
 
-    internal unsafe static std.qs._Node** GetLeftLink(std.qs._Node* _Pnode)
+    internal unsafe static std.qs._Node** GetParentLink(std.qs._Node* _Pnode)
     {
         return (std.qs._Node**)((IntPtr)_Pnode + 4);
     }
@@ -351,7 +351,7 @@ internal partial class Module1
         return _Ptr;
     }
 
-    internal unsafe static std.qu* InitHeadWithNode(std.qu* _Ptr, std.qs._Node* _Pnode, std.qt* _Plist)
+    internal unsafe static std.qu* InitIteratorToNode(std.qu* _Ptr, std.qs._Node* _Pnode, std.qt* _Plist)
     {
         *(int*)((byte*)_Ptr) = (int)_Pnode;
         return _Ptr;
@@ -373,7 +373,7 @@ internal partial class Module1
         }
     }
 
-    internal unsafe static std.qs._Node** GetRootLink(std.qh* c)
+    internal unsafe static std.qs._Node** GetRightmostLink(std.qh* c)
     {
         return (std.qs._Node**)(*(int*)((IntPtr)c + 4) + 8);
     }
@@ -406,7 +406,7 @@ internal partial class Module1
         return (mdxaCompQuatBone_t*)_Val;
     }
 
-    internal unsafe static Ghoul2.Frame_s* FindInRange(std.qg* c, Ghoul2.Frame_s* _First, Ghoul2.Frame_s* _Last, Ghoul2.Frame_s* _Ptr)
+    internal unsafe static Ghoul2.Frame_s* MoveFrames(std.qg* c, Ghoul2.Frame_s* _First, Ghoul2.Frame_s* _Last, Ghoul2.Frame_s* _Ptr)
     {
         std._Nonscalar_ptr_iterator_tag iteratorTag = default(std._Nonscalar_ptr_iterator_tag);
         return Module1.CopyRangeWithTag(_First, _Last, _Ptr, (std.qm*)((IntPtr)c + 12), null, iteratorTag);
@@ -473,7 +473,7 @@ internal partial class Module1
 
     internal unsafe static std.qi* ClearIterator(std.qi* c)
     {
-        Module1.ReleaseListHead((std.qu*)c);
+        Module1.ReleaseNodeIterator((std.qu*)c);
         return c;
     }
 
@@ -484,7 +484,7 @@ internal partial class Module1
 
     internal unsafe static std.pv* ClearPairIterator(std.pv* c)
     {
-        Module1.ReleaseListHead((std.qu*)c);
+        Module1.ReleaseNodeIterator((std.qu*)c);
         return c;
     }
 
@@ -751,7 +751,7 @@ internal partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal unsafe static bool HasOpenFlag(std.ios_base* c)
+    internal unsafe static bool IosIsEof(std.ios_base* c)
     {
         return (*(int*)((IntPtr)c + 12) & 1) != 0;
     }
@@ -800,7 +800,7 @@ internal partial class Module1
         return Module1.GetAnimEntrySlot((std.rw*)((IntPtr)c + 8), _Keyval);
     }
 
-    internal unsafe static std.ba* GetAnimEntryMap(Ghoul2.AnimConfig* c)
+    internal unsafe static std.ba* GetAnimNames(Ghoul2.AnimConfig* c)
     {
         return (std.ba*)((IntPtr)c + 24);
     }
@@ -817,7 +817,7 @@ internal partial class Module1
             while (*end != 0);
         }
         int count = (int)(end - _Ptssx);
-        return Module1.CopyStringRange(_Ptr, _Ptssx, (uint)count);
+        return Module1.AppendString(_Ptr, _Ptssx, (uint)count);
     }
 
     internal unsafe static uint FindLastOfChars(std.du* c, sbyte* _Ptr, uint _Off)
@@ -991,17 +991,17 @@ internal partial class Module1
         return _Pnode;
     }
 
-    internal unsafe static std.sf._Node** GetMapRootPointer(std.rx* c)
+    internal unsafe static std.sf._Node** GetLeftmostLink(std.rx* c)
     {
         return (std.sf._Node**)(*(int*)((IntPtr)c + 4));
     }
 
-    internal unsafe static std.sf._Node** GetMapEndLink(std.rx* c)
+    internal unsafe static std.sf._Node** GetRightmostLink(std.rx* c)
     {
         return (std.sf._Node**)(*(int*)((IntPtr)c + 4) + 8);
     }
 
-    internal unsafe static std.sf._Node** GetMapHeadLink(std.rx* c)
+    internal unsafe static std.sf._Node** GetRootLink(std.rx* c)
     {
         return (std.sf._Node**)(*(int*)((IntPtr)c + 4) + 4);
     }
@@ -1016,7 +1016,7 @@ internal partial class Module1
         return (std.du*)((IntPtr)_Pnode + 12);
     }
 
-    internal unsafe static std.sc* GetSelfScope(std.sc* c)
+    internal unsafe static std.sc* GetSelfAllocator(std.sc* c)
     {
         return c;
     }
@@ -1097,30 +1097,30 @@ internal partial class Module1
         return (std.sa*)(*(int*)c + 12);
     }
 
-    internal unsafe static std.ro* InitEmptyRecord(std.ro* c)
+    internal unsafe static std.ro* InitEmptyConstIterator(std.ro* c)
     {
         *(int*)c = 0;
         return c;
     }
 
-    internal unsafe static std.ro* ResetRecord(std.ro* _Ptr)
+    internal unsafe static std.ro* ResetConstIterator(std.ro* _Ptr)
     {
         Module1.ReleaseNodeIterator((std.sh*)_Ptr);
         return _Ptr;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal unsafe static bool IsEqualRecord(std.ro* c, std.ro* _Right)
+    internal unsafe static bool IsEqualConstIterator(std.ro* c, std.ro* _Right)
     {
         return *(int*)c == *(int*)_Right;
     }
 
-    internal unsafe static std.sf._Node* GetFirstNode(std.sh* c)
+    internal unsafe static std.sf._Node* GetIteratorNode(std.sh* c)
     {
         return (std.sf._Node*)(*(int*)c);
     }
 
-    internal unsafe static std.jl* InitStringBuf(std.jl* _Ptr, std.el* _Sb)
+    internal unsafe static std.jl* InitInputIterator(std.jl* _Ptr, std.el* _Sb)
     {
         *(int*)((byte*)_Ptr) = (int)_Sb;
         int isNull;
@@ -1164,22 +1164,22 @@ internal partial class Module1
         *(int*)((IntPtr)c + 52) = (int)_Pc;
     }
 
-    internal unsafe static sbyte* GetNodeByteFlag(std.sf._Node* _Pnode)
+    internal unsafe static sbyte* GetIsNilFlag(std.sf._Node* _Pnode)
     {
         return (sbyte*)((IntPtr)_Pnode + 113);
     }
 
-    internal unsafe static std.sf._Node** GetParentLink(std.sf._Node* _Pnode)
+    internal unsafe static std.sf._Node** GetLeftLink(std.sf._Node* _Pnode)
     {
         return (std.sf._Node**)_Pnode;
     }
 
-    internal unsafe static std.sf._Node** GetLeftLinkB(std.sf._Node* _Pnode)
+    internal unsafe static std.sf._Node** GetParentLink(std.sf._Node* _Pnode)
     {
         return (std.sf._Node**)((IntPtr)_Pnode + 4);
     }
 
-    internal unsafe static std.sf._Node** GetRightLinkB(std.sf._Node* _Pnode)
+    internal unsafe static std.sf._Node** GetRightLink(std.sf._Node* _Pnode)
     {
         return (std.sf._Node**)((IntPtr)_Pnode + 8);
     }
@@ -1190,7 +1190,7 @@ internal partial class Module1
     }
 
     [SpecialName]
-    internal unsafe static std.sc* AssignSelfScope(std.sc* c, std.sc* other)
+    internal unsafe static std.sc* AssignSelfAllocator(std.sc* c, std.sc* other)
     {
         return c;
     }

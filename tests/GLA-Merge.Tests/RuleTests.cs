@@ -29,7 +29,7 @@ public unsafe class RuleTests
         for (int i = 0; i < anims.Length; i += 4)
         {
             AnimEntry_s* entry = NewEntry((string)anims[i], (int)anims[i + 1], (int)anims[i + 2], (int)anims[i + 3], "");
-            InsertStringElement(GetAnimEntryMap(config), (std.du*)entry);
+            InsertStringElement(GetAnimNames(config), (std.du*)entry);
             AddAnimEntry(config, entry);
         }
         return c;
@@ -124,7 +124,7 @@ public unsafe class RuleTests
         Ghoul2.GLAFile* gla = Build(1, new[] { 1, 2, 3 }, "BOTH_WALK", 1, 2, -20, "BOTH_STAND", 0, 0, 20);
         AddAnimEntry(GetAnimConfig(gla), NewEntry("BOTH_STAND", 0, 0, 20, "// idle"));
         string path = Path.GetTempFileName();
-        ReleaseAnimConfigFile(gla, Text(path));
+        SaveAnimConfig(gla, Text(path));
         Assert.Equal("BOTH_WALK\t1\t2\t0\t-20\nBOTH_STAND\t0\t1\t0\t20\t// idle\n", File.ReadAllText(path));
         ReleaseGLAFile(gla);
     }
@@ -139,9 +139,9 @@ public unsafe class RuleTests
         {
             InsertStringElement(lines, Text(line));
         }
-        SetAnimEventBounds(events, lines, (std.ba*)((IntPtr)events + 40));
+        FillAnimEvents(events, lines, (std.ba*)((IntPtr)events + 40));
         std.tj found;
-        InsertKeyValue((std.th*)((IntPtr)events + 8), &found, Text("BOTH_A"));
+        FindStringMapKey((std.th*)((IntPtr)events + 8), &found, Text("BOTH_A"));
         Assert.Equal("AEV_SOUND\tBOTH_A\t1\ta.wav\nAEV_EFFECT\t\tBOTH_A\t3", ManagedText((std.du*)(*(int*)&found + 40)));
         Assert.Equal(2, *(int*)((IntPtr)events + 16));
         Assert.Equal(0, *(int*)((IntPtr)events + 32));
