@@ -35,21 +35,6 @@ namespace io_errc
     internal enum io_errc { stream = 1 }
 }
 
-namespace a
-{
-    [StructLayout(LayoutKind.Sequential)]
-    internal struct rf
-    {
-        public float _11, _12, _13, _14, _21, _22, _23, _24, _31, _32, _33, _34;
-    }
-
-    [StructLayout(LayoutKind.Sequential)]
-    internal struct ty
-    {
-        public float _11, _12, _13, _14, _21, _22, _23, _24, _31, _32, _33, _34;
-    }
-}
-
 namespace Ghoul2
 {
     [StructLayout(LayoutKind.Sequential, Size = 300)] internal struct GLAFile { }
@@ -61,85 +46,126 @@ namespace Ghoul2
 
 [StructLayout(LayoutKind.Sequential, Size = 72)] internal struct AnimEntry_s { }
 [StructLayout(LayoutKind.Sequential, Size = 14)] internal struct mdxaCompQuatBone_t { }
+
+// a 3x4 matrix, rows of four
+[StructLayout(LayoutKind.Sequential)]
+internal struct mdxaBone_t
+{
+    public float _11, _12, _13, _14, _21, _22, _23, _24, _31, _32, _33, _34;
+}
 [StructLayout(LayoutKind.Sequential, Size = 32)] internal struct _iobuf { }
 [StructLayout(LayoutKind.Sequential, Size = 8)] internal struct _Collvec { }
 
 namespace std
 {
     // string, vectors, maps and their iterators
-    [StructLayout(LayoutKind.Sequential, Size = 28)] internal struct du { }
-    [StructLayout(LayoutKind.Sequential, Size = 16)] internal struct ba { }
-    [StructLayout(LayoutKind.Sequential, Size = 16)] internal struct qg { }
-    [StructLayout(LayoutKind.Sequential, Size = 16)] internal struct qo { }
-    [StructLayout(LayoutKind.Sequential, Size = 16)] internal struct rx { }
-    [StructLayout(LayoutKind.Sequential, Size = 16)] internal struct rw { }
-    [StructLayout(LayoutKind.Sequential, Size = 16)] internal struct th { }
-    [StructLayout(LayoutKind.Sequential, Size = 16)] internal struct te { }
-    [StructLayout(LayoutKind.Sequential, Size = 16)] internal struct qh { }
-    [StructLayout(LayoutKind.Sequential, Size = 16)] internal struct qe { }
-    [StructLayout(LayoutKind.Sequential, Size = 16)] internal struct sg { }
-    [StructLayout(LayoutKind.Sequential, Size = 16)] internal struct tq { }
-    [StructLayout(LayoutKind.Sequential, Size = 16)] internal struct qt { }
-    [StructLayout(LayoutKind.Sequential, Size = 4)] internal struct pz { }
-    [StructLayout(LayoutKind.Sequential, Size = 4)] internal struct pq { }
-    [StructLayout(LayoutKind.Sequential, Size = 4)] internal struct qi { }
-    [StructLayout(LayoutKind.Sequential, Size = 4)] internal struct pv { }
-    [StructLayout(LayoutKind.Sequential, Size = 4)] internal struct ry { }
-    [StructLayout(LayoutKind.Sequential, Size = 4)] internal struct ro { }
-    [StructLayout(LayoutKind.Sequential, Size = 4)] internal struct ti { }
-    [StructLayout(LayoutKind.Sequential, Size = 4)] internal struct tc { }
-    [StructLayout(LayoutKind.Sequential, Size = 4)] internal struct ts { }
-    [StructLayout(LayoutKind.Sequential, Size = 4)] internal struct sh { }
-    [StructLayout(LayoutKind.Sequential, Size = 4)] internal struct qu { }
-    [StructLayout(LayoutKind.Sequential, Size = 4)] internal struct tj { }
-    [StructLayout(LayoutKind.Sequential, Size = 4)] internal struct fd { }
-    [StructLayout(LayoutKind.Sequential, Size = 4)] internal struct bd { }
-    [StructLayout(LayoutKind.Sequential, Size = 8)] internal struct qy { }
-    [StructLayout(LayoutKind.Sequential, Size = 8)] internal struct tu { }
-    [StructLayout(LayoutKind.Sequential, Size = 56)] internal struct tf { }
-    [StructLayout(LayoutKind.Sequential, Size = 56)] internal struct tg { }
-    [StructLayout(LayoutKind.Sequential, Size = 56)] internal struct tk { }
-    [StructLayout(LayoutKind.Sequential, Size = 56)] internal struct tw { }
-    [StructLayout(LayoutKind.Sequential, Size = 100)] internal struct sa { }
-    [StructLayout(LayoutKind.Sequential, Size = 20)] internal struct qj { }
-    [StructLayout(LayoutKind.Sequential, Size = 20)] internal struct qx { }
-    internal struct sf { internal struct _Node { } }
-    internal struct tp { internal struct _Node { } }
-    internal struct qs { internal struct _Node { } }
+    [StructLayout(LayoutKind.Sequential, Size = 28)]
+    internal struct basic_string
+    {
+        internal struct allocator_type { }
+        [StructLayout(LayoutKind.Sequential, Size = 4)] internal struct iterator { }
+    }
 
-    // allocators, comparators and tags: nothing inside
-    internal struct fb { }
-    internal struct ex { }
-    internal struct qm { }
-    internal struct sc { }
-    internal struct si { }
-    internal struct sj { }
-    internal struct rp { }
-    internal struct tl { }
-    internal struct tr { }
-    internal struct tt { }
-    internal struct qp { }
-    internal struct qv { }
-    internal struct px { }
-    internal struct qw { }
+    [StructLayout(LayoutKind.Sequential, Size = 16)]
+    internal struct StringVector
+    {
+        internal struct allocator_type { }
+    }
+
+    [StructLayout(LayoutKind.Sequential, Size = 16)]
+    internal struct FrameVector
+    {
+        [StructLayout(LayoutKind.Sequential, Size = 16)] internal struct _Vector_val { }
+        internal struct allocator_type { }
+        [StructLayout(LayoutKind.Sequential, Size = 4)] internal struct iterator { }
+        [StructLayout(LayoutKind.Sequential, Size = 4)] internal struct const_iterator { }
+    }
+
+    // map<string, AnimEntry_s>
+    [StructLayout(LayoutKind.Sequential, Size = 16)]
+    internal struct AnimEntryMap
+    {
+        [StructLayout(LayoutKind.Sequential, Size = 16)] internal struct _Tree { }
+        [StructLayout(LayoutKind.Sequential, Size = 16)] internal struct _Tree_val { }
+        internal struct _Tree_nod { }
+        internal struct _Node { }
+        [StructLayout(LayoutKind.Sequential, Size = 4)] internal struct iterator { }
+        [StructLayout(LayoutKind.Sequential, Size = 4)] internal struct const_iterator { }
+        [StructLayout(LayoutKind.Sequential, Size = 4)] internal struct _Tree_unchecked_const_iterator { }
+        [StructLayout(LayoutKind.Sequential, Size = 100)] internal struct value_type { }
+        internal struct allocator_type { }
+        internal struct _Node_allocator { }
+        internal struct _Tmap_traits { }
+    }
+
+    // map<string, string>
+    [StructLayout(LayoutKind.Sequential, Size = 16)]
+    internal struct StringMap
+    {
+        [StructLayout(LayoutKind.Sequential, Size = 16)] internal struct _Tree { }
+        [StructLayout(LayoutKind.Sequential, Size = 16)] internal struct _Tree_val { }
+        internal struct _Tree_nod { }
+        internal struct _Node { }
+        [StructLayout(LayoutKind.Sequential, Size = 4)] internal struct iterator { }
+        [StructLayout(LayoutKind.Sequential, Size = 4)] internal struct const_iterator { }
+        [StructLayout(LayoutKind.Sequential, Size = 4)] internal struct _Tree_unchecked_const_iterator { }
+        [StructLayout(LayoutKind.Sequential, Size = 56)] internal struct value_type { }
+        [StructLayout(LayoutKind.Sequential, Size = 56)] internal struct _Pair_base { }
+        internal struct allocator_type { }
+        internal struct _Node_allocator { }
+        internal struct _Tmap_traits { }
+        [StructLayout(LayoutKind.Sequential, Size = 8)] internal struct _Pairib { }
+    }
+
+    // pair<string, string>
+    [StructLayout(LayoutKind.Sequential, Size = 56)]
+    internal struct StringPair
+    {
+        [StructLayout(LayoutKind.Sequential, Size = 56)] internal struct _Pair_base { }
+    }
+
+    // map<mdxaCompQuatBone_t, int>
+    [StructLayout(LayoutKind.Sequential, Size = 16)]
+    internal struct BoneMap
+    {
+        [StructLayout(LayoutKind.Sequential, Size = 16)] internal struct _Tree { }
+        [StructLayout(LayoutKind.Sequential, Size = 16)] internal struct _Tree_val { }
+        internal struct _Tree_nod { }
+        internal struct _Node { }
+        [StructLayout(LayoutKind.Sequential, Size = 4)] internal struct iterator { }
+        [StructLayout(LayoutKind.Sequential, Size = 4)] internal struct const_iterator { }
+        [StructLayout(LayoutKind.Sequential, Size = 4)] internal struct _Tree_unchecked_const_iterator { }
+        [StructLayout(LayoutKind.Sequential, Size = 20)] internal struct value_type { }
+        internal struct allocator_type { }
+        internal struct _Node_allocator { }
+        internal struct _Tmap_traits { }
+        [StructLayout(LayoutKind.Sequential, Size = 8)] internal struct _Pairib { }
+    }
+
+    // pair<mdxaCompQuatBone_t, int>
+    [StructLayout(LayoutKind.Sequential, Size = 20)] internal struct BonePair { }
+
+    // comparators, tags and allocators whose element the code does not show: nothing inside
+    internal struct StringLess { }
+    internal struct BoneLess { }
     internal struct _Container_base0 { }
     internal struct _Nonscalar_ptr_iterator_tag { }
     internal struct random_access_iterator_tag { }
     internal struct ez { }
     internal struct of { }
     internal struct nt { }
+    [StructLayout(LayoutKind.Sequential, Size = 4)] internal struct bd { }
 
     // streams and locale
     [StructLayout(LayoutKind.Sequential, Size = 88)]
-    internal struct rz
+    internal struct basic_filebuf
     {
         internal enum _Initfl { _Newfl, _Openfl, _Closefl }
     }
-    [StructLayout(LayoutKind.Sequential, Size = 24)] internal struct es { }
-    [StructLayout(LayoutKind.Sequential, Size = 8)] internal struct iw { }
-    [StructLayout(LayoutKind.Sequential, Size = 8)] internal struct jl { }
-    [StructLayout(LayoutKind.Sequential, Size = 8)] internal struct lp { }
-    [StructLayout(LayoutKind.Sequential, Size = 8)] internal struct ma { }
+    [StructLayout(LayoutKind.Sequential, Size = 24)] internal struct fpos { }
+    [StructLayout(LayoutKind.Sequential, Size = 8)] internal struct ostreambuf_iterator { }
+    [StructLayout(LayoutKind.Sequential, Size = 8)] internal struct istreambuf_iterator { }
+    [StructLayout(LayoutKind.Sequential, Size = 8)] internal struct istreambuf_iterator_wchar { }
     [StructLayout(LayoutKind.Sequential, Size = 8)] internal struct error_code { }
     [StructLayout(LayoutKind.Sequential, Size = 4)]
     internal struct locale
@@ -151,15 +177,15 @@ namespace std
         internal enum dateorder { no_order, dmy, mdy, ymd, ydm }
     }
     internal struct ios_base { }
-    internal struct ek { }
-    internal struct eb { }
-    internal struct ej { }
-    internal struct el { }
-    internal struct ql { }
-    internal struct pc { }
-    internal struct pd { }
-    internal struct ph { }
-    internal struct pj { }
+    internal struct basic_ios { }
+    internal struct basic_istream { }
+    internal struct basic_ostream { }
+    internal struct basic_streambuf { }
+    internal struct basic_stringbuf { }
+    internal struct collate { }
+    internal struct messages { }
+    internal struct _Mpunct { }
+    internal struct time_get { }
     internal struct _Locinfo { }
     internal struct _Mutex { }
     internal struct _Bool_struct { }

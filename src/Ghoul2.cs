@@ -19,34 +19,34 @@ internal partial class Module1
 
     // the config holds that animation
     [return: MarshalAs(UnmanagedType.U1)]
-    internal unsafe static bool HasAnimEntry(int animConfig, std.du* name)
+    internal unsafe static bool HasAnimEntry(int animConfig, std.basic_string* name)
     {
-        std.sf._Node* node = FindLowerBoundString((std.rx*)((IntPtr)animConfig + 8), name);
+        std.AnimEntryMap._Node* node = FindLowerBoundString((std.AnimEntryMap._Tree*)((IntPtr)animConfig + 8), name);
         return (int)node != *(int*)((IntPtr)animConfig + 12) && !IsLessString(null, name, GetNodeKey(node));
     }
 
     // writes animation.cfg: name, first frame, frame count, loop frames, fps and the rest, in file order
-    internal unsafe static void WriteAnimConfig(uint animConfig, std.du* fname)
+    internal unsafe static void WriteAnimConfig(uint animConfig, std.basic_string* fname)
     {
-        std.rz* file = OpenFileBuf(GetStringData(fname), "w");
-        std.ba* names = GetAnimNames((Ghoul2.AnimConfig*)animConfig);
+        std.basic_filebuf* file = OpenFileBuf(GetStringData(fname), "w");
+        std.StringVector* names = GetAnimNames((Ghoul2.AnimConfig*)animConfig);
         for (int name = *(int*)names; name != *(int*)((IntPtr)names + 4); name += 28)
         {
-            AnimEntry_s* entry = FindAnimEntry((Ghoul2.AnimConfig*)animConfig, (std.du*)name);
+            AnimEntry_s* entry = FindAnimEntry((Ghoul2.AnimConfig*)animConfig, (std.basic_string*)name);
             int first = *(int*)((IntPtr)entry + 32);
-            string rest = ManagedText((std.du*)((IntPtr)entry + 44));
-            WriteText(file, ManagedText((std.du*)entry) + "\t" + first + "\t" + (*(int*)((IntPtr)entry + 36) - first + 1) + "\t" + *(int*)((IntPtr)entry + 40) + "\t" + *(int*)((IntPtr)entry + 28) + (rest.Length == 0 ? "" : "\t" + rest) + "\n");
+            string rest = ManagedText((std.basic_string*)((IntPtr)entry + 44));
+            WriteText(file, ManagedText((std.basic_string*)entry) + "\t" + first + "\t" + (*(int*)((IntPtr)entry + 36) - first + 1) + "\t" + *(int*)((IntPtr)entry + 40) + "\t" + *(int*)((IntPtr)entry + 28) + (rest.Length == 0 ? "" : "\t" + rest) + "\n");
         }
         CloseFileBuf(file);
     }
 
     // fills a section's map: each line under its animation, the event's second field; one animation's lines joined by '\n'
-    internal unsafe static void FillEventMap(Ghoul2.AnimEvent* c, std.te* events, std.ba* lines)
+    internal unsafe static void FillEventMap(Ghoul2.AnimEvent* c, std.StringMap* events, std.StringVector* lines)
     {
-        std.du* key = NewString();
+        std.basic_string* key = NewString();
         for (int line = *(int*)lines; line != *(int*)((IntPtr)lines + 4); line += 28)
         {
-            sbyte* text = GetStringData((std.du*)line);
+            sbyte* text = GetStringData((std.basic_string*)line);
             uint size = *(uint*)((IntPtr)line + 16);
             uint start = 0u;
             for (; start < size && text[start] != 32 && text[start] != 9; start++)
@@ -60,21 +60,21 @@ internal partial class Module1
             {
             }
             CopyCString(key, text + start, end - start);
-            std.tj found;
-            FindStringMapKey((std.th*)events, &found, key);
+            std.StringMap.iterator found;
+            FindStringMapKey((std.StringMap._Tree*)events, &found, key);
             if (*(int*)&found == *(int*)((IntPtr)events + 4))
             {
-                std.tf* pair = (std.tf*)@new(56u);
-                InitStringPair(pair, key, (std.du*)line);
-                std.tu inserted;
-                InsertStringPair((std.th*)events, &inserted, pair);
+                std.StringPair* pair = (std.StringPair*)@new(56u);
+                InitStringPair(pair, key, (std.basic_string*)line);
+                std.StringMap._Pairib inserted;
+                InsertStringPair((std.StringMap._Tree*)events, &inserted, pair);
                 ReleaseStringPair(pair);
                 delete(pair);
             }
             else
             {
                 sbyte newline = 10;
-                std.du* value = (std.du*)(*(int*)&found + 40);
+                std.basic_string* value = (std.basic_string*)(*(int*)&found + 40);
                 AppendString(value, &newline, 1u);
                 AppendString(value, text, size);
             }
@@ -123,7 +123,7 @@ internal partial class Module1
     {
         int[] counts = new int[3];
         Ghoul2.AnimConfig* config = GetAnimConfig(c);
-        std.ba* names = GetAnimNames(GetAnimConfig(other));
+        std.StringVector* names = GetAnimNames(GetAnimConfig(other));
         if (GetAnimEvents(other) != null && GetAnimEvents(c) == null)
         {
             *(int*)((IntPtr)c + 296) = (int)NewAnimEvent();
@@ -133,36 +133,36 @@ internal partial class Module1
         uint boneBytes = (uint)*(int*)((IntPtr)c + 84) * 14u;
         for (int name = *(int*)names; name != *(int*)((IntPtr)names + 4); name += 28)
         {
-            if (!IsAnimInRange(other, (std.du*)name))
+            if (!IsAnimInRange(other, (std.basic_string*)name))
             {
                 counts[2]++;
                 continue;
             }
-            if (AnimationsMatch(c, other, (std.du*)name))
+            if (AnimationsMatch(c, other, (std.basic_string*)name))
             {
                 counts[1]++;
                 continue;
             }
-            AssignAnimEntry(entry, FindAnimEntry(GetAnimConfig(other), (std.du*)name));
+            AssignAnimEntry(entry, FindAnimEntry(GetAnimConfig(other), (std.basic_string*)name));
             int first = *(int*)((IntPtr)c + 80);
             for (int index = *(int*)((IntPtr)entry + 32); index <= *(int*)((IntPtr)entry + 36); index++)
             {
                 void* bones = @new(boneBytes);
-                memcpy(bones, (void*)(*(int*)GetFrameAt((std.qg*)((IntPtr)other + 276), (uint)index)), boneBytes);
+                memcpy(bones, (void*)(*(int*)GetFrameAt((std.FrameVector*)((IntPtr)other + 276), (uint)index)), boneBytes);
                 *(int*)frame = (int)bones;
                 AppendFrame(c, frame);
             }
-            *(int*)((IntPtr)c + 80) = (int)GetElementCount((std.qg*)((IntPtr)c + 276));
+            *(int*)((IntPtr)c + 80) = (int)GetElementCount((std.FrameVector*)((IntPtr)c + 276));
             *(int*)((IntPtr)entry + 36) += first - *(int*)((IntPtr)entry + 32);
             *(int*)((IntPtr)entry + 32) = first;
-            if (!HasAnimEntry((int)config, (std.du*)name))
+            if (!HasAnimEntry((int)config, (std.basic_string*)name))
             {
-                InsertStringElement(GetAnimNames(config), (std.du*)name);
+                InsertStringElement(GetAnimNames(config), (std.basic_string*)name);
             }
             AddAnimEntry(config, entry);
             for (int section = 8; section <= 24 && GetAnimEvents(other) != null; section += 16)
             {
-                ReplaceEvents((std.th*)((IntPtr)GetAnimEvents(c) + section), (std.th*)((IntPtr)GetAnimEvents(other) + section), (std.du*)name);
+                ReplaceEvents((std.StringMap._Tree*)((IntPtr)GetAnimEvents(c) + section), (std.StringMap._Tree*)((IntPtr)GetAnimEvents(other) + section), (std.basic_string*)name);
             }
             counts[0]++;
         }
@@ -172,9 +172,9 @@ internal partial class Module1
     }
 
     // an animation's events in B, where it has some, take the place of A's
-    internal unsafe static void ReplaceEvents(std.th* c, std.th* other, std.du* name)
+    internal unsafe static void ReplaceEvents(std.StringMap._Tree* c, std.StringMap._Tree* other, std.basic_string* name)
     {
-        std.tj found, own;
+        std.StringMap.iterator found, own;
         FindStringMapKey(other, &found, name);
         if (*(int*)&found == *(int*)((IntPtr)other + 4))
         {
@@ -183,20 +183,20 @@ internal partial class Module1
         FindStringMapKey(c, &own, name);
         if (*(int*)&own == *(int*)((IntPtr)c + 4))
         {
-            std.tu inserted;
-            InsertStringPair(c, &inserted, (std.tf*)(*(int*)&found + 12));
+            std.StringMap._Pairib inserted;
+            InsertStringPair(c, &inserted, (std.StringPair*)(*(int*)&found + 12));
         }
         else
         {
-            CopyStringRange((std.du*)(*(int*)&own + 40), (std.du*)(*(int*)&found + 40), 0u, uint.MaxValue);
+            CopyStringRange((std.basic_string*)(*(int*)&own + 40), (std.basic_string*)(*(int*)&found + 40), 0u, uint.MaxValue);
         }
     }
 
     internal unsafe static void AppendFrame(Ghoul2.GLAFile* c, Ghoul2.Frame_s* frame)
     {
-        std.pz end, inserted;
-        GetEndIterator((std.qg*)((IntPtr)c + 276), &end);
-        InsertAtPosition((std.qg*)((IntPtr)c + 276), &inserted, *(std.pq*)&end, frame);
+        std.FrameVector.iterator end, inserted;
+        GetEndIterator((std.FrameVector*)((IntPtr)c + 276), &end);
+        InsertAtPosition((std.FrameVector*)((IntPtr)c + 276), &inserted, *(std.FrameVector.const_iterator*)&end, frame);
     }
 
     internal unsafe static Ghoul2.GLAFile* NewGLAFile()
@@ -213,7 +213,7 @@ internal partial class Module1
     {
         Ghoul2.AnimConfig* c = (Ghoul2.AnimConfig*)@new(40u);
         InitTreeHead((void*)((IntPtr)c + 8), 116u, 112);
-        InitEmptyVector((std.qo*)((IntPtr)c + 24), null);
+        InitEmptyVector((std.FrameVector._Vector_val*)((IntPtr)c + 24), null);
         return c;
     }
 
@@ -222,23 +222,23 @@ internal partial class Module1
         Ghoul2.AnimEvent* c = (Ghoul2.AnimEvent*)@new(56u);
         InitTreeHead((void*)((IntPtr)c + 8), 72u, 68);
         InitTreeHead((void*)((IntPtr)c + 24), 72u, 68);
-        InitEmptyVector((std.qo*)((IntPtr)c + 40), null);
+        InitEmptyVector((std.FrameVector._Vector_val*)((IntPtr)c + 40), null);
         return c;
     }
 
     internal unsafe static void ReleaseGLAFile(Ghoul2.GLAFile* c)
     {
         FreeBoneChildren(c, (Ghoul2.Bone_s*)((IntPtr)c + 88));
-        for (uint frame = 0u; frame < GetElementCount((std.qg*)((IntPtr)c + 276)); frame++)
+        for (uint frame = 0u; frame < GetElementCount((std.FrameVector*)((IntPtr)c + 276)); frame++)
         {
-            delete_array(*(int*)GetFrameAt((std.qg*)((IntPtr)c + 276), frame));
+            delete_array(*(int*)GetFrameAt((std.FrameVector*)((IntPtr)c + 276), frame));
         }
-        ReleaseVectorQg((std.qg*)((IntPtr)c + 276));
+        ReleaseFrameVector((std.FrameVector*)((IntPtr)c + 276));
         Ghoul2.AnimConfig* config = GetAnimConfig(c);
         if (config != null)
         {
-            ClearAnimEntries((std.rw*)((IntPtr)config + 8));
-            FreeMapHead((std.sg*)((IntPtr)config + 8));
+            ClearAnimEntries((std.AnimEntryMap*)((IntPtr)config + 8));
+            FreeMapHead((std.AnimEntryMap._Tree_val*)((IntPtr)config + 8));
             ReleaseStringVector(GetAnimNames(config));
             delete(config);
         }
@@ -247,10 +247,10 @@ internal partial class Module1
         {
             for (int section = 8; section <= 24; section += 16)
             {
-                ClearMapTree((std.te*)((IntPtr)events + section));
-                FreeMapHead((std.tq*)((IntPtr)events + section));
+                ClearMapTree((std.StringMap*)((IntPtr)events + section));
+                FreeMapHead((std.StringMap._Tree_val*)((IntPtr)events + section));
             }
-            ReleaseStringVector((std.ba*)((IntPtr)events + 40));
+            ReleaseStringVector((std.StringVector*)((IntPtr)events + 40));
             delete(events);
         }
         delete(c);
@@ -348,10 +348,10 @@ internal partial class Module1
     // the 24-byte bone of version 4 to the 14-byte form that MC_UnCompressQuat reads back
     internal unsafe static void CompressBone(byte* comp, byte* source)
     {
-        a.rf mat;
+        mdxaBone_t mat;
         float* quat = stackalloc float[4];
         MC_UnCompress(&mat, source);
-        MC_MatToQuat((a.ty*)&mat, quat);
+        MC_MatToQuat(&mat, quat);
         MC_NormalizeQuat(quat);
         float[] values = { quat[3], quat[0], quat[1], quat[2], mat._14, mat._24, mat._34 };
         for (int i = 0; i < 7; i++)
@@ -364,10 +364,10 @@ internal partial class Module1
     {
         using (msclr.interop.marshal_context context = new msclr.interop.marshal_context())
         {
-            std.rz* file = OpenFileBuf(context.marshal_as(path), "r");
+            std.basic_filebuf* file = OpenFileBuf(context.marshal_as(path), "r");
             Ghoul2.AnimConfig* config = NewAnimConfig();
             *(int*)((IntPtr)c + 292) = (int)config;
-            std.du* line = NewString();
+            std.basic_string* line = NewString();
             AnimEntry_s* entry = NewAnimEntry();
             while (ReadLine(file, line))
             {
@@ -379,15 +379,15 @@ internal partial class Module1
                 {
                     continue;
                 }
-                AssignManaged((std.du*)entry, fields[0]);
-                AssignManaged((std.du*)((IntPtr)entry + 44), comment < 0 ? "" : text.Substring(comment));
+                AssignManaged((std.basic_string*)entry, fields[0]);
+                AssignManaged((std.basic_string*)((IntPtr)entry + 44), comment < 0 ? "" : text.Substring(comment));
                 *(int*)((IntPtr)entry + 28) = fps;
                 *(int*)((IntPtr)entry + 32) = first;
                 *(int*)((IntPtr)entry + 36) = first + count - 1;
                 *(int*)((IntPtr)entry + 40) = loop;
-                if (!HasAnimEntry((int)config, (std.du*)entry))
+                if (!HasAnimEntry((int)config, (std.basic_string*)entry))
                 {
-                    InsertStringElement(GetAnimNames(config), (std.du*)entry);
+                    InsertStringElement(GetAnimNames(config), (std.basic_string*)entry);
                 }
                 AddAnimEntry(config, entry);
             }
@@ -402,13 +402,13 @@ internal partial class Module1
     {
         using (msclr.interop.marshal_context context = new msclr.interop.marshal_context())
         {
-            std.rz* file = OpenFileBuf(context.marshal_as(path), "r");
+            std.basic_filebuf* file = OpenFileBuf(context.marshal_as(path), "r");
             Ghoul2.AnimEvent* events = NewAnimEvent();
             *(int*)((IntPtr)c + 296) = (int)events;
-            std.ba* sections = (std.ba*)@new(32u);
-            InitEmptyVector((std.qo*)sections, null);
-            InitEmptyVector((std.qo*)((IntPtr)sections + 16), null);
-            std.du* line = NewString();
+            std.StringVector* sections = (std.StringVector*)@new(32u);
+            InitEmptyVector((std.FrameVector._Vector_val*)sections, null);
+            InitEmptyVector((std.FrameVector._Vector_val*)((IntPtr)sections + 16), null);
+            std.basic_string* line = NewString();
             int section = -1;
             bool inside = false;
             while (ReadLine(file, line))
@@ -429,12 +429,12 @@ internal partial class Module1
                 }
                 else if (!inside || text.Length != 0)
                 {
-                    InsertStringElement((std.ba*)(inside ? (IntPtr)sections + section : (IntPtr)events + 40), line);
+                    InsertStringElement((std.StringVector*)(inside ? (IntPtr)sections + section : (IntPtr)events + 40), line);
                 }
             }
-            FillAnimEvents(events, sections, (std.ba*)((IntPtr)sections + 16));
+            FillAnimEvents(events, sections, (std.StringVector*)((IntPtr)sections + 16));
             ReleaseStringVector(sections);
-            ReleaseStringVector((std.ba*)((IntPtr)sections + 16));
+            ReleaseStringVector((std.StringVector*)((IntPtr)sections + 16));
             delete(sections);
             DeleteString(line);
             CloseFileBuf(file);
@@ -449,26 +449,26 @@ internal partial class Module1
         int numBones = *(int*)((IntPtr)c + 84);
         MemoryStream skeleton = new MemoryStream(), frames = new MemoryStream(), pool = new MemoryStream();
         WriteBones(skeleton, (Ghoul2.Bone_s*)((IntPtr)c + 88), numBones);
-        std.qh* map = (std.qh*)@new(16u);
+        std.BoneMap._Tree* map = (std.BoneMap._Tree*)@new(16u);
         InitTreeHead(map, 36u, 32);
-        std.qi head;
+        std.BoneMap.iterator head;
         CopyHeadIterator(map, &head);
-        std.qx* pair = (std.qx*)@new(20u);
+        std.BonePair* pair = (std.BonePair*)@new(20u);
         byte[] bytes = new byte[14];
         for (uint index = 0u; index < (uint)numFrames; index++)
         {
-            int bones = *(int*)GetFrameAt((std.qg*)((IntPtr)c + 276), index);
+            int bones = *(int*)GetFrameAt((std.FrameVector*)((IntPtr)c + 276), index);
             for (int bone = 0; bone < numBones; bone++)
             {
                 mdxaCompQuatBone_t* key = (mdxaCompQuatBone_t*)(bones + bone * 14);
-                std.qi found;
+                std.BoneMap.iterator found;
                 LocateNodeByKey(map, &found, key);
-                int poolIndex = (int)GetSizeQh(map);
+                int poolIndex = (int)GetBoneMapSize(map);
                 if (*(int*)&found == *(int*)&head || CompareQuatBoneLess(key, (mdxaCompQuatBone_t*)GetIteratorElement(&found)))
                 {
                     memcpy(pair, key, 14u);
                     *(int*)((IntPtr)pair + 16) = poolIndex;
-                    std.qy inserted;
+                    std.BoneMap._Pairib inserted;
                     InsertValue(map, &inserted, pair);
                     Marshal.Copy((IntPtr)key, bytes, 0, 14);
                     pool.Write(bytes, 0, 14);
@@ -480,7 +480,7 @@ internal partial class Module1
                 frames.Write(BitConverter.GetBytes(poolIndex), 0, 3);
             }
         }
-        ReleaseBoneMap((std.qe*)map);
+        ReleaseBoneMap((std.BoneMap*)map);
         delete(map);
         delete(pair);
         int ofsFrames = 100 + (int)skeleton.Length;
@@ -510,7 +510,7 @@ internal partial class Module1
         string folder = Path.GetDirectoryName(Path.GetFullPath(path));
         using (msclr.interop.marshal_context context = new msclr.interop.marshal_context())
         {
-            std.du* name = NewString();
+            std.basic_string* name = NewString();
             AssignCString(name, context.marshal_as(Path.Combine(folder, "animation.cfg")));
             SaveAnimConfig(c, name);
             DeleteString(name);
@@ -560,12 +560,12 @@ internal partial class Module1
     internal unsafe static void SaveAnimEvents(Ghoul2.GLAFile* c, sbyte* fname)
     {
         Ghoul2.AnimEvent* events = GetAnimEvents(c);
-        std.rz* file = OpenFileBuf(fname, "w");
-        std.ba* kept = (std.ba*)@new(16u);
+        std.basic_filebuf* file = OpenFileBuf(fname, "w");
+        std.StringVector* kept = (std.StringVector*)@new(16u);
         CopyAnimEventBase(events, kept);
         for (int line = *(int*)kept; line != *(int*)((IntPtr)kept + 4); line += 28)
         {
-            WriteText(file, ManagedText((std.du*)line) + "\n");
+            WriteText(file, ManagedText((std.basic_string*)line) + "\n");
         }
         ReleaseStringVector(kept);
         delete(kept);
@@ -579,18 +579,18 @@ internal partial class Module1
         CloseFileBuf(file);
     }
 
-    internal unsafe static void WriteEventNodes(std.rz* file, int node, int head)
+    internal unsafe static void WriteEventNodes(std.basic_filebuf* file, int node, int head)
     {
         if (node != head)
         {
             WriteEventNodes(file, *(int*)node, head);
-            WriteText(file, ManagedText((std.du*)(node + 40)) + "\n");
+            WriteText(file, ManagedText((std.basic_string*)(node + 40)) + "\n");
             WriteEventNodes(file, *(int*)(node + 8), head);
         }
     }
 
     // text files through a filebuf over the C runtime's FILE
-    internal unsafe static std.rz* OpenFileBuf(sbyte* fname, string mode)
+    internal unsafe static std.basic_filebuf* OpenFileBuf(sbyte* fname, string mode)
     {
         _iobuf* stream;
         fixed (byte* flags = Encoding.ASCII.GetBytes(mode + "\0"))
@@ -601,19 +601,19 @@ internal partial class Module1
         {
             throw new IOException("cannot " + (mode == "r" ? "read " : "write ") + new string(fname));
         }
-        std.rz* file = (std.rz*)@new(88u);
-        AttachFile(file, stream, std.rz._Initfl._Openfl);
+        std.basic_filebuf* file = (std.basic_filebuf*)@new(88u);
+        AttachFile(file, stream, std.basic_filebuf._Initfl._Openfl);
         return file;
     }
 
-    internal unsafe static void CloseFileBuf(std.rz* file)
+    internal unsafe static void CloseFileBuf(std.basic_filebuf* file)
     {
         CloseFile(file);
         delete(file);
     }
 
     // one line without its end; false at the end of the file
-    internal unsafe static bool ReadLine(std.rz* file, std.du* line)
+    internal unsafe static bool ReadLine(std.basic_filebuf* file, std.basic_string* line)
     {
         CopyCString(line, null, 0u);
         bool any = false;
@@ -628,7 +628,7 @@ internal partial class Module1
         return any;
     }
 
-    internal unsafe static void WriteText(std.rz* file, string text)
+    internal unsafe static void WriteText(std.basic_filebuf* file, string text)
     {
         foreach (byte value in Latin1.GetBytes(text))
         {
@@ -636,12 +636,12 @@ internal partial class Module1
         }
     }
 
-    internal unsafe static string ManagedText(std.du* c)
+    internal unsafe static string ManagedText(std.basic_string* c)
     {
         return new string(GetStringData(c), 0, *(int*)((IntPtr)c + 16), Latin1);
     }
 
-    internal unsafe static void AssignManaged(std.du* c, string text)
+    internal unsafe static void AssignManaged(std.basic_string* c, string text)
     {
         fixed (byte* bytes = Latin1.GetBytes(text + "\0"))
         {
@@ -653,24 +653,24 @@ internal partial class Module1
     internal unsafe static AnimEntry_s* NewAnimEntry()
     {
         AnimEntry_s* c = (AnimEntry_s*)@new(72u);
-        AssignStringRange((std.du*)c, null, 0u);
-        AssignStringRange((std.du*)((IntPtr)c + 44), null, 0u);
+        AssignStringRange((std.basic_string*)c, null, 0u);
+        AssignStringRange((std.basic_string*)((IntPtr)c + 44), null, 0u);
         return c;
     }
 
     internal unsafe static void DeleteAnimEntry(AnimEntry_s* c)
     {
-        ReleaseString((std.du*)c);
-        ReleaseString((std.du*)((IntPtr)c + 44));
+        ReleaseString((std.basic_string*)c);
+        ReleaseString((std.basic_string*)((IntPtr)c + 44));
         delete(c);
     }
 
-    internal unsafe static std.du* NewString()
+    internal unsafe static std.basic_string* NewString()
     {
-        return AssignStringRange((std.du*)@new(28u), null, 0u);
+        return AssignStringRange((std.basic_string*)@new(28u), null, 0u);
     }
 
-    internal unsafe static void DeleteString(std.du* c)
+    internal unsafe static void DeleteString(std.basic_string* c)
     {
         ReleaseString(c);
         delete(c);

@@ -10,13 +10,13 @@ internal partial class Module1
     internal static readonly List<int> StandardStreams = new List<int>();
     internal static readonly object MutexLock = new object();
 
-    // std::string (std.du): +0 inline characters, or their buffer once the capacity (+20) reaches 16; +16 size
-    internal unsafe static sbyte* GetStringData(std.du* c)
+    // std::string: +0 inline characters, or their buffer once the capacity (+20) reaches 16; +16 size
+    internal unsafe static sbyte* GetStringData(std.basic_string* c)
     {
         return 16u <= *(uint*)((IntPtr)c + 20) ? (sbyte*)(*(int*)c) : (sbyte*)c;
     }
 
-    internal unsafe static void ReserveString(std.du* c, uint _Newsize)
+    internal unsafe static void ReserveString(std.basic_string* c, uint _Newsize)
     {
         uint capacity = *(uint*)((IntPtr)c + 20);
         if (_Newsize <= capacity)
@@ -34,7 +34,7 @@ internal partial class Module1
         *(uint*)((IntPtr)c + 20) = newCapacity;
     }
 
-    internal unsafe static void ReleaseString(std.du* c)
+    internal unsafe static void ReleaseString(std.basic_string* c)
     {
         if (16u <= *(uint*)((IntPtr)c + 20))
         {
@@ -44,7 +44,7 @@ internal partial class Module1
     }
 
     // append _Count characters
-    internal unsafe static std.du* AppendString(std.du* c, sbyte* _Ptr, uint _Count)
+    internal unsafe static std.basic_string* AppendString(std.basic_string* c, sbyte* _Ptr, uint _Count)
     {
         uint size = *(uint*)((IntPtr)c + 16);
         ReserveString(c, size + _Count);
@@ -59,20 +59,20 @@ internal partial class Module1
     }
 
     // assign _Count characters (they may lie in this string's own buffer)
-    internal unsafe static std.du* CopyCString(std.du* c, sbyte* _Ptr, uint _Count)
+    internal unsafe static std.basic_string* CopyCString(std.basic_string* c, sbyte* _Ptr, uint _Count)
     {
         *(int*)((IntPtr)c + 16) = 0;
         return AppendString(c, _Ptr, _Count);
     }
 
     // assign _Count characters of _Right from _Roff
-    internal unsafe static std.du* CopyStringRange(std.du* c, std.du* _Right, uint _Roff, uint _Count)
+    internal unsafe static std.basic_string* CopyStringRange(std.basic_string* c, std.basic_string* _Right, uint _Roff, uint _Count)
     {
         uint size = *(uint*)((IntPtr)_Right + 16);
         return CopyCString(c, GetStringData(_Right) + _Roff, Math.Min(_Count, size - _Roff));
     }
 
-    internal unsafe static int CompareStrings(std.du* c, uint _Off, uint _N0, sbyte* _Ptr, uint _Count)
+    internal unsafe static int CompareStrings(std.basic_string* c, uint _Off, uint _N0, sbyte* _Ptr, uint _Count)
     {
         uint length = Math.Min(_N0, *(uint*)((IntPtr)c + 16) - _Off);
         int result = CompareBuffers(GetStringData(c) + _Off, _Ptr, Math.Min(length, _Count));
@@ -80,7 +80,7 @@ internal partial class Module1
     }
 
     // find
-    internal unsafe static uint FindSubstring(std.du* c, sbyte* _Ptr, uint _Off, uint _Count)
+    internal unsafe static uint FindSubstring(std.basic_string* c, sbyte* _Ptr, uint _Off, uint _Count)
     {
         uint size = *(uint*)((IntPtr)c + 16);
         for (uint i = _Off; i <= size && _Count <= size - i; i++)
@@ -94,7 +94,7 @@ internal partial class Module1
     }
 
     // rfind
-    internal unsafe static uint ReverseFindSubstring(std.du* c, sbyte* _Ptr, uint _Off, uint _Count)
+    internal unsafe static uint ReverseFindSubstring(std.basic_string* c, sbyte* _Ptr, uint _Off, uint _Count)
     {
         uint size = *(uint*)((IntPtr)c + 16);
         if (_Count <= size)
@@ -111,7 +111,7 @@ internal partial class Module1
     }
 
     // find_first_of
-    internal unsafe static uint FindFirstOfChars(std.du* c, sbyte* _Ptr, uint _Off, uint _Count)
+    internal unsafe static uint FindFirstOfChars(std.basic_string* c, sbyte* _Ptr, uint _Off, uint _Count)
     {
         for (uint i = _Off; i < *(uint*)((IntPtr)c + 16); i++)
         {
@@ -124,7 +124,7 @@ internal partial class Module1
     }
 
     // find_last_of
-    internal unsafe static uint FindLastOfChars(std.du* c, sbyte* _Ptr, uint _Off, uint _Count)
+    internal unsafe static uint FindLastOfChars(std.basic_string* c, sbyte* _Ptr, uint _Off, uint _Count)
     {
         uint size = *(uint*)((IntPtr)c + 16);
         for (uint i = Math.Min(_Off, size - 1u); size != 0u && i != uint.MaxValue; i--)
@@ -138,10 +138,10 @@ internal partial class Module1
     }
 
     // operator>>(istream&, string&): one word; the istream's basic_ios lies where its vbtable says
-    internal unsafe static std.eb* ReadWord(std.eb* _Istr, std.du* _Str)
+    internal unsafe static std.basic_istream* ReadWord(std.basic_istream* _Istr, std.basic_string* _Str)
     {
-        std.ek* ios = (std.ek*)((IntPtr)_Istr + *(int*)((IntPtr)(*(int*)_Istr) + 4));
-        std.el* streambuf = GetStreamBuf(ios);
+        std.basic_ios* ios = (std.basic_ios*)((IntPtr)_Istr + *(int*)((IntPtr)(*(int*)_Istr) + 4));
+        std.basic_streambuf* streambuf = GetStreamBuf(ios);
         _iobuf* file = (_iobuf*)(*(int*)((IntPtr)streambuf + 84));
         CopyCString(_Str, null, 0u);
         int ch;
@@ -160,7 +160,7 @@ internal partial class Module1
     }
 
     // basic_streambuf::sgetc over this program's filebufs: the next character of their FILE, left in place
-    internal unsafe static int PeekStreamChar(std.el* c)
+    internal unsafe static int PeekStreamChar(std.basic_streambuf* c)
     {
         _iobuf* file = c == null ? null : (_iobuf*)(*(int*)((IntPtr)c + 84));
         int ch = file == null ? -1 : fgetc(file);
@@ -168,9 +168,9 @@ internal partial class Module1
     }
 
     // istreambuf_iterator<char>::_Peek: +0 streambuf, null at the end; +4 got; +5 the character
-    internal unsafe static void PeekNarrowChar(std.lp* c)
+    internal unsafe static void PeekNarrowChar(std.istreambuf_iterator* c)
     {
-        int ch = PeekStreamChar((std.el*)(*(int*)c));
+        int ch = PeekStreamChar((std.basic_streambuf*)(*(int*)c));
         if (ch == -1)
         {
             *(int*)c = 0;
@@ -180,9 +180,9 @@ internal partial class Module1
     }
 
     // istreambuf_iterator<wchar_t>::_Peek: the character at +6
-    internal unsafe static void PeekWideChar(std.ma* c)
+    internal unsafe static void PeekWideChar(std.istreambuf_iterator_wchar* c)
     {
-        int ch = PeekStreamChar((std.el*)(*(int*)c));
+        int ch = PeekStreamChar((std.basic_streambuf*)(*(int*)c));
         if (ch == -1)
         {
             *(int*)c = 0;
@@ -202,7 +202,7 @@ internal partial class Module1
         }
     }
 
-    internal unsafe static sbyte WidenChar(std.ek* c, sbyte _Byte)
+    internal unsafe static sbyte WidenChar(std.basic_ios* c, sbyte _Byte)
     {
         return _Byte;
     }
@@ -221,7 +221,7 @@ internal partial class Module1
     }
 
     // basic_streambuf::_Init: the indirect pointers (+16..+52) at its own slots (+8..+44), all empty
-    internal unsafe static void ResetStreamPointers(std.el* c)
+    internal unsafe static void ResetStreamPointers(std.basic_streambuf* c)
     {
         foreach (int slot in new int[] { 8, 12, 24, 28, 40, 44 })
         {
@@ -231,7 +231,7 @@ internal partial class Module1
     }
 
     // basic_filebuf::_Endwrite: without a codecvt (+68 stays 0 here) there is nothing to unshift
-    internal unsafe static bool EndWrite(std.rz* c)
+    internal unsafe static bool EndWrite(std.basic_filebuf* c)
     {
         *(sbyte*)((IntPtr)c + 73) = 0;
         return true;
@@ -279,8 +279,8 @@ internal partial class Module1
         Monitor.Enter(MutexLock);
     }
 
-    // vector<string> (std.ba): +0 first, +4 last, +8 end of storage; strings move bitwise
-    internal unsafe static void GrowStringVector(std.ba* c, uint _Count)
+    // vector<string>: +0 first, +4 last, +8 end of storage; strings move bitwise
+    internal unsafe static void GrowStringVector(std.StringVector* c, uint _Count)
     {
         uint size = (uint)((*(int*)((IntPtr)c + 4) - *(int*)c) / 28);
         uint capacity = (uint)((*(int*)((IntPtr)c + 8) - *(int*)c) / 28);
@@ -300,36 +300,36 @@ internal partial class Module1
         *(int*)((IntPtr)c + 8) = (int)array + (int)capacity * 28;
     }
 
-    internal unsafe static void CopyStringVector(std.ba* dst, std.ba* src)
+    internal unsafe static void CopyStringVector(std.StringVector* dst, std.StringVector* src)
     {
         int bytes = *(int*)((IntPtr)src + 4) - *(int*)src;
         void* array = bytes == 0 ? null : @new((uint)bytes);
         *(int*)dst = (int)array;
-        *(int*)((IntPtr)dst + 4) = (int)CopyRangeWithAllocator(dst, (std.du*)(*(int*)src), (std.du*)(*(int*)((IntPtr)src + 4)), (std.du*)array);
+        *(int*)((IntPtr)dst + 4) = (int)CopyRangeWithAllocator(dst, (std.basic_string*)(*(int*)src), (std.basic_string*)(*(int*)((IntPtr)src + 4)), (std.basic_string*)array);
         *(int*)((IntPtr)dst + 8) = (int)array + bytes;
     }
 
-    internal unsafe static std.du* ConstructStringCopies(std.du* _First, std.du* _Last, std.du* _Dest, std.fb* _Al, std._Nonscalar_ptr_iterator_tag _Tag)
+    internal unsafe static std.basic_string* ConstructStringCopies(std.basic_string* _First, std.basic_string* _Last, std.basic_string* _Dest, std.StringVector.allocator_type* _Al, std._Nonscalar_ptr_iterator_tag _Tag)
     {
-        for (; _First != _Last; _First = (std.du*)((IntPtr)_First + 28), _Dest = (std.du*)((IntPtr)_Dest + 28))
+        for (; _First != _Last; _First = (std.basic_string*)((IntPtr)_First + 28), _Dest = (std.basic_string*)((IntPtr)_Dest + 28))
         {
             ConstructStringInPlace(_Dest, _First);
         }
         return _Dest;
     }
 
-    internal unsafe static void ReleaseStringVector(std.ba* c)
+    internal unsafe static void ReleaseStringVector(std.StringVector* c)
     {
         for (int text = *(int*)c; text != *(int*)((IntPtr)c + 4); text += 28)
         {
-            ReleaseString((std.du*)text);
+            ReleaseString((std.basic_string*)text);
         }
         delete((void*)(*(int*)c));
-        InitEmptyVector((std.qo*)c, null);
+        InitEmptyVector((std.FrameVector._Vector_val*)c, null);
     }
 
-    // vector<Frame_s> (std.qg), 12-byte elements
-    internal unsafe static void InsertFrameAt(std.qg* c, std.pz* _Ptr, std.pq _Where, Ghoul2.Frame_s* _Val)
+    // vector<Frame_s>, 12-byte elements
+    internal unsafe static void InsertFrameAt(std.FrameVector* c, std.FrameVector.iterator* _Ptr, std.FrameVector.const_iterator _Where, Ghoul2.Frame_s* _Val)
     {
         uint index = (uint)((*(int*)&_Where - *(int*)c) / 12);
         Ghoul2.Frame_s value = *_Val;
@@ -338,19 +338,19 @@ internal partial class Module1
         {
             uint capacity = CalculateGrowth(c, size + 1u);
             Ghoul2.Frame_s* array = (Ghoul2.Frame_s*)@new(capacity * 12u);
-            Ghoul2.Frame_s* last = CopyRange(GetFrameAt(c, 0u), GetFrameAt(c, size), array, (std.qm*)((IntPtr)c + 12));
+            Ghoul2.Frame_s* last = CopyRange(GetFrameAt(c, 0u), GetFrameAt(c, size), array, (std.FrameVector.allocator_type*)((IntPtr)c + 12));
             ReleaseBuffer(c);
             *(int*)c = (int)array;
             *(int*)((IntPtr)c + 4) = (int)last;
             *(int*)((IntPtr)c + 8) = (int)array + (int)capacity * 12;
         }
-        FillRange(GetFrameAt(c, size), 1u, &value, (std.qm*)((IntPtr)c + 12));
+        FillRange(GetFrameAt(c, size), 1u, &value, (std.FrameVector.allocator_type*)((IntPtr)c + 12));
         *(int*)((IntPtr)c + 4) += 12;
         RotateRange(GetFrameAt(c, index), GetFrameAt(c, size), GetFrameAt(c, size + 1u), null, null);
         *(int*)_Ptr = (int)GetFrameAt(c, index);
     }
 
-    internal unsafe static void FillRangeWithTag(Ghoul2.Frame_s* _First, uint _Count, Ghoul2.Frame_s* _Val, std.qm* _Al, Ghoul2.Frame_s* _Valty, std._Nonscalar_ptr_iterator_tag _Tag)
+    internal unsafe static void FillRangeWithTag(Ghoul2.Frame_s* _First, uint _Count, Ghoul2.Frame_s* _Val, std.FrameVector.allocator_type* _Al, Ghoul2.Frame_s* _Valty, std._Nonscalar_ptr_iterator_tag _Tag)
     {
         for (uint i = 0u; i < _Count; i++)
         {
@@ -358,7 +358,7 @@ internal partial class Module1
         }
     }
 
-    internal unsafe static Ghoul2.Frame_s* CopyRangeWithTag(Ghoul2.Frame_s* _First, Ghoul2.Frame_s* _Last, Ghoul2.Frame_s* _Dest, std.qm* _Al, Ghoul2.Frame_s* _Valty, std._Nonscalar_ptr_iterator_tag _Tag)
+    internal unsafe static Ghoul2.Frame_s* CopyRangeWithTag(Ghoul2.Frame_s* _First, Ghoul2.Frame_s* _Last, Ghoul2.Frame_s* _Dest, std.FrameVector.allocator_type* _Al, Ghoul2.Frame_s* _Valty, std._Nonscalar_ptr_iterator_tag _Tag)
     {
         for (; _First != _Last; _First = (Ghoul2.Frame_s*)((IntPtr)_First + 12), _Dest = (Ghoul2.Frame_s*)((IntPtr)_Dest + 12))
         {
@@ -496,63 +496,63 @@ internal partial class Module1
         *(int*)(x + 4) = (int)y;
     }
 
-    // map<string, AnimEntry_s> (std.rx / rw): nodes of 116 bytes, colour at +112; also serves the
+    // map<string, AnimEntry_s>: nodes of 116 bytes, colour at +112; also serves the
     // lower bound of map<string, string>, whose keys stand at +12 too
-    internal unsafe static std.sf._Node* FindLowerBoundString(std.rx* c, std.du* _Keyval)
+    internal unsafe static std.AnimEntryMap._Node* FindLowerBoundString(std.AnimEntryMap._Tree* c, std.basic_string* _Keyval)
     {
         IntPtr head = (IntPtr)(*(int*)((IntPtr)c + 4));
         IntPtr where = head;
         for (IntPtr node = (IntPtr)(*(int*)(head + 4)); node != head;)
         {
-            bool less = IsLessString(null, (std.du*)(node + 12), _Keyval);
+            bool less = IsLessString(null, (std.basic_string*)(node + 12), _Keyval);
             where = less ? where : node;
             node = (IntPtr)(*(int*)(node + (less ? 8 : 0)));
         }
-        return (std.sf._Node*)where;
+        return (std.AnimEntryMap._Node*)where;
     }
 
     // map::operator[]: the entry of that name, a default one added when absent
-    internal unsafe static AnimEntry_s* GetAnimEntrySlot(std.rw* c, std.du* _Keyval)
+    internal unsafe static AnimEntry_s* GetAnimEntrySlot(std.AnimEntryMap* c, std.basic_string* _Keyval)
     {
-        std.ry where;
-        FindStringKey((std.rx*)c, &where, _Keyval);
-        if (*(int*)&where == *(int*)((IntPtr)c + 4) || IsLessString(null, _Keyval, (std.du*)(*(int*)&where + 12)))
+        std.AnimEntryMap.iterator where;
+        FindStringKey((std.AnimEntryMap._Tree*)c, &where, _Keyval);
+        if (*(int*)&where == *(int*)((IntPtr)c + 4) || IsLessString(null, _Keyval, (std.basic_string*)(*(int*)&where + 12)))
         {
-            std.sa* pair = (std.sa*)@new(100u);
-            AssignStringCopy((std.du*)pair, _Keyval);
-            AssignStringRange((std.du*)((IntPtr)pair + 28), null, 0u);
-            AssignStringRange((std.du*)((IntPtr)pair + 72), null, 0u);
+            std.AnimEntryMap.value_type* pair = (std.AnimEntryMap.value_type*)@new(100u);
+            AssignStringCopy((std.basic_string*)pair, _Keyval);
+            AssignStringRange((std.basic_string*)((IntPtr)pair + 28), null, 0u);
+            AssignStringRange((std.basic_string*)((IntPtr)pair + 72), null, 0u);
             for (int field = 56; field < 72; field += 4)
             {
                 *(int*)((IntPtr)pair + field) = 0;
             }
-            InsertValueAtPosition((std.rx*)c, &where, *(std.ro*)&where, pair);
+            InsertValueAtPosition((std.AnimEntryMap._Tree*)c, &where, *(std.AnimEntryMap.const_iterator*)&where, pair);
             ReleaseAnimEntryPair(pair);
             delete(pair);
         }
         return (AnimEntry_s*)(*(int*)&where + 40);
     }
 
-    internal unsafe static void ReleaseAnimEntryPair(std.sa* c)
+    internal unsafe static void ReleaseAnimEntryPair(std.AnimEntryMap.value_type* c)
     {
-        ReleaseString((std.du*)c);
-        ReleaseString((std.du*)((IntPtr)c + 28));
-        ReleaseString((std.du*)((IntPtr)c + 72));
+        ReleaseString((std.basic_string*)c);
+        ReleaseString((std.basic_string*)((IntPtr)c + 28));
+        ReleaseString((std.basic_string*)((IntPtr)c + 72));
     }
 
-    internal unsafe static std.sf._Node* CreateAnimEntryNode(std.sg* c, std.sa* _Val)
+    internal unsafe static std.AnimEntryMap._Node* CreateAnimEntryNode(std.AnimEntryMap._Tree_val* c, std.AnimEntryMap.value_type* _Val)
     {
-        std.sf._Node* node = (std.sf._Node*)@new(116u);
+        std.AnimEntryMap._Node* node = (std.AnimEntryMap._Node*)@new(116u);
         ConstructValueFromSource(null, GetNodeValueView(node), _Val);
         return node;
     }
 
     // insert with a hint: the hint only saves a search, so the node goes where its key belongs
-    internal unsafe static void InsertAnimEntryNode(std.rx* c, std.ry* e, std.ro _Where, std.sf._Node* _Node)
+    internal unsafe static void InsertAnimEntryNode(std.AnimEntryMap._Tree* c, std.AnimEntryMap.iterator* e, std.AnimEntryMap.const_iterator _Where, std.AnimEntryMap._Node* _Node)
     {
         IntPtr head = (IntPtr)(*(int*)((IntPtr)c + 4));
         IntPtr where = (IntPtr)FindLowerBoundString(c, GetNodeKey(_Node));
-        if (where != head && !IsLessString(null, GetNodeKey(_Node), (std.du*)(where + 12)))
+        if (where != head && !IsLessString(null, GetNodeKey(_Node), (std.basic_string*)(where + 12)))
         {
             ReleaseAnimEntryPair(GetNodeValueView(_Node));
             delete(_Node);
@@ -564,26 +564,26 @@ internal partial class Module1
         *(int*)e = (int)where;
     }
 
-    internal unsafe static void CopyAnimEntryPair(std.sa* dst, std.sa* src)
+    internal unsafe static void CopyAnimEntryPair(std.AnimEntryMap.value_type* dst, std.AnimEntryMap.value_type* src)
     {
-        AssignStringCopy((std.du*)dst, (std.du*)src);
-        AssignStringRange((std.du*)((IntPtr)dst + 28), null, 0u);
-        AssignStringRange((std.du*)((IntPtr)dst + 72), null, 0u);
+        AssignStringCopy((std.basic_string*)dst, (std.basic_string*)src);
+        AssignStringRange((std.basic_string*)((IntPtr)dst + 28), null, 0u);
+        AssignStringRange((std.basic_string*)((IntPtr)dst + 72), null, 0u);
         AssignAnimEntry((AnimEntry_s*)((IntPtr)dst + 28), (AnimEntry_s*)((IntPtr)src + 28));
     }
 
-    internal unsafe static void ClearMap(std.rx* c)
+    internal unsafe static void ClearMap(std.AnimEntryMap._Tree* c)
     {
-        EraseAnimEntryNodes(c, (std.sf._Node*)(*(int*)GetRootLink(c)));
+        EraseAnimEntryNodes(c, (std.AnimEntryMap._Node*)(*(int*)GetRootLink(c)));
         ResetTreeHead(c);
     }
 
-    internal unsafe static void EraseAnimEntryNodes(std.rx* c, std.sf._Node* _Rootnode)
+    internal unsafe static void EraseAnimEntryNodes(std.AnimEntryMap._Tree* c, std.AnimEntryMap._Node* _Rootnode)
     {
         while ((int)_Rootnode != *(int*)((IntPtr)c + 4))
         {
-            EraseAnimEntryNodes(c, (std.sf._Node*)(*(int*)((IntPtr)_Rootnode + 8)));
-            std.sf._Node* left = (std.sf._Node*)(*(int*)_Rootnode);
+            EraseAnimEntryNodes(c, (std.AnimEntryMap._Node*)(*(int*)((IntPtr)_Rootnode + 8)));
+            std.AnimEntryMap._Node* left = (std.AnimEntryMap._Node*)(*(int*)_Rootnode);
             ReleaseAnimEntryPair(GetNodeValueView(_Rootnode));
             delete(_Rootnode);
             _Rootnode = left;
@@ -591,58 +591,58 @@ internal partial class Module1
     }
 
     // iterators hold nothing to release in a release build
-    internal unsafe static void ReleaseNodeIterator(std.sh* c)
+    internal unsafe static void ReleaseNodeIterator(std.AnimEntryMap._Tree_unchecked_const_iterator* c)
     {
     }
 
-    internal unsafe static void ReleaseNodeIterator(std.ts* c)
+    internal unsafe static void ReleaseNodeIterator(std.StringMap._Tree_unchecked_const_iterator* c)
     {
     }
 
-    internal unsafe static void ReleaseNodeIterator(std.qu* c)
+    internal unsafe static void ReleaseNodeIterator(std.BoneMap._Tree_unchecked_const_iterator* c)
     {
     }
 
-    // map<string, string> (std.th / te): nodes of 72 bytes, colour at +68
-    internal unsafe static void ClearStringMap(std.th* c)
+    // map<string, string>: nodes of 72 bytes, colour at +68
+    internal unsafe static void ClearStringMap(std.StringMap._Tree* c)
     {
-        DestroyTreeSubtree(c, (std.tp._Node*)(*(int*)GetRootLink(c)));
+        DestroyTreeSubtree(c, (std.StringMap._Node*)(*(int*)GetRootLink(c)));
         ResetTreeHead(c);
     }
 
-    internal unsafe static void ReleaseStringPairBase(std.tg* c)
+    internal unsafe static void ReleaseStringPairBase(std.StringPair._Pair_base* c)
     {
-        ReleaseString((std.du*)c);
-        ReleaseString((std.du*)((IntPtr)c + 28));
+        ReleaseString((std.basic_string*)c);
+        ReleaseString((std.basic_string*)((IntPtr)c + 28));
     }
 
-    internal unsafe static void InitStringPairBase(std.tg* c, std.du* _Val1, std.du* _Val2)
+    internal unsafe static void InitStringPairBase(std.StringPair._Pair_base* c, std.basic_string* _Val1, std.basic_string* _Val2)
     {
-        AssignStringCopy((std.du*)c, _Val1);
-        AssignStringCopy((std.du*)((IntPtr)c + 28), _Val2);
+        AssignStringCopy((std.basic_string*)c, _Val1);
+        AssignStringCopy((std.basic_string*)((IntPtr)c + 28), _Val2);
     }
 
-    internal unsafe static void ReleaseStringMapValue(std.tw* c)
+    internal unsafe static void ReleaseStringMapValue(std.StringMap._Pair_base* c)
     {
-        ReleaseStringPairBase((std.tg*)c);
+        ReleaseStringPairBase((std.StringPair._Pair_base*)c);
     }
 
-    internal unsafe static void InitStringMapValue(std.tk* c, std.tf* _Val)
+    internal unsafe static void InitStringMapValue(std.StringMap.value_type* c, std.StringPair* _Val)
     {
-        InitStringPairBase((std.tg*)c, (std.du*)_Val, (std.du*)((IntPtr)_Val + 28));
+        InitStringPairBase((std.StringPair._Pair_base*)c, (std.basic_string*)_Val, (std.basic_string*)((IntPtr)_Val + 28));
     }
 
-    internal unsafe static std.tp._Node* CreateStringMapNode(std.tq* c, std.tf* _Val)
+    internal unsafe static std.StringMap._Node* CreateStringMapNode(std.StringMap._Tree_val* c, std.StringPair* _Val)
     {
-        std.tp._Node* node = (std.tp._Node*)@new(72u);
+        std.StringMap._Node* node = (std.StringMap._Node*)@new(72u);
         ConstructTreeValueFromSource(null, GetTreeNodeValueAddress(node), _Val);
         return node;
     }
 
-    internal unsafe static void InsertStringMapNode(std.th* c, std.tu* e, std.tp._Node* _Node, bool _Leftish)
+    internal unsafe static void InsertStringMapNode(std.StringMap._Tree* c, std.StringMap._Pairib* e, std.StringMap._Node* _Node, bool _Leftish)
     {
-        IntPtr where = (IntPtr)FindLowerBoundString((std.rx*)c, GetTreeNodeValue(_Node));
-        bool inserted = where == (IntPtr)(*(int*)((IntPtr)c + 4)) || IsLessString(null, GetTreeNodeValue(_Node), (std.du*)(where + 12));
+        IntPtr where = (IntPtr)FindLowerBoundString((std.AnimEntryMap._Tree*)c, GetTreeNodeValue(_Node));
+        bool inserted = where == (IntPtr)(*(int*)((IntPtr)c + 4)) || IsLessString(null, GetTreeNodeValue(_Node), (std.basic_string*)(where + 12));
         if (inserted)
         {
             where = LinkTreeNode(c, where, (IntPtr)_Node, 68);
@@ -657,18 +657,18 @@ internal partial class Module1
     }
 
     // find: the head node when absent
-    internal unsafe static void FindInStringMap(std.th* c, std.tj* e, std.du* _Keyval)
+    internal unsafe static void FindInStringMap(std.StringMap._Tree* c, std.StringMap.iterator* e, std.basic_string* _Keyval)
     {
-        IntPtr where = (IntPtr)FindLowerBoundString((std.rx*)c, _Keyval);
-        if (where != (IntPtr)(*(int*)((IntPtr)c + 4)) && IsLessString(null, _Keyval, (std.du*)(where + 12)))
+        IntPtr where = (IntPtr)FindLowerBoundString((std.AnimEntryMap._Tree*)c, _Keyval);
+        if (where != (IntPtr)(*(int*)((IntPtr)c + 4)) && IsLessString(null, _Keyval, (std.basic_string*)(where + 12)))
         {
             where = (IntPtr)(*(int*)((IntPtr)c + 4));
         }
         *(int*)e = (int)where;
     }
 
-    // map<mdxaCompQuatBone_t, int> (std.qh / qe): nodes of 36 bytes, colour at +32
-    internal unsafe static std.qs._Node* FindLowerBoundNode(std.qh* c, mdxaCompQuatBone_t* _Keyval)
+    // map<mdxaCompQuatBone_t, int>: nodes of 36 bytes, colour at +32
+    internal unsafe static std.BoneMap._Node* FindLowerBoundNode(std.BoneMap._Tree* c, mdxaCompQuatBone_t* _Keyval)
     {
         IntPtr head = (IntPtr)(*(int*)((IntPtr)c + 4));
         IntPtr where = head;
@@ -678,17 +678,17 @@ internal partial class Module1
             where = less ? where : node;
             node = (IntPtr)(*(int*)(node + (less ? 8 : 0)));
         }
-        return (std.qs._Node*)where;
+        return (std.BoneMap._Node*)where;
     }
 
-    internal unsafe static std.qs._Node* CreateNode(std.qt* c, std.qx* _Val)
+    internal unsafe static std.BoneMap._Node* CreateNode(std.BoneMap._Tree_val* c, std.BonePair* _Val)
     {
-        std.qs._Node* node = (std.qs._Node*)@new(36u);
+        std.BoneMap._Node* node = (std.BoneMap._Node*)@new(36u);
         memcpy(GetNodeValueRef(node), _Val, 20u);
         return node;
     }
 
-    internal unsafe static void InsertNode(std.qh* c, std.qy* e, std.qs._Node* _Node, bool _Leftish)
+    internal unsafe static void InsertNode(std.BoneMap._Tree* c, std.BoneMap._Pairib* e, std.BoneMap._Node* _Node, bool _Leftish)
     {
         IntPtr where = (IntPtr)FindLowerBoundNode(c, GetNodeValuePointer(_Node));
         bool inserted = where == (IntPtr)(*(int*)((IntPtr)c + 4)) || CompareQuatBoneLess(GetNodeValuePointer(_Node), (mdxaCompQuatBone_t*)(where + 12));
@@ -704,9 +704,9 @@ internal partial class Module1
         *(bool*)((IntPtr)e + 4) = inserted;
     }
 
-    internal unsafe static void ReleaseBoneTree(std.qh* c)
+    internal unsafe static void ReleaseBoneTree(std.BoneMap._Tree* c)
     {
-        FreeTree(c, (std.qs._Node*)(*(int*)GetRootLink(c)));
-        FreeMapHead((std.qt*)c);
+        FreeTree(c, (std.BoneMap._Node*)(*(int*)GetRootLink(c)));
+        FreeMapHead((std.BoneMap._Tree_val*)c);
     }
 }

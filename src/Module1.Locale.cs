@@ -28,7 +28,7 @@ internal partial class Module1
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static bool LpEquals(lp* c, lp* _Right)
+	internal unsafe static bool InputIteratorEquals(istreambuf_iterator* c, istreambuf_iterator* _Right)
 	{
 		if (*(sbyte*)((int)c + 4) == 0)
 		{
@@ -42,7 +42,7 @@ internal partial class Module1
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static bool MaEquals(ma* c, ma* _Right)
+	internal unsafe static bool WideInputIteratorEquals(istreambuf_iterator_wchar* c, istreambuf_iterator_wchar* _Right)
 	{
 		if (*(sbyte*)((int)c + 4) == 0)
 		{
@@ -257,12 +257,12 @@ internal partial class Module1
 		return _Strxfrm(_First1, _Last1, _First2, _Last2, _Vector);
 	}
 
-	internal unsafe static int CollateWithLocale(pc* c, sbyte* _First1, sbyte* _Last1, sbyte* _First2, sbyte* _Last2)
+	internal unsafe static int CollateWithLocale(collate* c, sbyte* _First1, sbyte* _Last1, sbyte* _First2, sbyte* _Last2)
 	{
 		return _Strcoll(_First1, _Last1, _First2, _Last2, (_Collvec*)((int)c + 8));
 	}
 
-	internal unsafe static int HashNarrowRange(pc* c, sbyte* _First, sbyte* _Last)
+	internal unsafe static int HashNarrowRange(collate* c, sbyte* _First, sbyte* _Last)
 	{
 		uint num = 0u;
 		if (_First != _Last)
@@ -277,37 +277,37 @@ internal partial class Module1
 		return (int)num;
 	}
 
-	internal unsafe static int ReturnMinusOne(pd* c, du* e, locale* f)
+	internal unsafe static int OpenMessageCatalog(messages* c, basic_string* e, locale* f)
 	{
 		return -1;
 	}
 
-	internal unsafe static void NoOpPd(pd* c, int e)
+	internal unsafe static void CloseMessageCatalog(messages* c, int e)
 	{
 	}
 
-	internal unsafe static sbyte ReadCharAt12(ph* c)
+	internal unsafe static sbyte GetDecimalPoint(_Mpunct* c)
 	{
 		return *(sbyte*)((int)c + 12);
 	}
 
-	internal unsafe static sbyte ReadCharAt13(ph* c)
+	internal unsafe static sbyte GetThousandsSeparator(_Mpunct* c)
 	{
 		return *(sbyte*)((int)c + 13);
 	}
 
-	internal unsafe static int ReadIntAt28(ph* c)
+	internal unsafe static int GetFracDigits(_Mpunct* c)
 	{
 		return *(int*)((int)c + 28);
 	}
 
-	internal unsafe static time_base.dateorder ReadDateOrder(pj* c)
+	internal unsafe static time_base.dateorder ReadDateOrder(time_get* c)
 	{
 		return (time_base.dateorder)(*(int*)((int)c + 16));
 	}
 
 	[SpecialName]
-	internal unsafe static du* AssignStringCopy(du* c, du* _Right)
+	internal unsafe static basic_string* AssignStringCopy(basic_string* c, basic_string* _Right)
 	{
 		*(int*)((int)c + 20) = 15;
 		*(int*)((int)c + 16) = 0;
@@ -316,7 +316,7 @@ internal partial class Module1
 		return c;
 	}
 
-	internal unsafe static du* AssignStringRange(du* c, sbyte* _Ptr, uint _Count)
+	internal unsafe static basic_string* AssignStringRange(basic_string* c, sbyte* _Ptr, uint _Count)
 	{
 		*(int*)((int)c + 20) = 15;
 		*(int*)((int)c + 16) = 0;
@@ -325,17 +325,17 @@ internal partial class Module1
 		return c;
 	}
 
-	internal unsafe static fd* GetStringEnd(du* c, fd* e)
+	internal unsafe static basic_string.iterator* GetStringEnd(basic_string* c, basic_string.iterator* e)
 	{
 		*(int*)e = (int)GetStringData(c) + *(int*)((int)c + 16);
 		return e;
 	}
 
-	internal unsafe static void NoOpPdLocinfo(pd* c, _Locinfo* e)
+	internal unsafe static void InitMessages(messages* c, _Locinfo* e)
 	{
 	}
 
-	internal unsafe static void ReleaseFacetsPh(ph* c)
+	internal unsafe static void ReleaseMoneyPunct(_Mpunct* c)
 	{
 		delete_array(*(int*)((int)c + 8));
 		delete_array(*(int*)((int)c + 16));
@@ -343,7 +343,7 @@ internal partial class Module1
 		delete_array(*(int*)((int)c + 24));
 	}
 
-	internal unsafe static void ReleasePj(pj* c)
+	internal unsafe static void ReleaseTimeGet(time_get* c)
 	{
 		delete_array(*(int*)((int)c + 8));
 		delete_array(*(int*)((int)c + 12));
@@ -367,12 +367,12 @@ internal partial class Module1
 		return ((*(int*)c != *(int*)_Right) ? true : false) != false;
 	}
 
-	internal unsafe static iw* PassThroughIw(iw* c, int e)
+	internal unsafe static ostreambuf_iterator* PassThroughOutputIterator(ostreambuf_iterator* c, int e)
 	{
 		return c;
 	}
 
-	internal unsafe static fd* SubtractOffsetFd(fd* c, int _Off)
+	internal unsafe static basic_string.iterator* SubtractStringIteratorOffset(basic_string.iterator* c, int _Off)
 	{
 		*(int*)c = *(int*)c - _Off;
 		return c;
@@ -1071,7 +1071,7 @@ internal partial class Module1
 		dkg = 32;
 	}
 
-	internal unsafe static void SaveAnimConfig(Ghoul2.GLAFile* c, du* fname)
+	internal unsafe static void SaveAnimConfig(Ghoul2.GLAFile* c, basic_string* fname)
 	{
 		uint num = *(uint*)((int)c + 292);
 		if (num != 0)
@@ -1080,9 +1080,9 @@ internal partial class Module1
 		}
 	}
 
-	internal unsafe static void ReleaseBoneMap(qe* c)
+	internal unsafe static void ReleaseBoneMap(BoneMap* c)
 	{
-		ReleaseBoneTree((qh*)c);
+		ReleaseBoneTree((BoneMap._Tree*)c);
 	}
 
 	internal unsafe static void FreeBoneChildren(Ghoul2.GLAFile* c, Ghoul2.Bone_s* bone)
@@ -1110,12 +1110,12 @@ internal partial class Module1
 
 	internal unsafe static AnimEntry_s* AssignAnimEntry(AnimEntry_s* c, AnimEntry_s* e)
 	{
-		CopyStringRange((du*)c, (du*)e, 0u, uint.MaxValue);
+		CopyStringRange((basic_string*)c, (basic_string*)e, 0u, uint.MaxValue);
 		*(int*)((int)c + 28) = *(int*)((int)e + 28);
 		*(int*)((int)c + 32) = *(int*)((int)e + 32);
 		*(int*)((int)c + 36) = *(int*)((int)e + 36);
 		*(int*)((int)c + 40) = *(int*)((int)e + 40);
-		CopyStringRange((du*)((int)c + 44), (du*)((int)e + 44), 0u, uint.MaxValue);
+		CopyStringRange((basic_string*)((int)c + 44), (basic_string*)((int)e + 44), 0u, uint.MaxValue);
 		return c;
 	}
 
@@ -1130,17 +1130,17 @@ internal partial class Module1
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static bool AnimationsMatch(Ghoul2.GLAFile* c, Ghoul2.GLAFile* other, du* name)
+	internal unsafe static bool AnimationsMatch(Ghoul2.GLAFile* c, Ghoul2.GLAFile* other, basic_string* name)
 	{
 		Ghoul2.AnimConfig* other2 = (Ghoul2.AnimConfig*)(*(int*)((int)other + 292));
 		if (other2 != null && *(int*)((int)c + 292) != 0)
 		{
-			AnimEntry_s* ptr = GetAnimEntrySlot((rw*)((int)other2 + 8), name);
+			AnimEntry_s* ptr = GetAnimEntrySlot((AnimEntryMap*)((int)other2 + 8), name);
 			int num = *(int*)((int)ptr + 32);
 			int num2 = *(int*)((int)ptr + 36);
 			if (HasAnimEntry(*(int*)((int)c + 292), name))
 			{
-				AnimEntry_s* ptr2 = GetAnimEntrySlot((rw*)(*(int*)((int)c + 292) + 8), name);
+				AnimEntry_s* ptr2 = GetAnimEntrySlot((AnimEntryMap*)(*(int*)((int)c + 292) + 8), name);
 				int num3 = *(int*)((int)ptr2 + 32);
 				int num4 = *(int*)((int)ptr2 + 36);
 				int num5 = num4 - num3 + 1;
@@ -1202,9 +1202,9 @@ internal partial class Module1
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static bool IsAnimInRange(Ghoul2.GLAFile* c, du* name)
+	internal unsafe static bool IsAnimInRange(Ghoul2.GLAFile* c, basic_string* name)
 	{
-		AnimEntry_s* ptr = GetAnimEntrySlot((rw*)(*(int*)((int)c + 292) + 8), name);
+		AnimEntry_s* ptr = GetAnimEntrySlot((AnimEntryMap*)(*(int*)((int)c + 292) + 8), name);
 		int num = *(int*)((int)ptr + 32);
 		if (num < *(int*)((int)c + 80))
 		{
@@ -1217,7 +1217,7 @@ internal partial class Module1
 		return false;
 	}
 
-	internal unsafe static void SetIosStateWithReraise(ek* c, int _State, [MarshalAs(UnmanagedType.U1)] bool _Reraise)
+	internal unsafe static void SetIosStateWithReraise(basic_ios* c, int _State, [MarshalAs(UnmanagedType.U1)] bool _Reraise)
 	{
 		if (_State != 0)
 		{
@@ -1235,12 +1235,12 @@ internal partial class Module1
 		}
 	}
 
-	internal unsafe static el* GetStreamBuf(ek* c)
+	internal unsafe static basic_streambuf* GetStreamBuf(basic_ios* c)
 	{
-		return (el*)(*(int*)((int)c + 56));
+		return (basic_streambuf*)(*(int*)((int)c + 56));
 	}
 
-	internal unsafe static qg* InitVectorQg(qg* c)
+	internal unsafe static FrameVector* InitFrameVector(FrameVector* c)
 	{
 		*(int*)c = 0;
 		*(int*)((int)c + 4) = 0;
@@ -1248,7 +1248,7 @@ internal partial class Module1
 		return c;
 	}
 
-	internal unsafe static void ReleaseVectorQg(qg* c)
+	internal unsafe static void ReleaseFrameVector(FrameVector* c)
 	{
 		uint num = *(uint*)c;
 		if (num != 0)
@@ -1260,82 +1260,82 @@ internal partial class Module1
 		*(int*)((int)c + 8) = 0;
 	}
 
-	internal unsafe static pz* GetBeginIterator(qg* c, pz* e)
+	internal unsafe static FrameVector.iterator* GetBeginIterator(FrameVector* c, FrameVector.iterator* e)
 	{
 		*(int*)e = *(int*)c;
 		return e;
 	}
 
-	internal unsafe static pz* GetEndIterator(qg* c, pz* e)
+	internal unsafe static FrameVector.iterator* GetEndIterator(FrameVector* c, FrameVector.iterator* e)
 	{
 		*(int*)e = *(int*)((int)c + 4);
 		return e;
 	}
 
-	internal unsafe static Ghoul2.Frame_s* GetFrameAt(qg* c, uint _Pos)
+	internal unsafe static Ghoul2.Frame_s* GetFrameAt(FrameVector* c, uint _Pos)
 	{
 		return (Ghoul2.Frame_s*)((int)(_Pos * 12) + *(int*)c);
 	}
 
-	internal unsafe static qi* CopyHeadIterator(qh* c, qi* e)
+	internal unsafe static BoneMap.iterator* CopyHeadIterator(BoneMap._Tree* c, BoneMap.iterator* e)
 	{
 		*(int*)e = *(int*)((int)c + 4);
 		return e;
 	}
 
-	internal unsafe static uint GetSizeQh(qh* c)
+	internal unsafe static uint GetBoneMapSize(BoneMap._Tree* c)
 	{
 		return (uint)(*(int*)((int)c + 8));
 	}
 
-	internal unsafe static qi* InitIterator(qi* c)
+	internal unsafe static BoneMap.iterator* InitIterator(BoneMap.iterator* c)
 	{
 		*(int*)c = 0;
 		return c;
 	}
 
-	internal unsafe static qj* GetIteratorElement(qi* c)
+	internal unsafe static BoneMap.value_type* GetIteratorElement(BoneMap.iterator* c)
 	{
-		return (qj*)(*(int*)c + 12);
+		return (BoneMap.value_type*)(*(int*)c + 12);
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static bool PvEquals(pv* c, pv* _Right)
+	internal unsafe static bool IsIteratorEqual(BoneMap.const_iterator* c, BoneMap.const_iterator* _Right)
 	{
 		return (*(int*)c == *(int*)_Right) ? true : false;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static bool PvNotEquals(pv* c, pv* _Right)
+	internal unsafe static bool IsIteratorNotEqual(BoneMap.const_iterator* c, BoneMap.const_iterator* _Right)
 	{
 		return ((*(int*)c != *(int*)_Right) ? true : false) != false;
 	}
 
-	internal unsafe static pz* InitPz(pz* c)
+	internal unsafe static FrameVector.iterator* InitFrameIterator(FrameVector.iterator* c)
 	{
 		*(int*)c = 0;
 		return c;
 	}
 
-	internal unsafe static Ghoul2.Frame_s* DerefPz(pz* c)
+	internal unsafe static Ghoul2.Frame_s* DerefFrameIterator(FrameVector.iterator* c)
 	{
 		return (Ghoul2.Frame_s*)(*(int*)c);
 	}
 
-	internal unsafe static pz* AdvancePz(pz* c)
+	internal unsafe static FrameVector.iterator* IncrementFrameIterator(FrameVector.iterator* c)
 	{
 		*(int*)c = *(int*)c + 12;
 		return c;
 	}
 
-	internal unsafe static pz* OffsetPz(pz* c, int _Off)
+	internal unsafe static FrameVector.iterator* OffsetFrameIterator(FrameVector.iterator* c, int _Off)
 	{
 		*(int*)c = *(int*)c + _Off * 12;
 		return c;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static bool PqNotEquals(pq* c, pq* _Right)
+	internal unsafe static bool IsIteratorNotEqual(FrameVector.const_iterator* c, FrameVector.const_iterator* _Right)
 	{
 		return *(int*)c != *(int*)_Right;
 	}

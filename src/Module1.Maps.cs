@@ -3,69 +3,69 @@ using System.Runtime.InteropServices;
 
 internal partial class Module1
 {
-    internal unsafe static void FreeNode(std.si* c, std.sf._Node* _Ptr, uint count)
+    internal unsafe static void FreeNode(std.AnimEntryMap._Node_allocator* c, std.AnimEntryMap._Node* _Ptr, uint count)
     {
         delete((void*)_Ptr);
     }
 
-    internal unsafe static std.ro* InitIteratorAtNode(std.ro* c, std.sf._Node* _Pnode, std.sg* _Plist)
+    internal unsafe static std.AnimEntryMap.const_iterator* InitIteratorAtNode(std.AnimEntryMap.const_iterator* c, std.AnimEntryMap._Node* _Pnode, std.AnimEntryMap._Tree_val* _Plist)
     {
         *(int*)c = (int)_Pnode;
         return c;
     }
 
-    internal unsafe static std.sa* GetConstIteratorValue(std.ro* c)
+    internal unsafe static std.AnimEntryMap.value_type* GetConstIteratorValue(std.AnimEntryMap.const_iterator* c)
     {
-        return (std.sa*)(*(int*)c + 12);
+        return (std.AnimEntryMap.value_type*)(*(int*)c + 12);
     }
 
-    internal unsafe static std.sh* ClearIterator(std.sh* c)
+    internal unsafe static std.AnimEntryMap._Tree_unchecked_const_iterator* ClearIterator(std.AnimEntryMap._Tree_unchecked_const_iterator* c)
     {
         *(int*)c = 0;
         return c;
     }
 
-    internal unsafe static sbyte* GetColorFlag(std.sf._Node* _Pnode)
+    internal unsafe static sbyte* GetColorFlag(std.AnimEntryMap._Node* _Pnode)
     {
         return (sbyte*)((IntPtr)_Pnode + 112);
     }
 
-    internal unsafe static std.sf* ConstructFromArgument(std.sf* c, std.rp* _Parg, std.sc* _Al)
+    internal unsafe static std.AnimEntryMap._Tree_nod* ConstructFromArgument(std.AnimEntryMap._Tree_nod* c, std.StringLess* _Parg, std.AnimEntryMap.allocator_type* _Al)
     {
-        std.rp _Arg = *_Parg;
+        std.StringLess _Arg = *_Parg;
         return c;
     }
 
-    internal unsafe static std.sh* InitIteratorToNode(std.sh* c, std.sf._Node* _Pnode, std.sg* _Plist)
+    internal unsafe static std.AnimEntryMap._Tree_unchecked_const_iterator* InitIteratorToNode(std.AnimEntryMap._Tree_unchecked_const_iterator* c, std.AnimEntryMap._Node* _Pnode, std.AnimEntryMap._Tree_val* _Plist)
     {
         *(int*)c = (int)_Pnode;
         return c;
     }
 
-    internal unsafe static std.sj* PassThroughArgument(std.sj* c, std.rp _Parg)
+    internal unsafe static std.AnimEntryMap._Tmap_traits* PassThroughArgument(std.AnimEntryMap._Tmap_traits* c, std.StringLess _Parg)
     {
         return c;
     }
 
-    internal unsafe static std.eb* ExtractWord(std.eb* _Istr, std.du* _Str)
+    internal unsafe static std.basic_istream* ExtractWord(std.basic_istream* _Istr, std.basic_string* _Str)
     {
         return ReadWord(_Istr, _Str);
     }
 
-    internal unsafe static std.ry* InsertValueAtPosition(std.rx* c, std.ry* e, std.ro _Where, std.sa* _Val)
+    internal unsafe static std.AnimEntryMap.iterator* InsertValueAtPosition(std.AnimEntryMap._Tree* c, std.AnimEntryMap.iterator* e, std.AnimEntryMap.const_iterator _Where, std.AnimEntryMap.value_type* _Val)
     {
-        InsertAnimEntryNode(c, e, _Where, CreateAnimEntryNode((std.sg*)c, _Val));
+        InsertAnimEntryNode(c, e, _Where, CreateAnimEntryNode((std.AnimEntryMap._Tree_val*)c, _Val));
         return e;
     }
 
-    internal unsafe static std.du* PassThroughString(std.du* _Val)
+    internal unsafe static std.basic_string* PassThroughString(std.basic_string* _Val)
     {
         return _Val;
     }
 
-    internal unsafe static void ConstructStringFromSource(std.fb* _Alval, std.du* _Pdest, std.du* _Src)
+    internal unsafe static void ConstructStringFromSource(std.StringVector.allocator_type* _Alval, std.basic_string* _Pdest, std.basic_string* _Src)
     {
-        std.du* _Pdest_ = _Pdest;
+        std.basic_string* _Pdest_ = _Pdest;
         bool _Success = false;
         try
         {
@@ -85,10 +85,10 @@ internal partial class Module1
         }
     }
 
-    internal unsafe static void ConstructStringFromSourceAlt(std.fb* _Alval, std.du* _Pdest, std.du* _Src)
+    internal unsafe static void ConstructStringFromSourceAlt(std.StringVector.allocator_type* _Alval, std.basic_string* _Pdest, std.basic_string* _Src)
     {
         void* _Ptr_ = (void*)_Pdest;
-        std.du* _Pdest_ = _Pdest;
+        std.basic_string* _Pdest_ = _Pdest;
         bool _Success = false;
         try
         {
@@ -108,18 +108,18 @@ internal partial class Module1
         }
     }
 
-    internal unsafe static std.sa* PassThroughValue(std.sa* _Val)
+    internal unsafe static std.AnimEntryMap.value_type* PassThroughValue(std.AnimEntryMap.value_type* _Val)
     {
         return _Val;
     }
 
-    internal unsafe static std.du* CastToStringPointer(std.sa* _Val)
+    internal unsafe static std.basic_string* CastToStringPointer(std.AnimEntryMap.value_type* _Val)
     {
-        return (std.du*)_Val;
+        return (std.basic_string*)_Val;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal unsafe static bool IsLessThanString(std.du* _Left, std.du* _Right)
+    internal unsafe static bool IsLessThanString(std.basic_string* _Left, std.basic_string* _Right)
     {
         sbyte* _Rptr;
 
@@ -136,15 +136,15 @@ internal partial class Module1
         return _Arg;
     }
 
-    internal unsafe static std.si* PassThroughAllocator(std.si* c, std.sc* e)
+    internal unsafe static std.AnimEntryMap._Node_allocator* PassThroughAllocator(std.AnimEntryMap._Node_allocator* c, std.AnimEntryMap.allocator_type* e)
     {
         return c;
     }
 
-    internal unsafe static void ConstructStringCopyInPlace(std.fb* c, std.du* _Ptr, std.du* _Val)
+    internal unsafe static void ConstructStringCopyInPlace(std.StringVector.allocator_type* c, std.basic_string* _Ptr, std.basic_string* _Val)
     {
         void* _Ptr_ = (void*)_Ptr;
-        std.du* _Ptr__ = _Ptr;
+        std.basic_string* _Ptr__ = _Ptr;
         bool _Success = false;
         try
         {
@@ -164,34 +164,34 @@ internal partial class Module1
         }
     }
 
-    internal unsafe static uint GetNodeCount(std.rx* c)
+    internal unsafe static uint GetNodeCount(std.AnimEntryMap._Tree* c)
     {
         return (uint)(*(int*)((IntPtr)c + 8));
     }
 
-    internal unsafe static std.ro* ResetIteratorState(std.ro* c)
+    internal unsafe static std.AnimEntryMap.const_iterator* ResetIteratorState(std.AnimEntryMap.const_iterator* c)
     {
-        ReleaseNodeIterator((std.sh*)c);
+        ReleaseNodeIterator((std.AnimEntryMap._Tree_unchecked_const_iterator*)c);
         return c;
     }
 
-    internal unsafe static uint GetMaxSize(std.rx* c)
+    internal unsafe static uint GetMaxSize(std.AnimEntryMap._Tree* c)
     {
         return 42949672U;
     }
 
-    internal unsafe static std.ry* ResetInsertIterator(std.ry* c)
+    internal unsafe static std.AnimEntryMap.iterator* ResetInsertIterator(std.AnimEntryMap.iterator* c)
     {
-        ReleaseNodeIterator((std.sh*)c);
+        ReleaseNodeIterator((std.AnimEntryMap._Tree_unchecked_const_iterator*)c);
         return c;
     }
 
-    internal unsafe static uint GetMaxAllocatorSize(std.sc* c)
+    internal unsafe static uint GetMaxAllocatorSize(std.AnimEntryMap.allocator_type* c)
     {
         return 42949672U;
     }
 
-    internal unsafe static std.eb* PassThroughStringArg(std.eb* _Arg)
+    internal unsafe static std.basic_istream* PassThroughStringArg(std.basic_istream* _Arg)
     {
         return _Arg;
     }
@@ -201,19 +201,19 @@ internal partial class Module1
         buu = 0;
     }
 
-    internal unsafe static std.sa* PassThroughValueArg(std.sa* _Arg)
+    internal unsafe static std.AnimEntryMap.value_type* PassThroughValueArg(std.AnimEntryMap.value_type* _Arg)
     {
         return _Arg;
     }
 
-    internal unsafe static std.du* PassThroughStringPtr(std.du* _Arg)
+    internal unsafe static std.basic_string* PassThroughStringPtr(std.basic_string* _Arg)
     {
         return _Arg;
     }
 
-    internal unsafe static void ConstructStringFromCopy(std.fb* c, std.du* _Ptr, std.du* _Val)
+    internal unsafe static void ConstructStringFromCopy(std.StringVector.allocator_type* c, std.basic_string* _Ptr, std.basic_string* _Val)
     {
-        std.du* _Ptr_ = _Ptr;
+        std.basic_string* _Ptr_ = _Ptr;
         bool _Success = false;
         try
         {
@@ -233,7 +233,7 @@ internal partial class Module1
         }
     }
 
-    internal unsafe static std.du* PassThroughStringArgAlt(std.du* _Arg)
+    internal unsafe static std.basic_string* PassThroughStringArgAlt(std.basic_string* _Arg)
     {
         return _Arg;
     }
@@ -243,10 +243,10 @@ internal partial class Module1
         bvu = 0;
     }
 
-    internal unsafe static void ConstructStringInPlace(std.du* _Ptr, std.du* _Val)
+    internal unsafe static void ConstructStringInPlace(std.basic_string* _Ptr, std.basic_string* _Val)
     {
         void* _Ptr_ = (void*)_Ptr;
-        std.du* _Ptr__ = _Ptr;
+        std.basic_string* _Ptr__ = _Ptr;
         bool _Success = false;
         try
         {
@@ -266,14 +266,14 @@ internal partial class Module1
         }
     }
 
-    internal unsafe static std.ry* PassThroughInsertIterator(std.ry* _Arg)
+    internal unsafe static std.AnimEntryMap.iterator* PassThroughInsertIterator(std.AnimEntryMap.iterator* _Arg)
     {
         return _Arg;
     }
 
-    internal unsafe static void ConstructValueFromSource(std.sc* _Alval, std.sa* _Pdest, std.sa* _Src)
+    internal unsafe static void ConstructValueFromSource(std.AnimEntryMap.allocator_type* _Alval, std.AnimEntryMap.value_type* _Pdest, std.AnimEntryMap.value_type* _Src)
     {
-        std.sa* _Pdest_ = _Pdest;
+        std.AnimEntryMap.value_type* _Pdest_ = _Pdest;
         bool _Success = false;
         try
         {
@@ -288,14 +288,14 @@ internal partial class Module1
         }
     }
 
-    internal unsafe static std.ry* PassThroughInsertIteratorAlt(std.ry* _Arg)
+    internal unsafe static std.AnimEntryMap.iterator* PassThroughInsertIteratorAlt(std.AnimEntryMap.iterator* _Arg)
     {
         return _Arg;
     }
 
-    internal unsafe static void ConstructValueInPlace(std.sc* c, std.sa* _Ptr, std.sa* _Val)
+    internal unsafe static void ConstructValueInPlace(std.AnimEntryMap.allocator_type* c, std.AnimEntryMap.value_type* _Ptr, std.AnimEntryMap.value_type* _Val)
     {
-        std.sa* _Ptr_ = _Ptr;
+        std.AnimEntryMap.value_type* _Ptr_ = _Ptr;
         bool _Success = false;
         try
         {
@@ -310,7 +310,7 @@ internal partial class Module1
         }
     }
 
-    internal unsafe static std.du* PassThroughStringArgThird(std.du* _Arg)
+    internal unsafe static std.basic_string* PassThroughStringArgThird(std.basic_string* _Arg)
     {
         return _Arg;
     }
@@ -320,7 +320,7 @@ internal partial class Module1
         return _Arg;
     }
 
-    internal unsafe static std.du* PassThroughStringArgFourth(std.du* _Arg)
+    internal unsafe static std.basic_string* PassThroughStringArgFourth(std.basic_string* _Arg)
     {
         return _Arg;
     }
@@ -368,7 +368,7 @@ internal partial class Module1
     {
         dpr = dpo;
     }
-    internal unsafe static uint FindSubstring(std.du* c, sbyte* _Ptr, uint _Off)
+    internal unsafe static uint FindSubstring(std.basic_string* c, sbyte* _Ptr, uint _Off)
     {
         sbyte* _Endptr = _Ptr;
         if (*_Ptr != 0)
@@ -378,7 +378,7 @@ internal partial class Module1
         return FindSubstring(c, _Ptr, _Off, (uint)_Count);
     }
 
-    internal unsafe static uint ReverseFindSubstring(std.du* c, sbyte* _Ptr, uint _Off)
+    internal unsafe static uint ReverseFindSubstring(std.basic_string* c, sbyte* _Ptr, uint _Off)
     {
         sbyte* _Endptr = _Ptr;
         if (*_Ptr != 0)
@@ -388,7 +388,7 @@ internal partial class Module1
         return ReverseFindSubstring(c, _Ptr, _Off, (uint)_Count);
     }
 
-    internal unsafe static uint FindFirstOfChars(std.du* c, sbyte* _Ptr, uint _Off)
+    internal unsafe static uint FindFirstOfChars(std.basic_string* c, sbyte* _Ptr, uint _Off)
     {
         sbyte* _Endptr = _Ptr;
         if (*_Ptr != 0)
@@ -398,7 +398,7 @@ internal partial class Module1
         return FindFirstOfChars(c, _Ptr, _Off, (uint)_Count);
     }
 
-    internal unsafe static std.du* ConstructStringWithAllocator(std.du* c, std.du* _Right, uint _Roff, uint _Count, std.ex* _Al)
+    internal unsafe static std.basic_string* ConstructStringWithAllocator(std.basic_string* c, std.basic_string* _Right, uint _Roff, uint _Count, std.basic_string.allocator_type* _Al)
     {
         *(int*)((IntPtr)c + 20) = 15;
         *(int*)((IntPtr)c + 16) = 0;
@@ -467,185 +467,185 @@ internal partial class Module1
         drd = 32;
     }
 
-    internal unsafe static void ClearMapTree(std.te* c)
+    internal unsafe static void ClearMapTree(std.StringMap* c)
     {
-        ClearStringMap((std.th*)c);
+        ClearStringMap((std.StringMap._Tree*)c);
     }
 
-    internal unsafe static std.ba* CopyAnimEventBase(Ghoul2.AnimEvent* c, std.ba* dst)
+    internal unsafe static std.StringVector* CopyAnimEventBase(Ghoul2.AnimEvent* c, std.StringVector* dst)
     {
-        CopyStringVector(dst, (std.ba*)((IntPtr)c + 40));
+        CopyStringVector(dst, (std.StringVector*)((IntPtr)c + 40));
         return dst;
     }
 
-    internal unsafe static void ReleaseStringPair(std.tf* c)
+    internal unsafe static void ReleaseStringPair(std.StringPair* c)
     {
-        ReleaseStringPairBase((std.tg*)c);
+        ReleaseStringPairBase((std.StringPair._Pair_base*)c);
     }
 
-    internal unsafe static void FillAnimEvents(Ghoul2.AnimEvent* c, std.ba* upper, std.ba* lower)
+    internal unsafe static void FillAnimEvents(Ghoul2.AnimEvent* c, std.StringVector* upper, std.StringVector* lower)
     {
-        FillEventMap(c, (std.te*)((IntPtr)c + 8), upper);
-        FillEventMap(c, (std.te*)((IntPtr)c + 24), lower);
+        FillEventMap(c, (std.StringMap*)((IntPtr)c + 8), upper);
+        FillEventMap(c, (std.StringMap*)((IntPtr)c + 24), lower);
     }
 
-    internal unsafe static std.ti* GetTreeHeadPointer(std.th* c, std.ti* e)
+    internal unsafe static std.StringMap.iterator* GetTreeHeadPointer(std.StringMap._Tree* c, std.StringMap.iterator* e)
     {
         *(int*)e = *(int*)((IntPtr)c + 4);
         return e;
     }
 
-    internal unsafe static uint GetTreeSize(std.th* c)
+    internal unsafe static uint GetTreeSize(std.StringMap._Tree* c)
     {
         return (uint)(*(int*)((IntPtr)c + 8));
     }
 
-    internal unsafe static std.tj* FindStringMapKey(std.th* c, std.tj* e, std.du* _Keyval)
+    internal unsafe static std.StringMap.iterator* FindStringMapKey(std.StringMap._Tree* c, std.StringMap.iterator* e, std.basic_string* _Keyval)
     {
         FindInStringMap(c, e, _Keyval);
         return e;
     }
 
-    internal unsafe static std.tk* GetTreeIteratorPointer(std.ti* c)
+    internal unsafe static std.StringMap.value_type* GetTreeIteratorPointer(std.StringMap.iterator* c)
     {
-        return (std.tk*)(*(int*)c + 12);
+        return (std.StringMap.value_type*)(*(int*)c + 12);
     }
 
-    internal unsafe static std.ti* ClearTreeIterator(std.ti* c)
+    internal unsafe static std.StringMap.iterator* ClearTreeIterator(std.StringMap.iterator* c)
     {
-        ReleaseNodeIterator((std.ts*)c);
+        ReleaseNodeIterator((std.StringMap._Tree_unchecked_const_iterator*)c);
         return c;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal unsafe static bool IsNotEqualIterator(std.tc* c, std.tc* _Right)
+    internal unsafe static bool IsNotEqualIterator(std.StringMap.const_iterator* c, std.StringMap.const_iterator* _Right)
     {
         return !(*(int*)c == *(int*)_Right);
     }
 
-    internal unsafe static std.tp._Node** GetLeftmostLink(std.th* c)
+    internal unsafe static std.StringMap._Node** GetLeftmostLink(std.StringMap._Tree* c)
     {
-        return (std.tp._Node**)(*(int*)((IntPtr)c + 4));
+        return (std.StringMap._Node**)(*(int*)((IntPtr)c + 4));
     }
 
-    internal unsafe static void FreeMapHead(std.tq* c)
+    internal unsafe static void FreeMapHead(std.StringMap._Tree_val* c)
     {
         delete((void*)(*(int*)((IntPtr)c + 4)));
     }
 
-    internal unsafe static std.tl* PassThroughTreeAllocator(std.tl* c)
+    internal unsafe static std.StringMap.allocator_type* PassThroughTreeAllocator(std.StringMap.allocator_type* c)
     {
         return c;
     }
 
-    internal unsafe static std.ti* InitTreeIteratorAtNode(std.ti* c, std.tp._Node* _Pnode, std.tq* _Plist)
+    internal unsafe static std.StringMap.iterator* InitTreeIteratorAtNode(std.StringMap.iterator* c, std.StringMap._Node* _Pnode, std.StringMap._Tree_val* _Plist)
     {
         *(int*)c = (int)_Pnode;
         return c;
     }
 
-    internal unsafe static std.tk* GetTreeIteratorValue(std.ti* c)
+    internal unsafe static std.StringMap.value_type* GetTreeIteratorValue(std.StringMap.iterator* c)
     {
-        return (std.tk*)(*(int*)c + 12);
+        return (std.StringMap.value_type*)(*(int*)c + 12);
     }
 
-    internal unsafe static std.tc* ClearConstTreeIterator(std.tc* c)
+    internal unsafe static std.StringMap.const_iterator* ClearConstTreeIterator(std.StringMap.const_iterator* c)
     {
-        ReleaseNodeIterator((std.ts*)c);
+        ReleaseNodeIterator((std.StringMap._Tree_unchecked_const_iterator*)c);
         return c;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal unsafe static bool IsEqualIterator(std.tc* c, std.tc* _Right)
+    internal unsafe static bool IsEqualIterator(std.StringMap.const_iterator* c, std.StringMap.const_iterator* _Right)
     {
         return *(int*)c == *(int*)_Right;
     }
 
-    internal unsafe static std.tp._Node** GetRootLink(std.th* c)
+    internal unsafe static std.StringMap._Node** GetRootLink(std.StringMap._Tree* c)
     {
-        return (std.tp._Node**)(*(int*)((IntPtr)c + 4) + 4);
+        return (std.StringMap._Node**)(*(int*)((IntPtr)c + 4) + 4);
     }
 
-    internal unsafe static sbyte* GetIsNilFlag(std.tp._Node* _Pnode)
+    internal unsafe static sbyte* GetIsNilFlag(std.StringMap._Node* _Pnode)
     {
         return (sbyte*)((IntPtr)_Pnode + 69);
     }
 
-    internal unsafe static std.du* GetTreeNodeValue(std.tp._Node* _Pnode)
+    internal unsafe static std.basic_string* GetTreeNodeValue(std.StringMap._Node* _Pnode)
     {
-        return (std.du*)((IntPtr)_Pnode + 12);
+        return (std.basic_string*)((IntPtr)_Pnode + 12);
     }
 
-    internal unsafe static std.tp._Node** GetLeftLink(std.tp._Node* _Pnode)
+    internal unsafe static std.StringMap._Node** GetLeftLink(std.StringMap._Node* _Pnode)
     {
-        return (std.tp._Node**)_Pnode;
+        return (std.StringMap._Node**)_Pnode;
     }
 
-    internal unsafe static std.tp._Node** GetRightLink(std.tp._Node* _Pnode)
+    internal unsafe static std.StringMap._Node** GetRightLink(std.StringMap._Node* _Pnode)
     {
-        return (std.tp._Node**)((IntPtr)_Pnode + 8);
+        return (std.StringMap._Node**)((IntPtr)_Pnode + 8);
     }
 
     [System.Runtime.CompilerServices.SpecialName]
-    internal unsafe static std.tl* AssignTreeAllocator(std.tl* c, std.tl* e)
+    internal unsafe static std.StringMap.allocator_type* AssignTreeAllocator(std.StringMap.allocator_type* c, std.StringMap.allocator_type* e)
     {
         return c;
     }
 
-    internal unsafe static void FreeTreeNode(std.tr* c, std.tp._Node* _Ptr, uint count)
+    internal unsafe static void FreeTreeNode(std.StringMap._Node_allocator* c, std.StringMap._Node* _Ptr, uint count)
     {
         delete((void*)_Ptr);
     }
 
-    internal unsafe static std.tc* InitConstTreeIterator(std.tc* c, std.tp._Node* _Pnode, std.tq* _Plist)
+    internal unsafe static std.StringMap.const_iterator* InitConstTreeIterator(std.StringMap.const_iterator* c, std.StringMap._Node* _Pnode, std.StringMap._Tree_val* _Plist)
     {
         *(int*)c = (int)_Pnode;
         return c;
     }
 
-    internal unsafe static std.tk* GetConstTreeIteratorValue(std.tc* c)
+    internal unsafe static std.StringMap.value_type* GetConstTreeIteratorValue(std.StringMap.const_iterator* c)
     {
-        return (std.tk*)(*(int*)c + 12);
+        return (std.StringMap.value_type*)(*(int*)c + 12);
     }
 
-    internal unsafe static sbyte* GetColorFlag(std.tp._Node* _Pnode)
+    internal unsafe static sbyte* GetColorFlag(std.StringMap._Node* _Pnode)
     {
         return (sbyte*)((IntPtr)_Pnode + 68);
     }
 
-    internal unsafe static std.tp._Node** GetParentLink(std.tp._Node* _Pnode)
+    internal unsafe static std.StringMap._Node** GetParentLink(std.StringMap._Node* _Pnode)
     {
-        return (std.tp._Node**)((IntPtr)_Pnode + 4);
+        return (std.StringMap._Node**)((IntPtr)_Pnode + 4);
     }
 
-    internal unsafe static std.tk* GetTreeNodeValueAddress(std.tp._Node* _Pnode)
+    internal unsafe static std.StringMap.value_type* GetTreeNodeValueAddress(std.StringMap._Node* _Pnode)
     {
-        return (std.tk*)((IntPtr)_Pnode + 12);
+        return (std.StringMap.value_type*)((IntPtr)_Pnode + 12);
     }
 
-    internal unsafe static std.tp* ConstructTreeFromArgument(std.tp* c, std.rp* _Parg, std.tl* _Al)
+    internal unsafe static std.StringMap._Tree_nod* ConstructTreeFromArgument(std.StringMap._Tree_nod* c, std.StringLess* _Parg, std.StringMap.allocator_type* _Al)
     {
-        std.rp _Arg = *_Parg;
+        std.StringLess _Arg = *_Parg;
         return c;
     }
 
-    internal unsafe static std.ts* InitIteratorToNode(std.ts* c, std.tp._Node* _Pnode, std.tq* _Plist)
+    internal unsafe static std.StringMap._Tree_unchecked_const_iterator* InitIteratorToNode(std.StringMap._Tree_unchecked_const_iterator* c, std.StringMap._Node* _Pnode, std.StringMap._Tree_val* _Plist)
     {
         *(int*)c = (int)_Pnode;
         return c;
     }
 
-    internal unsafe static void DestroyTreeSubtree(std.th* c, std.tp._Node* _Rootnode)
+    internal unsafe static void DestroyTreeSubtree(std.StringMap._Tree* c, std.StringMap._Node* _Rootnode)
     {
-        std.tp._Node* _Pnode = _Rootnode;
+        std.StringMap._Node* _Pnode = _Rootnode;
         if (*(sbyte*)((IntPtr)_Rootnode + 69) == 0)
             do
             {
-                DestroyTreeSubtree(c, (std.tp._Node*)(*(int*)((IntPtr)_Pnode + 8)));
-                _Pnode = (std.tp._Node*)(*(int*)_Pnode);
+                DestroyTreeSubtree(c, (std.StringMap._Node*)(*(int*)((IntPtr)_Pnode + 8)));
+                _Pnode = (std.StringMap._Node*)(*(int*)_Pnode);
                 {
-                    std.tk* _Pair_ptr = (std.tk*)((IntPtr)_Rootnode + 12);
-                    ReleaseStringMapValue((std.tw*)_Pair_ptr);
+                    std.StringMap.value_type* _Pair_ptr = (std.StringMap.value_type*)((IntPtr)_Rootnode + 12);
+                    ReleaseStringMapValue((std.StringMap._Pair_base*)_Pair_ptr);
                 }
                 delete((void*)_Rootnode);
                 _Rootnode = _Pnode;
@@ -653,160 +653,160 @@ internal partial class Module1
             while (*(sbyte*)((IntPtr)_Pnode + 69) == 0);
     }
 
-    internal unsafe static std.tp._Node** GetRightmostLink(std.th* c)
+    internal unsafe static std.StringMap._Node** GetRightmostLink(std.StringMap._Tree* c)
     {
-        return (std.tp._Node**)(*(int*)((IntPtr)c + 4) + 8);
+        return (std.StringMap._Node**)(*(int*)((IntPtr)c + 4) + 8);
     }
 
-    internal unsafe static std.tt* PassThroughTreeIterator(std.tt* c, std.rp _Parg)
+    internal unsafe static std.StringMap._Tmap_traits* PassThroughTreeIterator(std.StringMap._Tmap_traits* c, std.StringLess _Parg)
     {
         return c;
     }
 
-    internal unsafe static std.tp._Node* GetIteratorNode(std.ts* c)
+    internal unsafe static std.StringMap._Node* GetIteratorNode(std.StringMap._Tree_unchecked_const_iterator* c)
     {
-        return (std.tp._Node*)(*(int*)c);
+        return (std.StringMap._Node*)(*(int*)c);
     }
 
-    internal unsafe static std.tf* InitStringPair(std.tf* c, std.du* _Val1, std.du* _Val2)
+    internal unsafe static std.StringPair* InitStringPair(std.StringPair* c, std.basic_string* _Val1, std.basic_string* _Val2)
     {
-        InitStringPairBase((std.tg*)c, _Val1, _Val2);
+        InitStringPairBase((std.StringPair._Pair_base*)c, _Val1, _Val2);
         return c;
     }
 
-    internal unsafe static std.du* CopyStringRange(std.du* _First, std.du* _Last, std.du* _Dest)
+    internal unsafe static std.basic_string* CopyStringRange(std.basic_string* _First, std.basic_string* _Last, std.basic_string* _Dest)
     {
-        std.du* _Firstn = _First, _Destn = _Dest;
+        std.basic_string* _Firstn = _First, _Destn = _Dest;
         if (_First != _Last)
         {
             do
             {
                 CopyStringRange(_Destn, _Firstn, 0, uint.MaxValue);
-                _Destn = (std.du*)((IntPtr)_Destn + 28);
-                _Firstn = (std.du*)((IntPtr)_Firstn + 28);
+                _Destn = (std.basic_string*)((IntPtr)_Destn + 28);
+                _Firstn = (std.basic_string*)((IntPtr)_Firstn + 28);
             }
             while (_Firstn != _Last);
         }
         return _Destn;
     }
 
-    internal unsafe static std.du* CopyRangeWithAllocator(std.ba* c, std.du* _First, std.du* _Last, std.du* _Ptr)
+    internal unsafe static std.basic_string* CopyRangeWithAllocator(std.StringVector* c, std.basic_string* _First, std.basic_string* _Last, std.basic_string* _Ptr)
     {
         std._Nonscalar_ptr_iterator_tag _Tag_ = default(std._Nonscalar_ptr_iterator_tag);
-        return ConstructStringCopies(_First, _Last, _Ptr, (std.fb*)((IntPtr)c + 12), _Tag_);
+        return ConstructStringCopies(_First, _Last, _Ptr, (std.StringVector.allocator_type*)((IntPtr)c + 12), _Tag_);
     }
 
-    internal unsafe static std.du* CastToTreeValuePointer(std.tk* _Val)
+    internal unsafe static std.basic_string* CastToTreeValuePointer(std.StringMap.value_type* _Val)
     {
-        return (std.du*)_Val;
+        return (std.basic_string*)_Val;
     }
 
-    internal unsafe static std.tk* PassThroughTreeValue(std.tk* _Val)
+    internal unsafe static std.StringMap.value_type* PassThroughTreeValue(std.StringMap.value_type* _Val)
     {
         return _Val;
     }
 
-    internal unsafe static void DestroyTreeValue(std.tl* _Alval, std.tk* _Pdest)
+    internal unsafe static void DestroyTreeValue(std.StringMap.allocator_type* _Alval, std.StringMap.value_type* _Pdest)
     {
-        ReleaseStringMapValue((std.tw*)_Pdest);
+        ReleaseStringMapValue((std.StringMap._Pair_base*)_Pdest);
     }
 
-    internal unsafe static std.tr* PassThroughNodeAllocator(std.tr* c, std.tl* e)
+    internal unsafe static std.StringMap._Node_allocator* PassThroughNodeAllocator(std.StringMap._Node_allocator* c, std.StringMap.allocator_type* e)
     {
         return c;
     }
 
-    internal unsafe static void DestroyTreeValueInPlace(std.tl* c, std.tk* _Ptr)
+    internal unsafe static void DestroyTreeValueInPlace(std.StringMap.allocator_type* c, std.StringMap.value_type* _Ptr)
     {
-        ReleaseStringMapValue((std.tw*)_Ptr);
+        ReleaseStringMapValue((std.StringMap._Pair_base*)_Ptr);
     }
 
-    internal unsafe static std.tf* PassThroughPairArg(std.tf* _Arg)
+    internal unsafe static std.StringPair* PassThroughPairArg(std.StringPair* _Arg)
     {
         return _Arg;
     }
 
-    internal unsafe static std.tu* InsertStringPair(std.th* c, std.tu* e, std.tf* _Val)
+    internal unsafe static std.StringMap._Pairib* InsertStringPair(std.StringMap._Tree* c, std.StringMap._Pairib* e, std.StringPair* _Val)
     {
-        InsertStringMapNode(c, e, CreateStringMapNode((std.tq*)c, _Val), false);
+        InsertStringMapNode(c, e, CreateStringMapNode((std.StringMap._Tree_val*)c, _Val), false);
         return e;
     }
 
-    internal unsafe static std.du* CopyStringRangeTagged(std.du* _First, std.du* _Last, std.du* _Dest, std._Nonscalar_ptr_iterator_tag _Tag)
+    internal unsafe static std.basic_string* CopyStringRangeTagged(std.basic_string* _First, std.basic_string* _Last, std.basic_string* _Dest, std._Nonscalar_ptr_iterator_tag _Tag)
     {
         if (_First != _Last)
         {
             do
             {
                 CopyStringRange(_Dest, _First, 0, uint.MaxValue);
-                _Dest = (std.du*)((IntPtr)_Dest + 28);
-                _First = (std.du*)((IntPtr)_First + 28);
+                _Dest = (std.basic_string*)((IntPtr)_Dest + 28);
+                _First = (std.basic_string*)((IntPtr)_First + 28);
             }
             while (_First != _Last);
         }
         return _Dest;
     }
 
-    internal unsafe static std.du* CopyRangeToDestination(std.du* _First, std.du* _Last, std.du* _Dest, std.fb* _Al)
+    internal unsafe static std.basic_string* CopyRangeToDestination(std.basic_string* _First, std.basic_string* _Last, std.basic_string* _Dest, std.StringVector.allocator_type* _Al)
     {
         std._Nonscalar_ptr_iterator_tag _Tag_ = default(std._Nonscalar_ptr_iterator_tag);
         return ConstructStringCopies(_First, _Last, _Dest, _Al, _Tag_);
     }
 
-    internal unsafe static std.ti* PassThroughTreeBase(std.ti* _Arg)
+    internal unsafe static std.StringMap.iterator* PassThroughTreeBase(std.StringMap.iterator* _Arg)
     {
         return _Arg;
     }
 
-    internal unsafe static void DestroyTreeValueCopy(std.tk* _Ptr)
+    internal unsafe static void DestroyTreeValueCopy(std.StringMap.value_type* _Ptr)
     {
-        ReleaseStringMapValue((std.tw*)_Ptr);
+        ReleaseStringMapValue((std.StringMap._Pair_base*)_Ptr);
     }
 
-    internal unsafe static void* DestroyTreeValueAndFree(std.tk* c, uint e)
+    internal unsafe static void* DestroyTreeValueAndFree(std.StringMap.value_type* c, uint e)
     {
-        ReleaseStringMapValue((std.tw*)c);
+        ReleaseStringMapValue((std.StringMap._Pair_base*)c);
 
         if ((e & 1u) != 0u)
             delete((void*)c);
         return (void*)c;
     }
 
-    internal unsafe static void DestroyTreeValueOnly(std.tk* c)
+    internal unsafe static void DestroyTreeValueOnly(std.StringMap.value_type* c)
     {
-        ReleaseStringMapValue((std.tw*)c);
+        ReleaseStringMapValue((std.StringMap._Pair_base*)c);
     }
 
-    internal unsafe static std.ti* ClearTreeBase(std.ti* c)
+    internal unsafe static std.StringMap.iterator* ClearTreeBase(std.StringMap.iterator* c)
     {
-        ReleaseNodeIterator((std.ts*)c);
+        ReleaseNodeIterator((std.StringMap._Tree_unchecked_const_iterator*)c);
         return c;
     }
 
-    internal unsafe static uint GetTreeMaxSize(std.th* c)
+    internal unsafe static uint GetTreeMaxSize(std.StringMap._Tree* c)
     {
         return 76695844U;
     }
 
-    internal unsafe static std.tc* ClearConstTreeBase(std.tc* c)
+    internal unsafe static std.StringMap.const_iterator* ClearConstTreeBase(std.StringMap.const_iterator* c)
     {
-        ReleaseNodeIterator((std.ts*)c);
+        ReleaseNodeIterator((std.StringMap._Tree_unchecked_const_iterator*)c);
         return c;
     }
 
-    internal unsafe static uint GetTreeAllocatorMaxSize(std.tl* c)
+    internal unsafe static uint GetTreeAllocatorMaxSize(std.StringMap.allocator_type* c)
     {
         return 76695844U;
     }
 
-    internal unsafe static std.ti* PassThroughTreeIteratorAlt(std.ti* _Arg)
+    internal unsafe static std.StringMap.iterator* PassThroughTreeIteratorAlt(std.StringMap.iterator* _Arg)
     {
         return _Arg;
     }
 
-    internal unsafe static void ConstructTreeValueFromSource(std.tl* _Alval, std.tk* _Pdest, std.tf* _Src)
+    internal unsafe static void ConstructTreeValueFromSource(std.StringMap.allocator_type* _Alval, std.StringMap.value_type* _Pdest, std.StringPair* _Src)
     {
-        std.tk* _Pdest_ = _Pdest;
+        std.StringMap.value_type* _Pdest_ = _Pdest;
         bool _Success = false;
         try
         {
@@ -820,9 +820,9 @@ internal partial class Module1
                 delete((void*)_Pdest_, (void*)_Pdest);
         }
     }
-    internal unsafe static void ConstructTreeValueInPlace(std.tl* c, std.tk* _Ptr, std.tf* _Val)
+    internal unsafe static void ConstructTreeValueInPlace(std.StringMap.allocator_type* c, std.StringMap.value_type* _Ptr, std.StringPair* _Val)
     {
-        std.tk* _Ptr_ = _Ptr;
+        std.StringMap.value_type* _Ptr_ = _Ptr;
         bool _Success = false;
         try
         {
@@ -887,7 +887,7 @@ internal partial class Module1
         drx = dru;
     }
 
-    internal unsafe static void MC_UnCompress(a.rf* mat, byte* comp)
+    internal unsafe static void MC_UnCompress(mdxaBone_t* mat, byte* comp)
     {
         mat->_14 = (*(ushort*)comp - 32768) * 0.015625f;
         mat->_24 = (*(ushort*)(comp + 2) - 32768) * 0.015625f;
@@ -906,7 +906,7 @@ internal partial class Module1
         mat->_33 = (*(ushort*)(comp + 22) - 32768) * 3.051944e-05f;
 
     }
-    internal unsafe static void MC_UnCompressQuat(a.rf* mat, byte* comp)
+    internal unsafe static void MC_UnCompressQuat(mdxaBone_t* mat, byte* comp)
     {
         ushort* temp = (ushort*)comp;
 
@@ -982,7 +982,7 @@ internal partial class Module1
         quat[3] /= scale;
     }
 
-    internal unsafe static void MC_MatToQuat(a.ty* mat, float* quat)
+    internal unsafe static void MC_MatToQuat(mdxaBone_t* mat, float* quat)
     {
         float tr = mat->_11 + mat->_22 + mat->_33;
         if (tr > 0.0)

@@ -5,7 +5,7 @@ using System.Windows.Forms;
 
 internal partial class Module1
 {
-    internal unsafe static void SetStreamState(std.ek* c, int _State, [MarshalAs(UnmanagedType.U1)] bool _Reraise)
+    internal unsafe static void SetStreamState(std.basic_ios* c, int _State, [MarshalAs(UnmanagedType.U1)] bool _Reraise)
     {
         int newState;
         if (*(int*)((IntPtr)c + 56) == 0)
@@ -19,17 +19,17 @@ internal partial class Module1
         SetIosState((std.ios_base*)c, newState, _Reraise);
     }
 
-    internal unsafe static sbyte GetStreamFillChar(std.ek* c)
+    internal unsafe static sbyte GetStreamFillChar(std.basic_ios* c)
     {
         return *(sbyte*)((IntPtr)c + 64);
     }
 
-    internal unsafe static uint GetElementCount(std.qg* c)
+    internal unsafe static uint GetElementCount(std.FrameVector* c)
     {
         return (uint)((*(int*)((IntPtr)c + 4) - *(int*)c) / 12);
     }
 
-    internal unsafe static void ReleaseBuffer(std.qg* c)
+    internal unsafe static void ReleaseBuffer(std.FrameVector* c)
     {
         uint buffer = (uint)(*(int*)c);
         if (buffer != 0u)
@@ -41,7 +41,7 @@ internal partial class Module1
         *(int*)((IntPtr)c + 8) = 0;
     }
 
-    internal unsafe static std.qo* InitEmptyVector(std.qo* c, std.qm* _Al)
+    internal unsafe static std.FrameVector._Vector_val* InitEmptyVector(std.FrameVector._Vector_val* c, std.FrameVector.allocator_type* _Al)
     {
         *(int*)c = 0;
         *(int*)((IntPtr)c + 4) = 0;
@@ -49,117 +49,117 @@ internal partial class Module1
         return c;
     }
 
-    internal unsafe static void NoOpVectorDispose(std.qo* c)
+    internal unsafe static void NoOpVectorDispose(std.FrameVector._Vector_val* c)
     {
     }
 
-    internal unsafe static std.qm* GetAllocator(std.qm* c)
+    internal unsafe static std.FrameVector.allocator_type* GetAllocator(std.FrameVector.allocator_type* c)
     {
         return c;
     }
 
     [SpecialName]
-    internal unsafe static std.qm* AssignAllocator(std.qm* c, std.qm* other)
+    internal unsafe static std.FrameVector.allocator_type* AssignAllocator(std.FrameVector.allocator_type* c, std.FrameVector.allocator_type* other)
     {
         return c;
     }
 
-    internal unsafe static std.qi* LocateNodeByKey(std.qh* c, std.qi* _Pnode, mdxaCompQuatBone_t* _Keyval)
+    internal unsafe static std.BoneMap.iterator* LocateNodeByKey(std.BoneMap._Tree* c, std.BoneMap.iterator* _Pnode, mdxaCompQuatBone_t* _Keyval)
     {
         *(int*)((byte*)_Pnode) = (int)FindLowerBoundNode(c, _Keyval);
         return _Pnode;
     }
 
-    internal unsafe static std.qs._Node** GetLeftmostLink(std.qh* c)
+    internal unsafe static std.BoneMap._Node** GetLeftmostLink(std.BoneMap._Tree* c)
     {
-        return (std.qs._Node**)(*(int*)((IntPtr)c + 4));
+        return (std.BoneMap._Node**)(*(int*)((IntPtr)c + 4));
     }
 
-    internal unsafe static void FreeMapHead(std.qt* c)
+    internal unsafe static void FreeMapHead(std.BoneMap._Tree_val* c)
     {
         delete((void*)(*(int*)((IntPtr)c + 4)));
     }
 
-    internal unsafe static mdxaCompQuatBone_t* GetNodeValuePointer(std.qs._Node* _Pnode)
+    internal unsafe static mdxaCompQuatBone_t* GetNodeValuePointer(std.BoneMap._Node* _Pnode)
     {
         return (mdxaCompQuatBone_t*)((IntPtr)_Pnode + 12);
     }
 
-    internal unsafe static std.qp* GetSelfAllocator(std.qp* c)
+    internal unsafe static std.BoneMap.allocator_type* GetSelfAllocator(std.BoneMap.allocator_type* c)
     {
         return c;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal unsafe static bool IsBoneLess(std.px* c, mdxaCompQuatBone_t* _Left, mdxaCompQuatBone_t* _Right)
+    internal unsafe static bool IsBoneLess(std.BoneLess* c, mdxaCompQuatBone_t* _Left, mdxaCompQuatBone_t* _Right)
     {
         return CompareQuatBoneLess(_Left, _Right);
     }
 
-    internal unsafe static std.qi* InitIteratorWithNode(std.qi* _Ptr, std.qs._Node* _Parg, std.qt* _Plist)
+    internal unsafe static std.BoneMap.iterator* InitIteratorWithNode(std.BoneMap.iterator* _Ptr, std.BoneMap._Node* _Parg, std.BoneMap._Tree_val* _Plist)
     {
         *(int*)((byte*)_Ptr) = (int)_Parg;
         return _Ptr;
     }
 
-    internal unsafe static std.qi* ResetIterator(std.qi* c)
+    internal unsafe static std.BoneMap.iterator* ResetIterator(std.BoneMap.iterator* c)
     {
-        ReleaseNodeIterator((std.qu*)c);
+        ReleaseNodeIterator((std.BoneMap._Tree_unchecked_const_iterator*)c);
         return c;
     }
 
-    internal unsafe static std.pv* InitNullPair(std.pv* c)
+    internal unsafe static std.BoneMap.const_iterator* InitNullPair(std.BoneMap.const_iterator* c)
     {
         *(int*)c = 0;
         return c;
     }
 
-    internal unsafe static std.qj* GetPairValuePointer(std.pv* c)
+    internal unsafe static std.BoneMap.value_type* GetPairValuePointer(std.BoneMap.const_iterator* c)
     {
-        return (std.qj*)(*(int*)c + 12);
+        return (std.BoneMap.value_type*)(*(int*)c + 12);
     }
 
-    internal unsafe static std.qs._Node* GetIteratorNode(std.qu* c)
+    internal unsafe static std.BoneMap._Node* GetIteratorNode(std.BoneMap._Tree_unchecked_const_iterator* c)
     {
-        return (std.qs._Node*)(*(int*)c);
+        return (std.BoneMap._Node*)(*(int*)c);
     }
 
-    internal unsafe static std.pz* InitFramePointer(std.pz* _Ptr, Ghoul2.Frame_s* _Parg, std._Container_base0* _Pvector)
+    internal unsafe static std.FrameVector.iterator* InitFramePointer(std.FrameVector.iterator* _Ptr, Ghoul2.Frame_s* _Parg, std._Container_base0* _Pvector)
     {
         *(int*)((byte*)_Ptr) = (int)_Parg;
         return _Ptr;
     }
 
-    internal unsafe static Ghoul2.Frame_s* GetFramePointer(std.pz* c)
+    internal unsafe static Ghoul2.Frame_s* GetFramePointer(std.FrameVector.iterator* c)
     {
         return (Ghoul2.Frame_s*)(*(int*)c);
     }
 
-    internal unsafe static std.pq* InitZeroIterator(std.pq* c)
+    internal unsafe static std.FrameVector.const_iterator* InitZeroIterator(std.FrameVector.const_iterator* c)
     {
         *(int*)c = 0;
         return c;
     }
 
-    internal unsafe static std.pq* IncrementIterator(std.pq* c)
+    internal unsafe static std.FrameVector.const_iterator* IncrementIterator(std.FrameVector.const_iterator* c)
     {
         *(int*)c = *(int*)c + 12;
         return c;
     }
 
-    internal unsafe static std.pq* OffsetIterator(std.pq* c, int _Off)
+    internal unsafe static std.FrameVector.const_iterator* OffsetIterator(std.FrameVector.const_iterator* c, int _Off)
     {
         *(int*)c = *(int*)c + _Off * 12;
         return c;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal unsafe static bool IsIteratorEqual(std.pq* c, std.pq* _Right)
+    internal unsafe static bool IsIteratorEqual(std.FrameVector.const_iterator* c, std.FrameVector.const_iterator* _Right)
     {
         return *(int*)c == *(int*)_Right;
     }
 
-    internal unsafe static std.iw* InitOutputIterator(std.iw* _Ptr, std.el* _Sb)
+    internal unsafe static std.ostreambuf_iterator* InitOutputIterator(std.ostreambuf_iterator* _Ptr, std.basic_streambuf* _Sb)
     {
         *(sbyte*)((byte*)_Ptr) = 0;
         *(int*)((IntPtr)_Ptr + 4) = (int)_Sb;
@@ -167,36 +167,36 @@ internal partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal unsafe static bool OutputIteratorFailed(std.iw* c)
+    internal unsafe static bool OutputIteratorFailed(std.ostreambuf_iterator* c)
     {
         return *(byte*)c != 0;
     }
 
-    internal unsafe static long GetStreamPosition(std.es* c)
+    internal unsafe static long GetStreamPosition(std.fpos* c)
     {
         return (int)(*(long*)((byte*)c + 8)) + (*(long*)((byte*)c));
     }
 
-    internal unsafe static std.ej* GetTiedStream(std.ek* c)
+    internal unsafe static std.basic_ostream* GetTiedStream(std.basic_ios* c)
     {
-        return (std.ej*)(*(int*)((IntPtr)c + 60));
+        return (std.basic_ostream*)(*(int*)((IntPtr)c + 60));
     }
 
-    internal unsafe static uint GetCapacity(std.qg* c)
+    internal unsafe static uint GetCapacity(std.FrameVector* c)
     {
         return (uint)((*(int*)((IntPtr)c + 8) - *(int*)c) / 12);
     }
 
-    internal unsafe static uint GetMaxVectorSize(std.qg* c)
+    internal unsafe static uint GetMaxVectorSize(std.FrameVector* c)
     {
         return 357913941u;
     }
 
-    internal unsafe static void ReleaseRange(std.qg* c, Ghoul2.Frame_s* _First, Ghoul2.Frame_s* _Last)
+    internal unsafe static void ReleaseRange(std.FrameVector* c, Ghoul2.Frame_s* _First, Ghoul2.Frame_s* _Last)
     {
     }
 
-    internal unsafe static uint CalculateGrowth(std.qg* c, uint _Count)
+    internal unsafe static uint CalculateGrowth(std.FrameVector* c, uint _Count)
     {
         uint grown;
         uint capacity = (uint)((*(int*)((IntPtr)c + 8) - *(int*)c) / 12);
@@ -217,66 +217,66 @@ internal partial class Module1
         return result;
     }
 
-    internal unsafe static void DeallocateBlock(std.qm* c, Ghoul2.Frame_s* _Ptr, uint count)
+    internal unsafe static void DeallocateBlock(std.FrameVector.allocator_type* c, Ghoul2.Frame_s* _Ptr, uint count)
     {
         delete((void*)_Ptr);
     }
 
-    internal unsafe static std.qs._Node** GetLeftLink(std.qs._Node* _Pnode)
+    internal unsafe static std.BoneMap._Node** GetLeftLink(std.BoneMap._Node* _Pnode)
     {
-        return (std.qs._Node**)_Pnode;
+        return (std.BoneMap._Node**)_Pnode;
     }
 
-    internal unsafe static std.qj* GetNodeValueRef(std.qs._Node* _Pnode)
+    internal unsafe static std.BoneMap.value_type* GetNodeValueRef(std.BoneMap._Node* _Pnode)
     {
-        return (std.qj*)((IntPtr)_Pnode + 12);
+        return (std.BoneMap.value_type*)((IntPtr)_Pnode + 12);
     }
 
     [SpecialName]
-    internal unsafe static std.qp* AssignSelfAllocator(std.qp* c, std.qp* other)
+    internal unsafe static std.BoneMap.allocator_type* AssignSelfAllocator(std.BoneMap.allocator_type* c, std.BoneMap.allocator_type* other)
     {
         return c;
     }
 
-    internal unsafe static void DeallocateNode(std.qv* c, std.qs._Node* _Ptr, uint count)
+    internal unsafe static void DeallocateNode(std.BoneMap._Node_allocator* c, std.BoneMap._Node* _Ptr, uint count)
     {
         delete((void*)_Ptr);
     }
 
-    internal unsafe static std.pv* InitPairNodeLink(std.pv* _Ptr, std.qs._Node* _Pnode, std.qt* _Plist)
+    internal unsafe static std.BoneMap.const_iterator* InitPairNodeLink(std.BoneMap.const_iterator* _Ptr, std.BoneMap._Node* _Pnode, std.BoneMap._Tree_val* _Plist)
     {
         *(int*)((byte*)_Ptr) = (int)_Pnode;
         return _Ptr;
     }
 
-    internal unsafe static std.pv* ResetPairIterator(std.pv* c)
+    internal unsafe static std.BoneMap.const_iterator* ResetPairIterator(std.BoneMap.const_iterator* c)
     {
-        ReleaseNodeIterator((std.qu*)c);
+        ReleaseNodeIterator((std.BoneMap._Tree_unchecked_const_iterator*)c);
         return c;
     }
 
-    internal unsafe static std.qu* InitEmptyIterator(std.qu* c)
+    internal unsafe static std.BoneMap._Tree_unchecked_const_iterator* InitEmptyIterator(std.BoneMap._Tree_unchecked_const_iterator* c)
     {
         *(int*)c = 0;
         return c;
     }
 
-    internal unsafe static std.pq* InitIteratorFromFrame(std.pq* _Ptr, Ghoul2.Frame_s* _Parg, std._Container_base0* _Pvector)
+    internal unsafe static std.FrameVector.const_iterator* InitIteratorFromFrame(std.FrameVector.const_iterator* _Ptr, Ghoul2.Frame_s* _Parg, std._Container_base0* _Pvector)
     {
         *(int*)((byte*)_Ptr) = (int)_Parg;
         return _Ptr;
     }
 
-    internal unsafe static Ghoul2.Frame_s* GetFrameValue(std.pq* c)
+    internal unsafe static Ghoul2.Frame_s* GetFrameValue(std.FrameVector.const_iterator* c)
     {
         return (Ghoul2.Frame_s*)(*(int*)c);
     }
 
-    internal unsafe static void NoOpIteratorAssign(std.pq* c, std.pq* other)
+    internal unsafe static void NoOpIteratorAssign(std.FrameVector.const_iterator* c, std.FrameVector.const_iterator* other)
     {
     }
 
-    internal unsafe static int GetStringBufState(std.ql* c, int _Mode)
+    internal unsafe static int GetStringBufState(std.basic_stringbuf* c, int _Mode)
     {
         int flags = 0;
         if ((_Mode & 1) == 0)
@@ -298,7 +298,7 @@ internal partial class Module1
         return flags;
     }
 
-    internal unsafe static void InitStreamState(std.ek* c, std.el* _Strbuf, [MarshalAs(UnmanagedType.U1)] bool _Isstd)
+    internal unsafe static void InitStreamState(std.basic_ios* c, std.basic_streambuf* _Strbuf, [MarshalAs(UnmanagedType.U1)] bool _Isstd)
     {
         Module1.InitIosBase((std.ios_base*)c);
         *(int*)((IntPtr)c + 56) = (int)_Strbuf;
@@ -315,57 +315,57 @@ internal partial class Module1
         }
     }
 
-    internal unsafe static uint GetMaxAllocation(std.qm* c)
+    internal unsafe static uint GetMaxAllocation(std.FrameVector.allocator_type* c)
     {
         return 357913941u;
     }
 
-    internal unsafe static std.qs._Node** GetRootLink(std.qh* c)
+    internal unsafe static std.BoneMap._Node** GetRootLink(std.BoneMap._Tree* c)
     {
-        return (std.qs._Node**)(*(int*)((IntPtr)c + 4) + 4);
+        return (std.BoneMap._Node**)(*(int*)((IntPtr)c + 4) + 4);
     }
 
-    internal unsafe static sbyte* GetColorFlag(std.qs._Node* _Pnode)
+    internal unsafe static sbyte* GetColorFlag(std.BoneMap._Node* _Pnode)
     {
         return (sbyte*)((IntPtr)_Pnode + 32);
     }
 
-    internal unsafe static sbyte* GetIsNilFlag(std.qs._Node* _Pnode)
+    internal unsafe static sbyte* GetIsNilFlag(std.BoneMap._Node* _Pnode)
     {
         return (sbyte*)((IntPtr)_Pnode + 33);
     }
 
-    internal unsafe static std.qs._Node** GetParentLink(std.qs._Node* _Pnode)
+    internal unsafe static std.BoneMap._Node** GetParentLink(std.BoneMap._Node* _Pnode)
     {
-        return (std.qs._Node**)((IntPtr)_Pnode + 4);
+        return (std.BoneMap._Node**)((IntPtr)_Pnode + 4);
     }
 
-    internal unsafe static std.qs._Node** GetRightLink(std.qs._Node* _Pnode)
+    internal unsafe static std.BoneMap._Node** GetRightLink(std.BoneMap._Node* _Pnode)
     {
-        return (std.qs._Node**)((IntPtr)_Pnode + 8);
+        return (std.BoneMap._Node**)((IntPtr)_Pnode + 8);
     }
 
-    internal unsafe static std.qs* InitFromComparer(std.qs* _Ptr, std.px* _Parg, std.qp* _Al)
+    internal unsafe static std.BoneMap._Tree_nod* InitFromComparer(std.BoneMap._Tree_nod* _Ptr, std.BoneLess* _Parg, std.BoneMap.allocator_type* _Al)
     {
-        std.px arg = *_Parg;
+        std.BoneLess arg = *_Parg;
         return _Ptr;
     }
 
-    internal unsafe static std.qu* InitIteratorToNode(std.qu* _Ptr, std.qs._Node* _Pnode, std.qt* _Plist)
+    internal unsafe static std.BoneMap._Tree_unchecked_const_iterator* InitIteratorToNode(std.BoneMap._Tree_unchecked_const_iterator* _Ptr, std.BoneMap._Node* _Pnode, std.BoneMap._Tree_val* _Plist)
     {
         *(int*)((byte*)_Ptr) = (int)_Pnode;
         return _Ptr;
     }
 
-    internal unsafe static void FreeTree(std.qh* c, std.qs._Node* _Rootnode)
+    internal unsafe static void FreeTree(std.BoneMap._Tree* c, std.BoneMap._Node* _Rootnode)
     {
-        std.qs._Node* node = _Rootnode;
+        std.BoneMap._Node* node = _Rootnode;
         if (*(sbyte*)((IntPtr)_Rootnode + 33) == 0)
         {
             do
             {
-                Module1.FreeTree(c, (std.qs._Node*)(*(int*)((IntPtr)node + 8)));
-                node = (std.qs._Node*)(*(int*)node);
+                Module1.FreeTree(c, (std.BoneMap._Node*)(*(int*)((IntPtr)node + 8)));
+                node = (std.BoneMap._Node*)(*(int*)node);
                 delete((void*)_Rootnode);
                 _Rootnode = node;
             }
@@ -373,46 +373,46 @@ internal partial class Module1
         }
     }
 
-    internal unsafe static std.qs._Node** GetRightmostLink(std.qh* c)
+    internal unsafe static std.BoneMap._Node** GetRightmostLink(std.BoneMap._Tree* c)
     {
-        return (std.qs._Node**)(*(int*)((IntPtr)c + 4) + 8);
+        return (std.BoneMap._Node**)(*(int*)((IntPtr)c + 4) + 8);
     }
 
-    internal unsafe static std.qw* GetIdentityComparer(std.qw* c, std.px _Parg)
+    internal unsafe static std.BoneMap._Tmap_traits* GetIdentityComparer(std.BoneMap._Tmap_traits* c, std.BoneLess _Parg)
     {
         return c;
     }
 
-    internal unsafe static std.qy* InsertValue(std.qh* c, std.qy* _Ptr, std.qx* _Val)
+    internal unsafe static std.BoneMap._Pairib* InsertValue(std.BoneMap._Tree* c, std.BoneMap._Pairib* _Ptr, std.BonePair* _Val)
     {
-        Module1.InsertNode(c, _Ptr, Module1.CreateNode((std.qt*)c, _Val), false);
+        Module1.InsertNode(c, _Ptr, Module1.CreateNode((std.BoneMap._Tree_val*)c, _Val), false);
         return _Ptr;
     }
 
-    internal unsafe static std.pz* InsertAtPosition(std.qg* c, std.pz* _Ptr, std.pq where, Ghoul2.Frame_s* _Val)
+    internal unsafe static std.FrameVector.iterator* InsertAtPosition(std.FrameVector* c, std.FrameVector.iterator* _Ptr, std.FrameVector.const_iterator where, Ghoul2.Frame_s* _Val)
     {
         Module1.InsertFrameAt(c, _Ptr, where, _Val);
         return _Ptr;
     }
 
-    internal unsafe static void FillRange(Ghoul2.Frame_s* _First, uint _Count, Ghoul2.Frame_s* _Pval, std.qm* _Al)
+    internal unsafe static void FillRange(Ghoul2.Frame_s* _First, uint _Count, Ghoul2.Frame_s* _Pval, std.FrameVector.allocator_type* _Al)
     {
         std._Nonscalar_ptr_iterator_tag iteratorTag = default(std._Nonscalar_ptr_iterator_tag);
         Module1.FillRangeWithTag(_First, _Count, _Pval, _Al, null, iteratorTag);
     }
 
-    internal unsafe static mdxaCompQuatBone_t* CastValuePointer(std.qj* _Val)
+    internal unsafe static mdxaCompQuatBone_t* CastValuePointer(std.BoneMap.value_type* _Val)
     {
         return (mdxaCompQuatBone_t*)_Val;
     }
 
-    internal unsafe static Ghoul2.Frame_s* MoveFrames(std.qg* c, Ghoul2.Frame_s* _First, Ghoul2.Frame_s* _Last, Ghoul2.Frame_s* _Ptr)
+    internal unsafe static Ghoul2.Frame_s* MoveFrames(std.FrameVector* c, Ghoul2.Frame_s* _First, Ghoul2.Frame_s* _Last, Ghoul2.Frame_s* _Ptr)
     {
         std._Nonscalar_ptr_iterator_tag iteratorTag = default(std._Nonscalar_ptr_iterator_tag);
-        return Module1.CopyRangeWithTag(_First, _Last, _Ptr, (std.qm*)((IntPtr)c + 12), null, iteratorTag);
+        return Module1.CopyRangeWithTag(_First, _Last, _Ptr, (std.FrameVector.allocator_type*)((IntPtr)c + 12), null, iteratorTag);
     }
 
-    internal unsafe static void DestroyRange(Ghoul2.Frame_s* _First, Ghoul2.Frame_s* _Last, std.qm* _Al)
+    internal unsafe static void DestroyRange(Ghoul2.Frame_s* _First, Ghoul2.Frame_s* _Last, std.FrameVector.allocator_type* _Al)
     {
     }
 
@@ -423,21 +423,21 @@ internal partial class Module1
         *_Right = temp;
     }
 
-    internal unsafe static std.qj* GetSelfValue(std.qj* _Val)
+    internal unsafe static std.BoneMap.value_type* GetSelfValue(std.BoneMap.value_type* _Val)
     {
         return _Val;
     }
 
-    internal unsafe static void DestroyElement(std.qp* _Alval, std.qj* _Pdest)
+    internal unsafe static void DestroyElement(std.BoneMap.allocator_type* _Alval, std.BoneMap.value_type* _Pdest)
     {
     }
 
-    internal unsafe static std.qv* GetSelfNode(std.qv* _Ptr, std.qp* _Al)
+    internal unsafe static std.BoneMap._Node_allocator* GetSelfNode(std.BoneMap._Node_allocator* _Ptr, std.BoneMap.allocator_type* _Al)
     {
         return _Ptr;
     }
 
-    internal unsafe static std.du* AssignCString(std.du* _Ptr, sbyte* _Str)
+    internal unsafe static std.basic_string* AssignCString(std.basic_string* _Ptr, sbyte* _Str)
     {
         sbyte* end = _Str;
         if (*_Str != 0)
@@ -452,11 +452,11 @@ internal partial class Module1
         return Module1.CopyCString(_Ptr, _Str, (uint)count);
     }
 
-    internal unsafe static void DestroyValue(std.qp* _Alval, std.qj* _Ptr)
+    internal unsafe static void DestroyValue(std.BoneMap.allocator_type* _Alval, std.BoneMap.value_type* _Ptr)
     {
     }
 
-    internal unsafe static std.du* CopyCString(std.du* _Ptr, sbyte* _Str)
+    internal unsafe static std.basic_string* CopyCString(std.basic_string* _Ptr, sbyte* _Str)
     {
         sbyte* end = _Str;
         if (*_Str != 0)
@@ -471,24 +471,24 @@ internal partial class Module1
         return Module1.CopyCString(_Ptr, _Str, (uint)count);
     }
 
-    internal unsafe static std.qi* ClearIterator(std.qi* c)
+    internal unsafe static std.BoneMap.iterator* ClearIterator(std.BoneMap.iterator* c)
     {
-        Module1.ReleaseNodeIterator((std.qu*)c);
+        Module1.ReleaseNodeIterator((std.BoneMap._Tree_unchecked_const_iterator*)c);
         return c;
     }
 
-    internal unsafe static uint GetMaxNodeCount(std.qh* c)
+    internal unsafe static uint GetMaxNodeCount(std.BoneMap._Tree* c)
     {
         return 214748364u;
     }
 
-    internal unsafe static std.pv* ClearPairIterator(std.pv* c)
+    internal unsafe static std.BoneMap.const_iterator* ClearPairIterator(std.BoneMap.const_iterator* c)
     {
-        Module1.ReleaseNodeIterator((std.qu*)c);
+        Module1.ReleaseNodeIterator((std.BoneMap._Tree_unchecked_const_iterator*)c);
         return c;
     }
 
-    internal unsafe static uint GetMaxElementCount(std.qp* c)
+    internal unsafe static uint GetMaxElementCount(std.BoneMap.allocator_type* c)
     {
         return 214748364u;
     }
@@ -518,7 +518,7 @@ internal partial class Module1
         return _Arg;
     }
 
-    internal unsafe static std.qx* PassThroughValue(std.qx* _Arg)
+    internal unsafe static std.BonePair* PassThroughValue(std.BonePair* _Arg)
     {
         return _Arg;
     }
@@ -548,13 +548,13 @@ internal partial class Module1
         Module1.StateFieldE = 0;
     }
 
-    internal unsafe static Ghoul2.Frame_s* CopyRange(Ghoul2.Frame_s* _First, Ghoul2.Frame_s* _Last, Ghoul2.Frame_s* _Dest, std.qm* _Al)
+    internal unsafe static Ghoul2.Frame_s* CopyRange(Ghoul2.Frame_s* _First, Ghoul2.Frame_s* _Last, Ghoul2.Frame_s* _Dest, std.FrameVector.allocator_type* _Al)
     {
         std._Nonscalar_ptr_iterator_tag iteratorTag = default(std._Nonscalar_ptr_iterator_tag);
         return Module1.CopyRangeWithTag(_First, _Last, _Dest, _Al, null, iteratorTag);
     }
 
-    internal unsafe static void DestroyRangeWithTag(Ghoul2.Frame_s* _First, Ghoul2.Frame_s* _Last, std.qm* _Al, std._Nonscalar_ptr_iterator_tag tag)
+    internal unsafe static void DestroyRangeWithTag(Ghoul2.Frame_s* _First, Ghoul2.Frame_s* _Last, std.FrameVector.allocator_type* _Al, std._Nonscalar_ptr_iterator_tag tag)
     {
     }
 
@@ -563,11 +563,11 @@ internal partial class Module1
         return _Arg;
     }
 
-    internal unsafe static void DestroyPointer(std.qj* _Ptr)
+    internal unsafe static void DestroyPointer(std.BoneMap.value_type* _Ptr)
     {
     }
 
-    internal unsafe static std.qi* PassThroughIterator(std.qi* _Arg)
+    internal unsafe static std.BoneMap.iterator* PassThroughIterator(std.BoneMap.iterator* _Arg)
     {
         return _Arg;
     }
@@ -577,13 +577,13 @@ internal partial class Module1
         return _Arg;
     }
 
-    internal unsafe static std.pz* OffsetIteratorBack(std.pz* c, int _Off)
+    internal unsafe static std.FrameVector.iterator* OffsetIteratorBack(std.FrameVector.iterator* c, int _Off)
     {
         *(int*)c = *(int*)c + _Off * -12;
         return c;
     }
 
-    internal unsafe static void DeallocateFrame(std.qm* _Alval, Ghoul2.Frame_s* _Pdest)
+    internal unsafe static void DeallocateFrame(std.FrameVector.allocator_type* _Alval, Ghoul2.Frame_s* _Pdest)
     {
     }
 
@@ -592,7 +592,7 @@ internal partial class Module1
         return _Arg;
     }
 
-    internal unsafe static std.qi* PassThroughIteratorB(std.qi* _Arg)
+    internal unsafe static std.BoneMap.iterator* PassThroughIteratorB(std.BoneMap.iterator* _Arg)
     {
         return _Arg;
     }
@@ -602,15 +602,15 @@ internal partial class Module1
         return _Arg;
     }
 
-    internal unsafe static void NoOpRangeCopy(std.qg* c, Ghoul2.Frame_s* first, Ghoul2.Frame_s* last)
+    internal unsafe static void NoOpRangeCopy(std.FrameVector* c, Ghoul2.Frame_s* first, Ghoul2.Frame_s* last)
     {
     }
 
-    internal unsafe static void DeallocateAt(std.qm* c, Ghoul2.Frame_s* _Ptr)
+    internal unsafe static void DeallocateAt(std.FrameVector.allocator_type* c, Ghoul2.Frame_s* _Ptr)
     {
     }
 
-    internal unsafe static std.random_access_iterator_tag* GetRandomAccessTag(std.random_access_iterator_tag* _Ptr, std.pz* _Arg)
+    internal unsafe static std.random_access_iterator_tag* GetRandomAccessTag(std.random_access_iterator_tag* _Ptr, std.FrameVector.iterator* _Arg)
     {
         return _Ptr;
     }
@@ -620,7 +620,7 @@ internal partial class Module1
         Module1.RotateRange(_First, _Mid, _Last, null, null);
     }
 
-    internal unsafe static void AdvanceIterator(std.pz* _Where, int _Off)
+    internal unsafe static void AdvanceIterator(std.FrameVector.iterator* _Where, int _Off)
     {
         *(int*)_Where = *(int*)_Where + _Off * 12;
     }
@@ -634,7 +634,7 @@ internal partial class Module1
     {
     }
 
-    internal unsafe static Ghoul2.Frame_s* GetFrameAtIterator(std.pz* c)
+    internal unsafe static Ghoul2.Frame_s* GetFrameAtIterator(std.FrameVector.iterator* c)
     {
         return (Ghoul2.Frame_s*)(*(int*)c);
     }
@@ -644,17 +644,17 @@ internal partial class Module1
         return null;
     }
 
-    internal unsafe static void AdvanceRandomAccess(std.pz* _Where, int _Off, std.random_access_iterator_tag tag)
+    internal unsafe static void AdvanceRandomAccess(std.FrameVector.iterator* _Where, int _Off, std.random_access_iterator_tag tag)
     {
         *(int*)_Where = *(int*)_Where + _Off * 12;
     }
 
-    internal unsafe static int GetIteratorDistance(std.pz* c, std.pq* _Right)
+    internal unsafe static int GetIteratorDistance(std.FrameVector.iterator* c, std.FrameVector.const_iterator* _Right)
     {
         return (*(int*)c - *(int*)_Right) / 12;
     }
 
-    internal unsafe static int GetPairIteratorDistance(std.pq* c, std.pq* _Right)
+    internal unsafe static int GetPairIteratorDistance(std.FrameVector.const_iterator* c, std.FrameVector.const_iterator* _Right)
     {
         return (*(int*)c - *(int*)_Right) / 12;
     }
@@ -787,25 +787,25 @@ internal partial class Module1
 
     internal unsafe static void AddAnimEntry(Ghoul2.AnimConfig* c, AnimEntry_s* _Parg)
     {
-        Module1.AssignAnimEntry(Module1.GetAnimEntrySlot((std.rw*)((IntPtr)c + 8), (std.du*)_Parg), _Parg);
+        Module1.AssignAnimEntry(Module1.GetAnimEntrySlot((std.AnimEntryMap*)((IntPtr)c + 8), (std.basic_string*)_Parg), _Parg);
     }
 
-    internal unsafe static void ClearAnimEntries(std.rw* c)
+    internal unsafe static void ClearAnimEntries(std.AnimEntryMap* c)
     {
-        Module1.ClearMap((std.rx*)c);
+        Module1.ClearMap((std.AnimEntryMap._Tree*)c);
     }
 
-    internal unsafe static AnimEntry_s* FindAnimEntry(Ghoul2.AnimConfig* c, std.du* _Keyval)
+    internal unsafe static AnimEntry_s* FindAnimEntry(Ghoul2.AnimConfig* c, std.basic_string* _Keyval)
     {
-        return Module1.GetAnimEntrySlot((std.rw*)((IntPtr)c + 8), _Keyval);
+        return Module1.GetAnimEntrySlot((std.AnimEntryMap*)((IntPtr)c + 8), _Keyval);
     }
 
-    internal unsafe static std.ba* GetAnimNames(Ghoul2.AnimConfig* c)
+    internal unsafe static std.StringVector* GetAnimNames(Ghoul2.AnimConfig* c)
     {
-        return (std.ba*)((IntPtr)c + 24);
+        return (std.StringVector*)((IntPtr)c + 24);
     }
 
-    internal unsafe static std.du* AppendCString(std.du* _Ptr, sbyte* _Ptssx)
+    internal unsafe static std.basic_string* AppendCString(std.basic_string* _Ptr, sbyte* _Ptssx)
     {
         sbyte* end = _Ptssx;
         if (*_Ptssx != 0)
@@ -820,7 +820,7 @@ internal partial class Module1
         return Module1.AppendString(_Ptr, _Ptssx, (uint)count);
     }
 
-    internal unsafe static uint FindLastOfChars(std.du* c, sbyte* _Ptr, uint _Off)
+    internal unsafe static uint FindLastOfChars(std.basic_string* c, sbyte* _Ptr, uint _Off)
     {
         sbyte* end = _Ptr;
         if (*_Ptr != 0)
@@ -835,7 +835,7 @@ internal partial class Module1
         return Module1.FindLastOfChars(c, _Ptr, _Off, (uint)length);
     }
 
-    internal unsafe static int CompareStrings(std.du* c, std.du* _Right)
+    internal unsafe static int CompareStrings(std.basic_string* c, std.basic_string* _Right)
     {
         sbyte* text;
         uint length = (uint)(*(int*)((IntPtr)_Right + 16));
@@ -850,13 +850,13 @@ internal partial class Module1
         return Module1.CompareStrings(c, 0u, (uint)(*(int*)((IntPtr)c + 16)), text, length);
     }
 
-    internal unsafe static std.ry* GetHeadIterator(std.rx* c, std.ry* _Pnode)
+    internal unsafe static std.AnimEntryMap.iterator* GetHeadIterator(std.AnimEntryMap._Tree* c, std.AnimEntryMap.iterator* _Pnode)
     {
         *(int*)_Pnode = *(int*)((IntPtr)c + 4);
         return _Pnode;
     }
 
-    internal unsafe static void InsertStringElement(std.ba* c, std.du* _Val)
+    internal unsafe static void InsertStringElement(std.StringVector* c, std.basic_string* _Val)
     {
         uint last = (uint)(*(int*)((IntPtr)c + 4));
         bool isInside = !((uint)_Val >= last) && !((uint)(*(int*)c) > (uint)_Val);
@@ -867,8 +867,8 @@ internal partial class Module1
             {
                 Module1.GrowStringVector(c, 1u);
             }
-            std.du* source = (std.du*)(index * 28 + *(int*)c);
-            std.du* target = (std.du*)(*(int*)((IntPtr)c + 4));
+            std.basic_string* source = (std.basic_string*)(index * 28 + *(int*)c);
+            std.basic_string* target = (std.basic_string*)(*(int*)((IntPtr)c + 4));
             bool constructed = false;
             try
             {
@@ -897,7 +897,7 @@ internal partial class Module1
                 Module1.GrowStringVector(c, 1u);
             }
             void* slot = (void*)(*(int*)((IntPtr)c + 4));
-            std.du* target = (std.du*)slot;
+            std.basic_string* target = (std.basic_string*)slot;
             bool constructed = false;
             try
             {
@@ -906,7 +906,7 @@ internal partial class Module1
                     *(int*)((IntPtr)slot + 20) = 15;
                     *(int*)((IntPtr)slot + 16) = 0;
                     *(sbyte*)slot = 0;
-                    Module1.CopyStringRange((std.du*)slot, _Val, 0u, uint.MaxValue);
+                    Module1.CopyStringRange((std.basic_string*)slot, _Val, 0u, uint.MaxValue);
                 }
                 constructed = true;
             }
@@ -921,7 +921,7 @@ internal partial class Module1
         }
     }
 
-    internal unsafe static void LockFile(std.rz* c)
+    internal unsafe static void LockFile(std.basic_filebuf* c)
     {
         _iobuf* file = (_iobuf*)(*(int*)((IntPtr)c + 84));
         if (file != null)
@@ -930,7 +930,7 @@ internal partial class Module1
         }
     }
 
-    internal unsafe static void UnlockFile(std.rz* c)
+    internal unsafe static void UnlockFile(std.basic_filebuf* c)
     {
         _iobuf* file = (_iobuf*)(*(int*)((IntPtr)c + 84));
         if (file != null)
@@ -939,7 +939,7 @@ internal partial class Module1
         }
     }
 
-    internal unsafe static std.el* SetFileBuffer(std.rz* c, sbyte* _Buffer, long _Count)
+    internal unsafe static std.basic_streambuf* SetFileBuffer(std.basic_filebuf* c, sbyte* _Buffer, long _Count)
     {
         _iobuf* file = (_iobuf*)(*(int*)((IntPtr)c + 84));
         if (file != null)
@@ -955,74 +955,74 @@ internal partial class Module1
             }
             if (setvbuf(file, _Buffer, mode, (uint)_Count) == 0)
             {
-                Module1.AttachFile(c, (_iobuf*)(*(int*)((IntPtr)c + 84)), std.rz._Initfl._Openfl);
-                return (std.el*)((byte*)c);
+                Module1.AttachFile(c, (_iobuf*)(*(int*)((IntPtr)c + 84)), std.basic_filebuf._Initfl._Openfl);
+                return (std.basic_streambuf*)((byte*)c);
             }
         }
         return null;
     }
 
-    internal unsafe static std.ry* InitEmptyIterator(std.ry* c)
+    internal unsafe static std.AnimEntryMap.iterator* InitEmptyIterator(std.AnimEntryMap.iterator* c)
     {
         *(int*)c = 0;
         return c;
     }
 
-    internal unsafe static std.sa* GetIteratorValue(std.ry* c)
+    internal unsafe static std.AnimEntryMap.value_type* GetIteratorValue(std.AnimEntryMap.iterator* c)
     {
-        return (std.sa*)(*(int*)c + 12);
+        return (std.AnimEntryMap.value_type*)(*(int*)c + 12);
     }
 
-    internal unsafe static std.ry* ResetIteratorList(std.ry* _Ptr)
+    internal unsafe static std.AnimEntryMap.iterator* ResetIteratorList(std.AnimEntryMap.iterator* _Ptr)
     {
-        Module1.ReleaseNodeIterator((std.sh*)_Ptr);
+        Module1.ReleaseNodeIterator((std.AnimEntryMap._Tree_unchecked_const_iterator*)_Ptr);
         return _Ptr;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal unsafe static bool IsNotEqual(std.ro* c, std.ro* _Right)
+    internal unsafe static bool IsNotEqual(std.AnimEntryMap.const_iterator* c, std.AnimEntryMap.const_iterator* _Right)
     {
         return *(int*)c != *(int*)_Right;
     }
 
-    internal unsafe static std.ry* FindStringKey(std.rx* c, std.ry* _Pnode, std.du* _Keyval)
+    internal unsafe static std.AnimEntryMap.iterator* FindStringKey(std.AnimEntryMap._Tree* c, std.AnimEntryMap.iterator* _Pnode, std.basic_string* _Keyval)
     {
         *(int*)_Pnode = (int)Module1.FindLowerBoundString(c, _Keyval);
         return _Pnode;
     }
 
-    internal unsafe static std.sf._Node** GetLeftmostLink(std.rx* c)
+    internal unsafe static std.AnimEntryMap._Node** GetLeftmostLink(std.AnimEntryMap._Tree* c)
     {
-        return (std.sf._Node**)(*(int*)((IntPtr)c + 4));
+        return (std.AnimEntryMap._Node**)(*(int*)((IntPtr)c + 4));
     }
 
-    internal unsafe static std.sf._Node** GetRightmostLink(std.rx* c)
+    internal unsafe static std.AnimEntryMap._Node** GetRightmostLink(std.AnimEntryMap._Tree* c)
     {
-        return (std.sf._Node**)(*(int*)((IntPtr)c + 4) + 8);
+        return (std.AnimEntryMap._Node**)(*(int*)((IntPtr)c + 4) + 8);
     }
 
-    internal unsafe static std.sf._Node** GetRootLink(std.rx* c)
+    internal unsafe static std.AnimEntryMap._Node** GetRootLink(std.AnimEntryMap._Tree* c)
     {
-        return (std.sf._Node**)(*(int*)((IntPtr)c + 4) + 4);
+        return (std.AnimEntryMap._Node**)(*(int*)((IntPtr)c + 4) + 4);
     }
 
-    internal unsafe static void FreeMapHead(std.sg* c)
+    internal unsafe static void FreeMapHead(std.AnimEntryMap._Tree_val* c)
     {
         delete((void*)(*(int*)((IntPtr)c + 4)));
     }
 
-    internal unsafe static std.du* GetNodeKey(std.sf._Node* _Pnode)
+    internal unsafe static std.basic_string* GetNodeKey(std.AnimEntryMap._Node* _Pnode)
     {
-        return (std.du*)((IntPtr)_Pnode + 12);
+        return (std.basic_string*)((IntPtr)_Pnode + 12);
     }
 
-    internal unsafe static std.sc* GetSelfAllocator(std.sc* c)
+    internal unsafe static std.AnimEntryMap.allocator_type* GetSelfAllocator(std.AnimEntryMap.allocator_type* c)
     {
         return c;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal unsafe static bool IsLessString(std.rp* c, std.du* _Left, std.du* _Right)
+    internal unsafe static bool IsLessString(std.StringLess* c, std.basic_string* _Left, std.basic_string* _Right)
     {
         sbyte* text;
         uint length = (uint)(*(int*)((IntPtr)_Right + 16));
@@ -1037,9 +1037,9 @@ internal partial class Module1
         return Module1.CompareStrings(_Left, 0u, (uint)(*(int*)((IntPtr)_Left + 16)), text, length) < 0;
     }
 
-    internal unsafe static std.rz* CloseFile(std.rz* c)
+    internal unsafe static std.basic_filebuf* CloseFile(std.basic_filebuf* c)
     {
-        std.rz* result = c;
+        std.basic_filebuf* result = c;
         if (*(int*)((IntPtr)c + 84) == 0)
         {
             result = null;
@@ -1057,19 +1057,19 @@ internal partial class Module1
         }
         *(sbyte*)((IntPtr)c + 80) = 0;
         *(sbyte*)((IntPtr)c + 73) = 0;
-        Module1.ResetStreamPointers((std.el*)c);
+        Module1.ResetStreamPointers((std.basic_streambuf*)c);
         *(int*)((IntPtr)c + 84) = 0;
         *(int*)((IntPtr)c + 76) = Module1.InitialConversionState;
         *(int*)((IntPtr)c + 68) = 0;
         return result;
     }
 
-    internal unsafe static void AttachFile(std.rz* c, _iobuf* _File, std.rz._Initfl _Which)
+    internal unsafe static void AttachFile(std.basic_filebuf* c, _iobuf* _File, std.basic_filebuf._Initfl _Which)
     {
-        int closeOnExit = (_Which == std.rz._Initfl._Openfl) ? 1 : 0;
+        int closeOnExit = (_Which == std.basic_filebuf._Initfl._Openfl) ? 1 : 0;
         *(sbyte*)((IntPtr)c + 80) = (sbyte)closeOnExit;
         *(sbyte*)((IntPtr)c + 73) = 0;
-        Module1.ResetStreamPointers((std.el*)c);
+        Module1.ResetStreamPointers((std.basic_streambuf*)c);
         if (_File != null)
         {
             sbyte** bufferBase = (sbyte**)((IntPtr)_File + 8);
@@ -1086,41 +1086,41 @@ internal partial class Module1
         *(int*)((IntPtr)c + 68) = 0;
     }
 
-    internal unsafe static std.ry* InitWithNodeIter(std.ry* c, std.sf._Node* _Pnode, std.sg* _Plist)
+    internal unsafe static std.AnimEntryMap.iterator* InitWithNodeIter(std.AnimEntryMap.iterator* c, std.AnimEntryMap._Node* _Pnode, std.AnimEntryMap._Tree_val* _Plist)
     {
         *(int*)((byte*)c) = (int)_Pnode;
         return c;
     }
 
-    internal unsafe static std.sa* GetIteratorValueAlt(std.ry* c)
+    internal unsafe static std.AnimEntryMap.value_type* GetIteratorValueAlt(std.AnimEntryMap.iterator* c)
     {
-        return (std.sa*)(*(int*)c + 12);
+        return (std.AnimEntryMap.value_type*)(*(int*)c + 12);
     }
 
-    internal unsafe static std.ro* InitEmptyConstIterator(std.ro* c)
+    internal unsafe static std.AnimEntryMap.const_iterator* InitEmptyConstIterator(std.AnimEntryMap.const_iterator* c)
     {
         *(int*)c = 0;
         return c;
     }
 
-    internal unsafe static std.ro* ResetConstIterator(std.ro* _Ptr)
+    internal unsafe static std.AnimEntryMap.const_iterator* ResetConstIterator(std.AnimEntryMap.const_iterator* _Ptr)
     {
-        Module1.ReleaseNodeIterator((std.sh*)_Ptr);
+        Module1.ReleaseNodeIterator((std.AnimEntryMap._Tree_unchecked_const_iterator*)_Ptr);
         return _Ptr;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal unsafe static bool IsEqualConstIterator(std.ro* c, std.ro* _Right)
+    internal unsafe static bool IsEqualConstIterator(std.AnimEntryMap.const_iterator* c, std.AnimEntryMap.const_iterator* _Right)
     {
         return *(int*)c == *(int*)_Right;
     }
 
-    internal unsafe static std.sf._Node* GetIteratorNode(std.sh* c)
+    internal unsafe static std.AnimEntryMap._Node* GetIteratorNode(std.AnimEntryMap._Tree_unchecked_const_iterator* c)
     {
-        return (std.sf._Node*)(*(int*)c);
+        return (std.AnimEntryMap._Node*)(*(int*)c);
     }
 
-    internal unsafe static std.jl* InitInputIterator(std.jl* _Ptr, std.el* _Sb)
+    internal unsafe static std.istreambuf_iterator* InitInputIterator(std.istreambuf_iterator* _Ptr, std.basic_streambuf* _Sb)
     {
         *(int*)((byte*)_Ptr) = (int)_Sb;
         int isNull;
@@ -1136,7 +1136,7 @@ internal partial class Module1
         return _Ptr;
     }
 
-    internal unsafe static std.es* InitFpos(std.es* c, int _State, long _Fileposition)
+    internal unsafe static std.fpos* InitFpos(std.fpos* c, int _State, long _Fileposition)
     {
         *(long*)((byte*)c) = 0L;
         *(long*)((IntPtr)c + 8) = _Fileposition;
@@ -1144,17 +1144,17 @@ internal partial class Module1
         return c;
     }
 
-    internal unsafe static int GetFposState(std.es* c)
+    internal unsafe static int GetFposState(std.fpos* c)
     {
         return *(int*)((IntPtr)c + 16);
     }
 
-    internal unsafe static long GetFposOffset(std.es* c)
+    internal unsafe static long GetFposOffset(std.fpos* c)
     {
         return *(long*)((IntPtr)c + 8);
     }
 
-    internal unsafe static void SetStreamPointers(std.el* c, sbyte** _Gf, sbyte** _Gn, int* _Gc, sbyte** _Pf, sbyte** _Pn, int* _Pc)
+    internal unsafe static void SetStreamPointers(std.basic_streambuf* c, sbyte** _Gf, sbyte** _Gn, int* _Gc, sbyte** _Pf, sbyte** _Pn, int* _Pc)
     {
         *(int*)((IntPtr)c + 16) = (int)_Gf;
         *(int*)((IntPtr)c + 20) = (int)_Pf;
@@ -1164,33 +1164,33 @@ internal partial class Module1
         *(int*)((IntPtr)c + 52) = (int)_Pc;
     }
 
-    internal unsafe static sbyte* GetIsNilFlag(std.sf._Node* _Pnode)
+    internal unsafe static sbyte* GetIsNilFlag(std.AnimEntryMap._Node* _Pnode)
     {
         return (sbyte*)((IntPtr)_Pnode + 113);
     }
 
-    internal unsafe static std.sf._Node** GetLeftLink(std.sf._Node* _Pnode)
+    internal unsafe static std.AnimEntryMap._Node** GetLeftLink(std.AnimEntryMap._Node* _Pnode)
     {
-        return (std.sf._Node**)_Pnode;
+        return (std.AnimEntryMap._Node**)_Pnode;
     }
 
-    internal unsafe static std.sf._Node** GetParentLink(std.sf._Node* _Pnode)
+    internal unsafe static std.AnimEntryMap._Node** GetParentLink(std.AnimEntryMap._Node* _Pnode)
     {
-        return (std.sf._Node**)((IntPtr)_Pnode + 4);
+        return (std.AnimEntryMap._Node**)((IntPtr)_Pnode + 4);
     }
 
-    internal unsafe static std.sf._Node** GetRightLink(std.sf._Node* _Pnode)
+    internal unsafe static std.AnimEntryMap._Node** GetRightLink(std.AnimEntryMap._Node* _Pnode)
     {
-        return (std.sf._Node**)((IntPtr)_Pnode + 8);
+        return (std.AnimEntryMap._Node**)((IntPtr)_Pnode + 8);
     }
 
-    internal unsafe static std.sa* GetNodeValueView(std.sf._Node* _Pnode)
+    internal unsafe static std.AnimEntryMap.value_type* GetNodeValueView(std.AnimEntryMap._Node* _Pnode)
     {
-        return (std.sa*)((IntPtr)_Pnode + 12);
+        return (std.AnimEntryMap.value_type*)((IntPtr)_Pnode + 12);
     }
 
     [SpecialName]
-    internal unsafe static std.sc* AssignSelfAllocator(std.sc* c, std.sc* other)
+    internal unsafe static std.AnimEntryMap.allocator_type* AssignSelfAllocator(std.AnimEntryMap.allocator_type* c, std.AnimEntryMap.allocator_type* other)
     {
         return c;
     }

@@ -97,7 +97,7 @@ public unsafe class MergeTests
         Assert.Equal(7, *(int*)((IntPtr)merged + 80));
         for (uint frame = 0u; frame < 7u; frame++)
         {
-            byte* bones = (byte*)(*(int*)GetFrameAt((std.qg*)((IntPtr)merged + 276), frame));
+            byte* bones = (byte*)(*(int*)GetFrameAt((std.FrameVector*)((IntPtr)merged + 276), frame));
             Assert.Equal(new[] { 1, 2, 3, 4, 7, 8, 9 }[frame], bones[0]);
             Assert.Equal(bones[0] + 1, bones[27]);
         }
@@ -164,8 +164,8 @@ public unsafe class MergeTests
             BitConverter.GetBytes((ushort)Math.Round(expected[order[i]] * scale + 32768)).CopyTo(bone, i * 2);
         }
         Ghoul2.GLAFile* gla = Load(WriteSet("version4", 4, 1, new[] { 0 }, "BOTH_POSE\t0\t1\t0\t20\n", null, bone));
-        a.rf matrix;
-        MC_UnCompressQuat(&matrix, (byte*)(*(int*)GetFrameAt((std.qg*)((IntPtr)gla + 276), 0u)));
+        mdxaBone_t matrix;
+        MC_UnCompressQuat(&matrix, (byte*)(*(int*)GetFrameAt((std.FrameVector*)((IntPtr)gla + 276), 0u)));
         float* actual = (float*)&matrix;
         for (int i = 0; i < 12; i++)
         {

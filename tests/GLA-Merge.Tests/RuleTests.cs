@@ -29,7 +29,7 @@ public unsafe class RuleTests
         for (int i = 0; i < anims.Length; i += 4)
         {
             AnimEntry_s* entry = NewEntry((string)anims[i], (int)anims[i + 1], (int)anims[i + 2], (int)anims[i + 3], "");
-            InsertStringElement(GetAnimNames(config), (std.du*)entry);
+            InsertStringElement(GetAnimNames(config), (std.basic_string*)entry);
             AddAnimEntry(config, entry);
         }
         return c;
@@ -38,8 +38,8 @@ public unsafe class RuleTests
     internal static AnimEntry_s* NewEntry(string name, int first, int last, int fps, string rest)
     {
         AnimEntry_s* entry = NewAnimEntry();
-        AssignManaged((std.du*)entry, name);
-        AssignManaged((std.du*)((IntPtr)entry + 44), rest);
+        AssignManaged((std.basic_string*)entry, name);
+        AssignManaged((std.basic_string*)((IntPtr)entry + 44), rest);
         int[] fields = { fps, first, last, 0 };
         for (int i = 0; i < 4; i++)
         {
@@ -48,9 +48,9 @@ public unsafe class RuleTests
         return entry;
     }
 
-    internal static std.du* Text(string text)
+    internal static std.basic_string* Text(string text)
     {
-        std.du* c = NewString();
+        std.basic_string* c = NewString();
         AssignManaged(c, text);
         return c;
     }
@@ -104,15 +104,15 @@ public unsafe class RuleTests
     public void InsertAtPositionMovesTheTailOfAFullVector()
     {
         Ghoul2.GLAFile* gla = Build(1, new[] { 10, 11, 12, 13 });
-        std.qg* frames = (std.qg*)((IntPtr)gla + 276);
+        std.FrameVector* frames = (std.FrameVector*)((IntPtr)gla + 276);
         Assert.Equal(GetCapacity(frames), GetElementCount(frames));
         Ghoul2.Frame_s* frame = (Ghoul2.Frame_s*)@new(12u);
         *(int*)frame = (int)@new(14u);
         *(byte*)(*(int*)frame) = 99;
-        std.pz where, inserted;
+        std.FrameVector.iterator where, inserted;
         GetBeginIterator(frames, &where);
-        OffsetPz(&where, 2);
-        InsertAtPosition(frames, &inserted, *(std.pq*)&where, frame);
+        OffsetFrameIterator(&where, 2);
+        InsertAtPosition(frames, &inserted, *(std.FrameVector.const_iterator*)&where, frame);
         Assert.Equal(new byte[] { 10, 11, 99, 12, 13 }, Enumerable.Range(0, 5).Select(i => *(byte*)(*(int*)GetFrameAt(frames, (uint)i))));
         Assert.Equal((int)GetFrameAt(frames, 2u), *(int*)&inserted);
         ReleaseGLAFile(gla);
@@ -133,16 +133,16 @@ public unsafe class RuleTests
     public void EventsOfOneAnimationAreKeptTogether()
     {
         Ghoul2.AnimEvent* events = NewAnimEvent();
-        std.ba* lines = (std.ba*)@new(16u);
-        InitEmptyVector((std.qo*)lines, null);
+        std.StringVector* lines = (std.StringVector*)@new(16u);
+        InitEmptyVector((std.FrameVector._Vector_val*)lines, null);
         foreach (string line in new[] { "AEV_SOUND\tBOTH_A\t1\ta.wav", "AEV_SOUND  BOTH_B 2 b.wav", "AEV_EFFECT\t\tBOTH_A\t3" })
         {
             InsertStringElement(lines, Text(line));
         }
-        FillAnimEvents(events, lines, (std.ba*)((IntPtr)events + 40));
-        std.tj found;
-        FindStringMapKey((std.th*)((IntPtr)events + 8), &found, Text("BOTH_A"));
-        Assert.Equal("AEV_SOUND\tBOTH_A\t1\ta.wav\nAEV_EFFECT\t\tBOTH_A\t3", ManagedText((std.du*)(*(int*)&found + 40)));
+        FillAnimEvents(events, lines, (std.StringVector*)((IntPtr)events + 40));
+        std.StringMap.iterator found;
+        FindStringMapKey((std.StringMap._Tree*)((IntPtr)events + 8), &found, Text("BOTH_A"));
+        Assert.Equal("AEV_SOUND\tBOTH_A\t1\ta.wav\nAEV_EFFECT\t\tBOTH_A\t3", ManagedText((std.basic_string*)(*(int*)&found + 40)));
         Assert.Equal(2, *(int*)((IntPtr)events + 16));
         Assert.Equal(0, *(int*)((IntPtr)events + 32));
     }
