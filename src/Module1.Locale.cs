@@ -364,7 +364,7 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal unsafe static bool BdNotEqual(bd* c, bd* _Right)
 	{
-		return ((*(int*)c != *(int*)_Right) ? true : false) != false;
+		return *(int*)c != *(int*)_Right;
 	}
 
 	internal unsafe static ostreambuf_iterator* PassThroughOutputIterator(ostreambuf_iterator* c, int e)
@@ -381,7 +381,7 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal unsafe static bool BdEquals(bd* c, bd* _Right)
 	{
-		return (*(int*)c == *(int*)_Right) ? true : false;
+		return *(int*)c == *(int*)_Right;
 	}
 
 	internal unsafe static void NoOpBd(bd* c, bd* e)
@@ -979,7 +979,7 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal unsafe static bool NarrowCharEquals(sbyte* _Left, sbyte* _Right)
 	{
-		return ((int)(*_Left) == (int)(*_Right)) ? true : false;
+		return *_Left == *_Right;
 	}
 
 	internal unsafe static int NormalizeMeta(int* _Meta)
@@ -1029,13 +1029,13 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal unsafe static bool IosIsGood(ios_base* c)
 	{
-		return ((*(int*)((int)c + 12) == 0) ? true : false) != false;
+		return *(int*)((int)c + 12) == 0;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal unsafe static bool IosHasFailOrBad(ios_base* c)
 	{
-		return (((*(int*)((int)c + 12) & 6) != 0) ? true : false) == true;
+		return (*(int*)((int)c + 12) & 6) != 0;
 	}
 
 	internal unsafe static void InitIosBase(ios_base* c)
@@ -1073,10 +1073,10 @@ internal partial class Module1
 
 	internal unsafe static void SaveAnimConfig(Ghoul2.GLAFile* c, basic_string* fname)
 	{
-		uint num = *(uint*)((int)c + 292);
-		if (num != 0)
+		uint animConfig = *(uint*)((int)c + 292);
+		if (animConfig != 0)
 		{
-			WriteAnimConfig(num, fname);
+			WriteAnimConfig(animConfig, fname);
 		}
 	}
 
@@ -1087,18 +1087,18 @@ internal partial class Module1
 
 	internal unsafe static void FreeBoneChildren(Ghoul2.GLAFile* c, Ghoul2.Bone_s* bone)
 	{
-		int num = 0;
+		int child = 0;
 		if (0 < *(int*)((int)bone + 168))
 		{
-			Ghoul2.Bone_s* ptr = (Ghoul2.Bone_s*)((int)bone + 172);
-			int num2 = 0;
+			Ghoul2.Bone_s* children = (Ghoul2.Bone_s*)((int)bone + 172);
+			int offset = 0;
 			do
 			{
-				FreeBoneChildren(c, (Ghoul2.Bone_s*)(*(int*)ptr + num2));
-				num++;
-				num2 += 184;
+				FreeBoneChildren(c, (Ghoul2.Bone_s*)(*(int*)children + offset));
+				child++;
+				offset += 184;
 			}
-			while (num < *(int*)((int)bone + 168));
+			while (child < *(int*)((int)bone + 168));
 		}
 		if (*(int*)((int)bone + 168) != 0)
 		{
@@ -1132,65 +1132,65 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal unsafe static bool AnimationsMatch(Ghoul2.GLAFile* c, Ghoul2.GLAFile* other, basic_string* name)
 	{
-		Ghoul2.AnimConfig* other2 = (Ghoul2.AnimConfig*)(*(int*)((int)other + 292));
-		if (other2 != null && *(int*)((int)c + 292) != 0)
+		Ghoul2.AnimConfig* otherConfig = (Ghoul2.AnimConfig*)(*(int*)((int)other + 292));
+		if (otherConfig != null && *(int*)((int)c + 292) != 0)
 		{
-			AnimEntry_s* ptr = GetAnimEntrySlot((AnimEntryMap*)((int)other2 + 8), name);
-			int num = *(int*)((int)ptr + 32);
-			int num2 = *(int*)((int)ptr + 36);
+			AnimEntry_s* otherEntry = GetAnimEntrySlot((AnimEntryMap*)((int)otherConfig + 8), name);
+			int otherFirst = *(int*)((int)otherEntry + 32);
+			int otherLast = *(int*)((int)otherEntry + 36);
 			if (HasAnimEntry(*(int*)((int)c + 292), name))
 			{
-				AnimEntry_s* ptr2 = GetAnimEntrySlot((AnimEntryMap*)(*(int*)((int)c + 292) + 8), name);
-				int num3 = *(int*)((int)ptr2 + 32);
-				int num4 = *(int*)((int)ptr2 + 36);
-				int num5 = num4 - num3 + 1;
-				if (num5 != num2 - num + 1)
+				AnimEntry_s* entry = GetAnimEntrySlot((AnimEntryMap*)(*(int*)((int)c + 292) + 8), name);
+				int first = *(int*)((int)entry + 32);
+				int last = *(int*)((int)entry + 36);
+				int count = last - first + 1;
+				if (count != otherLast - otherFirst + 1)
 				{
 					return false;
 				}
-				if (*(int*)((int)c + 80) > num4 && *(int*)((int)other + 80) > num2)
+				if (*(int*)((int)c + 80) > last && *(int*)((int)other + 80) > otherLast)
 				{
-					if (~(*(int*)((int)ptr2 + 28) ^ *(int*)((int)ptr + 28)) >= 0)
+					if ((*(int*)((int)entry + 28) < 0) != (*(int*)((int)otherEntry + 28) < 0))
 					{
-						int num7 = 0;
-						if (0 < num5)
+						int i = 0;
+						if (0 < count)
 						{
-							int num8 = *(int*)((int)c + 84);
-							int num9 = *(int*)((int)other + 84);
-							int num10 = num * 12 + *(int*)((int)other + 276);
-							int num11 = num4 * 12 + *(int*)((int)c + 276);
+							int numBones = *(int*)((int)c + 84);
+							int otherNumBones = *(int*)((int)other + 84);
+							int otherFrame = otherFirst * 12 + *(int*)((int)other + 276);
+							int frame = last * 12 + *(int*)((int)c + 276);
 							do
 							{
-								if (!FramesMatch(c, num10, num9, num11, num8))
+								if (!FramesMatch(c, otherFrame, otherNumBones, frame, numBones))
 								{
 									return false;
 								}
-								num7++;
-								num10 += 12;
-								num11 -= 12;
+								i++;
+								otherFrame += 12;
+								frame -= 12;
 							}
-							while (num7 < num5);
+							while (i < count);
 						}
 						return true;
 					}
-					int num6 = 0;
-					if (0 < num5)
+					int j = 0;
+					if (0 < count)
 					{
-						int num12 = *(int*)((int)c + 84);
-						int num13 = *(int*)((int)other + 84);
-						int num14 = num * 12 + *(int*)((int)other + 276);
-						int num15 = num3 * 12 + *(int*)((int)c + 276);
+						int numBones = *(int*)((int)c + 84);
+						int otherNumBones = *(int*)((int)other + 84);
+						int otherFrame = otherFirst * 12 + *(int*)((int)other + 276);
+						int frame = first * 12 + *(int*)((int)c + 276);
 						do
 						{
-							if (!FramesMatch(c, num14, num13, num15, num12))
+							if (!FramesMatch(c, otherFrame, otherNumBones, frame, numBones))
 							{
 								return false;
 							}
-							num6++;
-							num15 += 12;
-							num14 += 12;
+							j++;
+							frame += 12;
+							otherFrame += 12;
 						}
-						while (num6 < num5);
+						while (j < count);
 					}
 					return true;
 				}
@@ -1204,12 +1204,12 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal unsafe static bool IsAnimInRange(Ghoul2.GLAFile* c, basic_string* name)
 	{
-		AnimEntry_s* ptr = GetAnimEntrySlot((AnimEntryMap*)(*(int*)((int)c + 292) + 8), name);
-		int num = *(int*)((int)ptr + 32);
-		if (num < *(int*)((int)c + 80))
+		AnimEntry_s* entry = GetAnimEntrySlot((AnimEntryMap*)(*(int*)((int)c + 292) + 8), name);
+		int first = *(int*)((int)entry + 32);
+		if (first < *(int*)((int)c + 80))
 		{
-			int num2 = *(int*)((int)ptr + 36);
-			if (num2 < *(int*)((int)c + 80) && num <= num2)
+			int last = *(int*)((int)entry + 36);
+			if (last < *(int*)((int)c + 80) && first <= last)
 			{
 				return true;
 			}
@@ -1302,13 +1302,13 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal unsafe static bool IsIteratorEqual(BoneMap.const_iterator* c, BoneMap.const_iterator* _Right)
 	{
-		return (*(int*)c == *(int*)_Right) ? true : false;
+		return *(int*)c == *(int*)_Right;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal unsafe static bool IsIteratorNotEqual(BoneMap.const_iterator* c, BoneMap.const_iterator* _Right)
 	{
-		return ((*(int*)c != *(int*)_Right) ? true : false) != false;
+		return *(int*)c != *(int*)_Right;
 	}
 
 	internal unsafe static FrameVector.iterator* InitFrameIterator(FrameVector.iterator* c)

@@ -300,18 +300,18 @@ internal partial class Module1
 
     internal unsafe static void InitStreamState(std.basic_ios* c, std.basic_streambuf* _Strbuf, [MarshalAs(UnmanagedType.U1)] bool _Isstd)
     {
-        Module1.InitIosBase((std.ios_base*)c);
+        InitIosBase((std.ios_base*)c);
         *(int*)((IntPtr)c + 56) = (int)_Strbuf;
         *(int*)((IntPtr)c + 60) = 0;
-        *(sbyte*)((IntPtr)c + 64) = Module1.WidenChar(c, 32);
+        *(sbyte*)((IntPtr)c + 64) = WidenChar(c, 32);
         if (*(int*)((IntPtr)c + 56) == 0)
         {
             int state = *(int*)((IntPtr)c + 12) | 4 | 4;
-            Module1.SetIosState((std.ios_base*)c, state, false);
+            SetIosState((std.ios_base*)c, state, false);
         }
         if (_Isstd)
         {
-            Module1.AddStandardStream((std.ios_base*)c);
+            AddStandardStream((std.ios_base*)c);
         }
     }
 
@@ -364,7 +364,7 @@ internal partial class Module1
         {
             do
             {
-                Module1.FreeTree(c, (std.BoneMap._Node*)(*(int*)((IntPtr)node + 8)));
+                FreeTree(c, (std.BoneMap._Node*)(*(int*)((IntPtr)node + 8)));
                 node = (std.BoneMap._Node*)(*(int*)node);
                 delete((void*)_Rootnode);
                 _Rootnode = node;
@@ -385,20 +385,20 @@ internal partial class Module1
 
     internal unsafe static std.BoneMap._Pairib* InsertValue(std.BoneMap._Tree* c, std.BoneMap._Pairib* _Ptr, std.BonePair* _Val)
     {
-        Module1.InsertNode(c, _Ptr, Module1.CreateNode((std.BoneMap._Tree_val*)c, _Val), false);
+        InsertNode(c, _Ptr, CreateNode((std.BoneMap._Tree_val*)c, _Val), false);
         return _Ptr;
     }
 
     internal unsafe static std.FrameVector.iterator* InsertAtPosition(std.FrameVector* c, std.FrameVector.iterator* _Ptr, std.FrameVector.const_iterator where, Ghoul2.Frame_s* _Val)
     {
-        Module1.InsertFrameAt(c, _Ptr, where, _Val);
+        InsertFrameAt(c, _Ptr, where, _Val);
         return _Ptr;
     }
 
     internal unsafe static void FillRange(Ghoul2.Frame_s* _First, uint _Count, Ghoul2.Frame_s* _Pval, std.FrameVector.allocator_type* _Al)
     {
         std._Nonscalar_ptr_iterator_tag iteratorTag = default(std._Nonscalar_ptr_iterator_tag);
-        Module1.FillRangeWithTag(_First, _Count, _Pval, _Al, null, iteratorTag);
+        FillRangeWithTag(_First, _Count, _Pval, _Al, null, iteratorTag);
     }
 
     internal unsafe static mdxaCompQuatBone_t* CastValuePointer(std.BoneMap.value_type* _Val)
@@ -409,7 +409,7 @@ internal partial class Module1
     internal unsafe static Ghoul2.Frame_s* MoveFrames(std.FrameVector* c, Ghoul2.Frame_s* _First, Ghoul2.Frame_s* _Last, Ghoul2.Frame_s* _Ptr)
     {
         std._Nonscalar_ptr_iterator_tag iteratorTag = default(std._Nonscalar_ptr_iterator_tag);
-        return Module1.CopyRangeWithTag(_First, _Last, _Ptr, (std.FrameVector.allocator_type*)((IntPtr)c + 12), null, iteratorTag);
+        return CopyRangeWithTag(_First, _Last, _Ptr, (std.FrameVector.allocator_type*)((IntPtr)c + 12), null, iteratorTag);
     }
 
     internal unsafe static void DestroyRange(Ghoul2.Frame_s* _First, Ghoul2.Frame_s* _Last, std.FrameVector.allocator_type* _Al)
@@ -449,7 +449,7 @@ internal partial class Module1
             while (*end != 0);
         }
         int count = (int)(end - _Str);
-        return Module1.CopyCString(_Ptr, _Str, (uint)count);
+        return CopyCString(_Ptr, _Str, (uint)count);
     }
 
     internal unsafe static void DestroyValue(std.BoneMap.allocator_type* _Alval, std.BoneMap.value_type* _Ptr)
@@ -468,12 +468,12 @@ internal partial class Module1
             while (*end != 0);
         }
         int count = (int)(end - _Str);
-        return Module1.CopyCString(_Ptr, _Str, (uint)count);
+        return CopyCString(_Ptr, _Str, (uint)count);
     }
 
     internal unsafe static std.BoneMap.iterator* ClearIterator(std.BoneMap.iterator* c)
     {
-        Module1.ReleaseNodeIterator((std.BoneMap._Tree_unchecked_const_iterator*)c);
+        ReleaseNodeIterator((std.BoneMap._Tree_unchecked_const_iterator*)c);
         return c;
     }
 
@@ -484,7 +484,7 @@ internal partial class Module1
 
     internal unsafe static std.BoneMap.const_iterator* ClearPairIterator(std.BoneMap.const_iterator* c)
     {
-        Module1.ReleaseNodeIterator((std.BoneMap._Tree_unchecked_const_iterator*)c);
+        ReleaseNodeIterator((std.BoneMap._Tree_unchecked_const_iterator*)c);
         return c;
     }
 
@@ -495,17 +495,17 @@ internal partial class Module1
 
     internal unsafe static void ResetStateA()
     {
-        Module1.StateFieldA = 0;
+        StateFieldA = 0;
     }
 
     internal unsafe static void ResetStateB()
     {
-        Module1.StateFieldB = 0;
+        StateFieldB = 0;
     }
 
     internal unsafe static void ResetStateC()
     {
-        Module1.StateFieldC = 0;
+        StateFieldC = 0;
     }
 
     internal unsafe static mdxaCompQuatBone_t* PassThroughBone(mdxaCompQuatBone_t* _Arg)
@@ -530,7 +530,7 @@ internal partial class Module1
 
     internal unsafe static void ResetStateD()
     {
-        Module1.StateFieldD = 0;
+        StateFieldD = 0;
     }
 
     internal unsafe static Ghoul2.Frame_s* GetNullFrame(Ghoul2.Frame_s* c)
@@ -545,13 +545,13 @@ internal partial class Module1
 
     internal unsafe static void ResetStateE()
     {
-        Module1.StateFieldE = 0;
+        StateFieldE = 0;
     }
 
     internal unsafe static Ghoul2.Frame_s* CopyRange(Ghoul2.Frame_s* _First, Ghoul2.Frame_s* _Last, Ghoul2.Frame_s* _Dest, std.FrameVector.allocator_type* _Al)
     {
         std._Nonscalar_ptr_iterator_tag iteratorTag = default(std._Nonscalar_ptr_iterator_tag);
-        return Module1.CopyRangeWithTag(_First, _Last, _Dest, _Al, null, iteratorTag);
+        return CopyRangeWithTag(_First, _Last, _Dest, _Al, null, iteratorTag);
     }
 
     internal unsafe static void DestroyRangeWithTag(Ghoul2.Frame_s* _First, Ghoul2.Frame_s* _Last, std.FrameVector.allocator_type* _Al, std._Nonscalar_ptr_iterator_tag tag)
@@ -617,7 +617,7 @@ internal partial class Module1
 
     internal unsafe static void RotateRandomAccess(Ghoul2.Frame_s* _First, Ghoul2.Frame_s* _Mid, Ghoul2.Frame_s* _Last, std.random_access_iterator_tag tag)
     {
-        Module1.RotateRange(_First, _Mid, _Last, null, null);
+        RotateRange(_First, _Mid, _Last, null, null);
     }
 
     internal unsafe static void AdvanceIterator(std.FrameVector.iterator* _Where, int _Off)
@@ -676,47 +676,47 @@ internal partial class Module1
 
     internal static void SetYesNoMaybeA()
     {
-        Module1.YesNoMaybeYes = vc_attributes.YesNoMaybe.Yes;
+        YesNoMaybeYes = vc_attributes.YesNoMaybe.Yes;
     }
 
     internal static void SetYesNoMaybeB()
     {
-        Module1.YesNoMaybeNo = vc_attributes.YesNoMaybe.No;
+        YesNoMaybeNo = vc_attributes.YesNoMaybe.No;
     }
 
     internal static void SetYesNoMaybeC()
     {
-        Module1.YesNoMaybeMaybe = vc_attributes.YesNoMaybe.Maybe;
+        YesNoMaybeMaybe = vc_attributes.YesNoMaybe.Maybe;
     }
 
     internal static void SetAccessTypeZero()
     {
-        Module1.AccessNone = vc_attributes.AccessType.NoAccess;
+        AccessNone = vc_attributes.AccessType.NoAccess;
     }
 
     internal static void SetAccessTypeOne()
     {
-        Module1.AccessRead = vc_attributes.AccessType.Read;
+        AccessRead = vc_attributes.AccessType.Read;
     }
 
     internal static void SetAccessTypeTwo()
     {
-        Module1.AccessWrite = vc_attributes.AccessType.Write;
+        AccessWrite = vc_attributes.AccessType.Write;
     }
 
     internal static void SetAccessTypeThree()
     {
-        Module1.AccessReadWrite = vc_attributes.AccessType.ReadWrite;
+        AccessReadWrite = vc_attributes.AccessType.ReadWrite;
     }
 
     internal static void SetInfinity()
     {
-        Module1.PositiveInfinityValue = double.PositiveInfinity;
+        PositiveInfinityValue = double.PositiveInfinity;
     }
 
     internal static void CopyInfinity()
     {
-        Module1.PositiveInfinityCopy = Module1.PositiveInfinityValue;
+        PositiveInfinityCopy = PositiveInfinityValue;
     }
 
     internal unsafe static int CompareBuffers(sbyte* _First1, sbyte* _First2, uint _Count)
@@ -758,7 +758,7 @@ internal partial class Module1
 
     internal static void SetDefaultFill()
     {
-        Module1.FillCharDefault = 32;
+        FillCharDefault = 32;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
@@ -787,17 +787,17 @@ internal partial class Module1
 
     internal unsafe static void AddAnimEntry(Ghoul2.AnimConfig* c, AnimEntry_s* _Parg)
     {
-        Module1.AssignAnimEntry(Module1.GetAnimEntrySlot((std.AnimEntryMap*)((IntPtr)c + 8), (std.basic_string*)_Parg), _Parg);
+        AssignAnimEntry(GetAnimEntrySlot((std.AnimEntryMap*)((IntPtr)c + 8), (std.basic_string*)_Parg), _Parg);
     }
 
     internal unsafe static void ClearAnimEntries(std.AnimEntryMap* c)
     {
-        Module1.ClearMap((std.AnimEntryMap._Tree*)c);
+        ClearMap((std.AnimEntryMap._Tree*)c);
     }
 
     internal unsafe static AnimEntry_s* FindAnimEntry(Ghoul2.AnimConfig* c, std.basic_string* _Keyval)
     {
-        return Module1.GetAnimEntrySlot((std.AnimEntryMap*)((IntPtr)c + 8), _Keyval);
+        return GetAnimEntrySlot((std.AnimEntryMap*)((IntPtr)c + 8), _Keyval);
     }
 
     internal unsafe static std.StringVector* GetAnimNames(Ghoul2.AnimConfig* c)
@@ -817,7 +817,7 @@ internal partial class Module1
             while (*end != 0);
         }
         int count = (int)(end - _Ptssx);
-        return Module1.AppendString(_Ptr, _Ptssx, (uint)count);
+        return AppendString(_Ptr, _Ptssx, (uint)count);
     }
 
     internal unsafe static uint FindLastOfChars(std.basic_string* c, sbyte* _Ptr, uint _Off)
@@ -832,7 +832,7 @@ internal partial class Module1
             while (*end != 0);
         }
         int length = (int)(end - _Ptr);
-        return Module1.FindLastOfChars(c, _Ptr, _Off, (uint)length);
+        return FindLastOfChars(c, _Ptr, _Off, (uint)length);
     }
 
     internal unsafe static int CompareStrings(std.basic_string* c, std.basic_string* _Right)
@@ -847,7 +847,7 @@ internal partial class Module1
         {
             text = (sbyte*)_Right;
         }
-        return Module1.CompareStrings(c, 0u, (uint)(*(int*)((IntPtr)c + 16)), text, length);
+        return CompareStrings(c, 0u, (uint)(*(int*)((IntPtr)c + 16)), text, length);
     }
 
     internal unsafe static std.AnimEntryMap.iterator* GetHeadIterator(std.AnimEntryMap._Tree* c, std.AnimEntryMap.iterator* _Pnode)
@@ -865,7 +865,7 @@ internal partial class Module1
             int index = ((int)_Val - *(int*)c) / 28;
             if ((int)last == *(int*)((IntPtr)c + 8))
             {
-                Module1.GrowStringVector(c, 1u);
+                GrowStringVector(c, 1u);
             }
             std.basic_string* source = (std.basic_string*)(index * 28 + *(int*)c);
             std.basic_string* target = (std.basic_string*)(*(int*)((IntPtr)c + 4));
@@ -877,7 +877,7 @@ internal partial class Module1
                     *(int*)((IntPtr)target + 20) = 15;
                     *(int*)((IntPtr)target + 16) = 0;
                     *(sbyte*)((byte*)target) = 0;
-                    Module1.CopyStringRange(target, source, 0u, uint.MaxValue);
+                    CopyStringRange(target, source, 0u, uint.MaxValue);
                 }
                 constructed = true;
             }
@@ -894,7 +894,7 @@ internal partial class Module1
         {
             if ((int)last == *(int*)((IntPtr)c + 8))
             {
-                Module1.GrowStringVector(c, 1u);
+                GrowStringVector(c, 1u);
             }
             void* slot = (void*)(*(int*)((IntPtr)c + 4));
             std.basic_string* target = (std.basic_string*)slot;
@@ -906,7 +906,7 @@ internal partial class Module1
                     *(int*)((IntPtr)slot + 20) = 15;
                     *(int*)((IntPtr)slot + 16) = 0;
                     *(sbyte*)slot = 0;
-                    Module1.CopyStringRange((std.basic_string*)slot, _Val, 0u, uint.MaxValue);
+                    CopyStringRange((std.basic_string*)slot, _Val, 0u, uint.MaxValue);
                 }
                 constructed = true;
             }
@@ -955,7 +955,7 @@ internal partial class Module1
             }
             if (setvbuf(file, _Buffer, mode, (uint)_Count) == 0)
             {
-                Module1.AttachFile(c, (_iobuf*)(*(int*)((IntPtr)c + 84)), std.basic_filebuf._Initfl._Openfl);
+                AttachFile(c, (_iobuf*)(*(int*)((IntPtr)c + 84)), std.basic_filebuf._Initfl._Openfl);
                 return (std.basic_streambuf*)((byte*)c);
             }
         }
@@ -975,7 +975,7 @@ internal partial class Module1
 
     internal unsafe static std.AnimEntryMap.iterator* ResetIteratorList(std.AnimEntryMap.iterator* _Ptr)
     {
-        Module1.ReleaseNodeIterator((std.AnimEntryMap._Tree_unchecked_const_iterator*)_Ptr);
+        ReleaseNodeIterator((std.AnimEntryMap._Tree_unchecked_const_iterator*)_Ptr);
         return _Ptr;
     }
 
@@ -987,7 +987,7 @@ internal partial class Module1
 
     internal unsafe static std.AnimEntryMap.iterator* FindStringKey(std.AnimEntryMap._Tree* c, std.AnimEntryMap.iterator* _Pnode, std.basic_string* _Keyval)
     {
-        *(int*)_Pnode = (int)Module1.FindLowerBoundString(c, _Keyval);
+        *(int*)_Pnode = (int)FindLowerBoundString(c, _Keyval);
         return _Pnode;
     }
 
@@ -1034,7 +1034,7 @@ internal partial class Module1
         {
             text = (sbyte*)_Right;
         }
-        return Module1.CompareStrings(_Left, 0u, (uint)(*(int*)((IntPtr)_Left + 16)), text, length) < 0;
+        return CompareStrings(_Left, 0u, (uint)(*(int*)((IntPtr)_Left + 16)), text, length) < 0;
     }
 
     internal unsafe static std.basic_filebuf* CloseFile(std.basic_filebuf* c)
@@ -1046,7 +1046,7 @@ internal partial class Module1
         }
         else
         {
-            if (!Module1.EndWrite(c))
+            if (!EndWrite(c))
             {
                 result = null;
             }
@@ -1057,9 +1057,9 @@ internal partial class Module1
         }
         *(sbyte*)((IntPtr)c + 80) = 0;
         *(sbyte*)((IntPtr)c + 73) = 0;
-        Module1.ResetStreamPointers((std.basic_streambuf*)c);
+        ResetStreamPointers((std.basic_streambuf*)c);
         *(int*)((IntPtr)c + 84) = 0;
-        *(int*)((IntPtr)c + 76) = Module1.InitialConversionState;
+        *(int*)((IntPtr)c + 76) = InitialConversionState;
         *(int*)((IntPtr)c + 68) = 0;
         return result;
     }
@@ -1069,7 +1069,7 @@ internal partial class Module1
         int closeOnExit = (_Which == std.basic_filebuf._Initfl._Openfl) ? 1 : 0;
         *(sbyte*)((IntPtr)c + 80) = (sbyte)closeOnExit;
         *(sbyte*)((IntPtr)c + 73) = 0;
-        Module1.ResetStreamPointers((std.basic_streambuf*)c);
+        ResetStreamPointers((std.basic_streambuf*)c);
         if (_File != null)
         {
             sbyte** bufferBase = (sbyte**)((IntPtr)_File + 8);
@@ -1082,7 +1082,7 @@ internal partial class Module1
             *(int*)((IntPtr)c + 52) = (int)bufferCount;
         }
         *(int*)((IntPtr)c + 84) = (int)_File;
-        *(int*)((IntPtr)c + 76) = Module1.InitialConversionState;
+        *(int*)((IntPtr)c + 76) = InitialConversionState;
         *(int*)((IntPtr)c + 68) = 0;
     }
 
@@ -1105,7 +1105,7 @@ internal partial class Module1
 
     internal unsafe static std.AnimEntryMap.const_iterator* ResetConstIterator(std.AnimEntryMap.const_iterator* _Ptr)
     {
-        Module1.ReleaseNodeIterator((std.AnimEntryMap._Tree_unchecked_const_iterator*)_Ptr);
+        ReleaseNodeIterator((std.AnimEntryMap._Tree_unchecked_const_iterator*)_Ptr);
         return _Ptr;
     }
 
