@@ -1,7 +1,7 @@
 using System.Runtime.InteropServices;
 
-// The types the first commit reaches through pointers, with the 32-bit MSVC
-// sizes of shared/DESIGN.md; their fields are read by offset, so most hold none.
+// The types GLA-Merge reaches through pointers, with their 32-bit MSVC sizes;
+// their fields are read by offset, so most hold none.
 
 internal partial class Module1
 {

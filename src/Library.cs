@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Threading;
 
 // The parts of the MSVC C++ library (string, vector, map, iostreams) that GLA-Merge
-// was built with and that the first commit calls, over the same 32-bit layouts.
+// was built with and calls, over the same 32-bit layouts.
 internal partial class Module1
 {
     internal static int GlobalLocale, IostreamCategory;

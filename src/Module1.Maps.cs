@@ -32,7 +32,6 @@ internal partial class Module1
 
     internal unsafe static std.AnimEntryMap._Tree_nod* ConstructFromArgument(std.AnimEntryMap._Tree_nod* c, std.StringLess* _Parg, std.AnimEntryMap.allocator_type* _Al)
     {
-        std.StringLess _Arg = *_Parg;
         return c;
     }
 
@@ -65,7 +64,6 @@ internal partial class Module1
 
     internal unsafe static void ConstructStringFromSource(std.StringVector.allocator_type* _Alval, std.basic_string* _Pdest, std.basic_string* _Src)
     {
-        std.basic_string* _Pdest_ = _Pdest;
         bool _Success = false;
         try
         {
@@ -81,14 +79,12 @@ internal partial class Module1
         finally
         {
             if (!_Success)
-                delete((void*)_Pdest_, (void*)_Pdest);
+                delete((void*)_Pdest, (void*)_Pdest);
         }
     }
 
     internal unsafe static void ConstructStringFromSourceAlt(std.StringVector.allocator_type* _Alval, std.basic_string* _Pdest, std.basic_string* _Src)
     {
-        void* _Ptr_ = (void*)_Pdest;
-        std.basic_string* _Pdest_ = _Pdest;
         bool _Success = false;
         try
         {
@@ -104,7 +100,7 @@ internal partial class Module1
         finally
         {
             if (!_Success)
-                delete((void*)_Pdest_, _Ptr_);
+                delete((void*)_Pdest, (void*)_Pdest);
         }
     }
 
@@ -143,8 +139,6 @@ internal partial class Module1
 
     internal unsafe static void ConstructStringCopyInPlace(std.StringVector.allocator_type* c, std.basic_string* _Ptr, std.basic_string* _Val)
     {
-        void* _Ptr_ = (void*)_Ptr;
-        std.basic_string* _Ptr__ = _Ptr;
         bool _Success = false;
         try
         {
@@ -160,7 +154,7 @@ internal partial class Module1
         finally
         {
             if (!_Success)
-                delete((void*)_Ptr__, _Ptr_);
+                delete((void*)_Ptr, (void*)_Ptr);
         }
     }
 
@@ -213,7 +207,6 @@ internal partial class Module1
 
     internal unsafe static void ConstructStringFromCopy(std.StringVector.allocator_type* c, std.basic_string* _Ptr, std.basic_string* _Val)
     {
-        std.basic_string* _Ptr_ = _Ptr;
         bool _Success = false;
         try
         {
@@ -229,7 +222,7 @@ internal partial class Module1
         finally
         {
             if (!_Success)
-                delete((void*)_Ptr_, (void*)_Ptr);
+                delete((void*)_Ptr, (void*)_Ptr);
         }
     }
 
@@ -245,8 +238,6 @@ internal partial class Module1
 
     internal unsafe static void ConstructStringInPlace(std.basic_string* _Ptr, std.basic_string* _Val)
     {
-        void* _Ptr_ = (void*)_Ptr;
-        std.basic_string* _Ptr__ = _Ptr;
         bool _Success = false;
         try
         {
@@ -262,7 +253,7 @@ internal partial class Module1
         finally
         {
             if (!_Success)
-                delete((void*)_Ptr__, _Ptr_);
+                delete((void*)_Ptr, (void*)_Ptr);
         }
     }
 
@@ -273,7 +264,6 @@ internal partial class Module1
 
     internal unsafe static void ConstructValueFromSource(std.AnimEntryMap.allocator_type* _Alval, std.AnimEntryMap.value_type* _Pdest, std.AnimEntryMap.value_type* _Src)
     {
-        std.AnimEntryMap.value_type* _Pdest_ = _Pdest;
         bool _Success = false;
         try
         {
@@ -284,7 +274,7 @@ internal partial class Module1
         finally
         {
             if (!_Success)
-                delete((void*)_Pdest_, (void*)_Pdest);
+                delete((void*)_Pdest, (void*)_Pdest);
         }
     }
 
@@ -295,7 +285,6 @@ internal partial class Module1
 
     internal unsafe static void ConstructValueInPlace(std.AnimEntryMap.allocator_type* c, std.AnimEntryMap.value_type* _Ptr, std.AnimEntryMap.value_type* _Val)
     {
-        std.AnimEntryMap.value_type* _Ptr_ = _Ptr;
         bool _Success = false;
         try
         {
@@ -306,7 +295,7 @@ internal partial class Module1
         finally
         {
             if (!_Success)
-                delete((void*)_Ptr_, (void*)_Ptr);
+                delete((void*)_Ptr, (void*)_Ptr);
         }
     }
 
@@ -625,7 +614,6 @@ internal partial class Module1
 
     internal unsafe static std.StringMap._Tree_nod* ConstructTreeFromArgument(std.StringMap._Tree_nod* c, std.StringLess* _Parg, std.StringMap.allocator_type* _Al)
     {
-        std.StringLess _Arg = *_Parg;
         return c;
     }
 
@@ -806,7 +794,6 @@ internal partial class Module1
 
     internal unsafe static void ConstructTreeValueFromSource(std.StringMap.allocator_type* _Alval, std.StringMap.value_type* _Pdest, std.StringPair* _Src)
     {
-        std.StringMap.value_type* _Pdest_ = _Pdest;
         bool _Success = false;
         try
         {
@@ -817,12 +804,11 @@ internal partial class Module1
         finally
         {
             if (!_Success)
-                delete((void*)_Pdest_, (void*)_Pdest);
+                delete((void*)_Pdest, (void*)_Pdest);
         }
     }
     internal unsafe static void ConstructTreeValueInPlace(std.StringMap.allocator_type* c, std.StringMap.value_type* _Ptr, std.StringPair* _Val)
     {
-        std.StringMap.value_type* _Ptr_ = _Ptr;
         bool _Success = false;
         try
         {
@@ -833,7 +819,7 @@ internal partial class Module1
         finally
         {
             if (!_Success)
-                delete((void*)_Ptr_, (void*)_Ptr);
+                delete((void*)_Ptr, (void*)_Ptr);
         }
     }
     internal static void InitYesNoMaybeValueSeven()

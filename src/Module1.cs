@@ -66,7 +66,7 @@ internal partial class Module1
 
     internal unsafe static std.BoneMap.iterator* LocateNodeByKey(std.BoneMap._Tree* c, std.BoneMap.iterator* _Pnode, mdxaCompQuatBone_t* _Keyval)
     {
-        *(int*)((byte*)_Pnode) = (int)FindLowerBoundNode(c, _Keyval);
+        *(int*)_Pnode = (int)FindLowerBoundNode(c, _Keyval);
         return _Pnode;
     }
 
@@ -98,7 +98,7 @@ internal partial class Module1
 
     internal unsafe static std.BoneMap.iterator* InitIteratorWithNode(std.BoneMap.iterator* _Ptr, std.BoneMap._Node* _Parg, std.BoneMap._Tree_val* _Plist)
     {
-        *(int*)((byte*)_Ptr) = (int)_Parg;
+        *(int*)_Ptr = (int)_Parg;
         return _Ptr;
     }
 
@@ -126,7 +126,7 @@ internal partial class Module1
 
     internal unsafe static std.FrameVector.iterator* InitFramePointer(std.FrameVector.iterator* _Ptr, Ghoul2.Frame_s* _Parg, std._Container_base0* _Pvector)
     {
-        *(int*)((byte*)_Ptr) = (int)_Parg;
+        *(int*)_Ptr = (int)_Parg;
         return _Ptr;
     }
 
@@ -161,7 +161,7 @@ internal partial class Module1
 
     internal unsafe static std.ostreambuf_iterator* InitOutputIterator(std.ostreambuf_iterator* _Ptr, std.basic_streambuf* _Sb)
     {
-        *(sbyte*)((byte*)_Ptr) = 0;
+        *(sbyte*)_Ptr = 0;
         *(int*)((IntPtr)_Ptr + 4) = (int)_Sb;
         return _Ptr;
     }
@@ -174,7 +174,7 @@ internal partial class Module1
 
     internal unsafe static long GetStreamPosition(std.fpos* c)
     {
-        return (int)(*(long*)((byte*)c + 8)) + (*(long*)((byte*)c));
+        return (int)(*(long*)((IntPtr)c + 8)) + *(long*)c;
     }
 
     internal unsafe static std.basic_ostream* GetTiedStream(std.basic_ios* c)
@@ -245,7 +245,7 @@ internal partial class Module1
 
     internal unsafe static std.BoneMap.const_iterator* InitPairNodeLink(std.BoneMap.const_iterator* _Ptr, std.BoneMap._Node* _Pnode, std.BoneMap._Tree_val* _Plist)
     {
-        *(int*)((byte*)_Ptr) = (int)_Pnode;
+        *(int*)_Ptr = (int)_Pnode;
         return _Ptr;
     }
 
@@ -263,7 +263,7 @@ internal partial class Module1
 
     internal unsafe static std.FrameVector.const_iterator* InitIteratorFromFrame(std.FrameVector.const_iterator* _Ptr, Ghoul2.Frame_s* _Parg, std._Container_base0* _Pvector)
     {
-        *(int*)((byte*)_Ptr) = (int)_Parg;
+        *(int*)_Ptr = (int)_Parg;
         return _Ptr;
     }
 
@@ -347,13 +347,12 @@ internal partial class Module1
 
     internal unsafe static std.BoneMap._Tree_nod* InitFromComparer(std.BoneMap._Tree_nod* _Ptr, std.BoneLess* _Parg, std.BoneMap.allocator_type* _Al)
     {
-        std.BoneLess arg = *_Parg;
         return _Ptr;
     }
 
     internal unsafe static std.BoneMap._Tree_unchecked_const_iterator* InitIteratorToNode(std.BoneMap._Tree_unchecked_const_iterator* _Ptr, std.BoneMap._Node* _Pnode, std.BoneMap._Tree_val* _Plist)
     {
-        *(int*)((byte*)_Ptr) = (int)_Pnode;
+        *(int*)_Ptr = (int)_Pnode;
         return _Ptr;
     }
 
@@ -859,7 +858,7 @@ internal partial class Module1
     internal unsafe static void InsertStringElement(std.StringVector* c, std.basic_string* _Val)
     {
         uint last = (uint)(*(int*)((IntPtr)c + 4));
-        bool isInside = !((uint)_Val >= last) && !((uint)(*(int*)c) > (uint)_Val);
+        bool isInside = (uint)_Val < last && (uint)(*(int*)c) <= (uint)_Val;
         if (isInside)
         {
             int index = ((int)_Val - *(int*)c) / 28;
@@ -876,7 +875,7 @@ internal partial class Module1
                 {
                     *(int*)((IntPtr)target + 20) = 15;
                     *(int*)((IntPtr)target + 16) = 0;
-                    *(sbyte*)((byte*)target) = 0;
+                    *(sbyte*)target = 0;
                     CopyStringRange(target, source, 0u, uint.MaxValue);
                 }
                 constructed = true;
@@ -896,17 +895,16 @@ internal partial class Module1
             {
                 GrowStringVector(c, 1u);
             }
-            void* slot = (void*)(*(int*)((IntPtr)c + 4));
-            std.basic_string* target = (std.basic_string*)slot;
+            std.basic_string* target = (std.basic_string*)(*(int*)((IntPtr)c + 4));
             bool constructed = false;
             try
             {
-                if (slot != null)
+                if (target != null)
                 {
-                    *(int*)((IntPtr)slot + 20) = 15;
-                    *(int*)((IntPtr)slot + 16) = 0;
-                    *(sbyte*)slot = 0;
-                    CopyStringRange((std.basic_string*)slot, _Val, 0u, uint.MaxValue);
+                    *(int*)((IntPtr)target + 20) = 15;
+                    *(int*)((IntPtr)target + 16) = 0;
+                    *(sbyte*)target = 0;
+                    CopyStringRange(target, _Val, 0u, uint.MaxValue);
                 }
                 constructed = true;
             }
@@ -914,7 +912,7 @@ internal partial class Module1
             {
                 if (!constructed)
                 {
-                    delete((void*)target, slot);
+                    delete((void*)target, (void*)target);
                 }
             }
             *(int*)((IntPtr)c + 4) = *(int*)((IntPtr)c + 4) + 28;
@@ -956,7 +954,7 @@ internal partial class Module1
             if (setvbuf(file, _Buffer, mode, (uint)_Count) == 0)
             {
                 AttachFile(c, (_iobuf*)(*(int*)((IntPtr)c + 84)), std.basic_filebuf._Initfl._Openfl);
-                return (std.basic_streambuf*)((byte*)c);
+                return (std.basic_streambuf*)c;
             }
         }
         return null;
@@ -1088,7 +1086,7 @@ internal partial class Module1
 
     internal unsafe static std.AnimEntryMap.iterator* InitWithNodeIter(std.AnimEntryMap.iterator* c, std.AnimEntryMap._Node* _Pnode, std.AnimEntryMap._Tree_val* _Plist)
     {
-        *(int*)((byte*)c) = (int)_Pnode;
+        *(int*)c = (int)_Pnode;
         return c;
     }
 
@@ -1122,7 +1120,7 @@ internal partial class Module1
 
     internal unsafe static std.istreambuf_iterator* InitInputIterator(std.istreambuf_iterator* _Ptr, std.basic_streambuf* _Sb)
     {
-        *(int*)((byte*)_Ptr) = (int)_Sb;
+        *(int*)_Ptr = (int)_Sb;
         int isNull;
         if (_Sb == null)
         {
@@ -1138,7 +1136,7 @@ internal partial class Module1
 
     internal unsafe static std.fpos* InitFpos(std.fpos* c, int _State, long _Fileposition)
     {
-        *(long*)((byte*)c) = 0L;
+        *(long*)c = 0L;
         *(long*)((IntPtr)c + 8) = _Fileposition;
         *(int*)((IntPtr)c + 16) = _State;
         return c;
