@@ -264,17 +264,17 @@ internal partial class Module1
 
 	internal unsafe static int HashNarrowRange(collate* c, sbyte* _First, sbyte* _Last)
 	{
-		uint num = 0u;
+		uint hash = 0u;
 		if (_First != _Last)
 		{
 			do
 			{
-				num = ((num >> 24) | (num << 8)) + (uint)(*_First);
-				_First = (sbyte*)((int)_First + 1);
+				hash = ((hash >> 24) | (hash << 8)) + (uint)(*_First);
+				_First++;
 			}
 			while (_First != _Last);
 		}
-		return (int)num;
+		return (int)hash;
 	}
 
 	internal unsafe static int OpenMessageCatalog(messages* c, basic_string* e, locale* f)
@@ -480,65 +480,56 @@ internal partial class Module1
 
 	internal unsafe static int _Strcoll(sbyte* _string1, sbyte* _end1, sbyte* _string2, sbyte* _end2, _Collvec* ploc)
 	{
-		int value;
-		int num;
-		int num2 = (int)(_end1 - _string1);
-		num = (int)(_end2 - _string2);
-		uint num3;
-		int value2;
-		int num4;
-		uint num5;
+		int result;
+		int length1 = (int)(_end1 - _string1);
+		int length2 = (int)(_end2 - _string2);
+		uint localeId;
+		uint codePage;
 		if (ploc == null)
 		{
-			num3 = (uint)(*(int*)((int)___lc_handle_func() + 4));
-			num5 = ___lc_collate_cp_func();
+			localeId = (uint)(*(int*)((int)___lc_handle_func() + 4));
+			codePage = ___lc_collate_cp_func();
 		}
 		else
 		{
-			num3 = (uint)(*(int*)ploc);
-			num5 = (uint)(*(int*)((int)ploc + 4));
+			localeId = (uint)(*(int*)ploc);
+			codePage = (uint)(*(int*)((int)ploc + 4));
 		}
-		if (num3 == 0)
+		if (localeId == 0)
 		{
-			if (num2 >= num)
+			int shorter;
+			if (length1 >= length2)
 			{
-				num4 = num;
+				shorter = length2;
 			}
 			else
 			{
-				num4 = num2;
+				shorter = length1;
 			}
-			value2 = memcmp(_string1, _string2, (uint)num4);
-			int result;
-			if (value2 == 0 && num2 != num)
+			result = memcmp(_string1, _string2, (uint)shorter);
+			if (result == 0 && length1 != length2)
 			{
-				int num6 = -1;
-				if (num2 >= num)
+				result = -1;
+				if (length1 >= length2)
 				{
-					num6 = -num6;
+					result = -result;
 				}
-				result = num6;
 			}
-			else
-			{
-				result = value2;
-			}
-			value = result;
 		}
 		else
 		{
-			value = __crtCompareStringA(null, num3, 4096u, _string1, num2, _string2, num, (int)num5);
-			if (0 == value)
+			result = __crtCompareStringA(null, localeId, 4096u, _string1, length1, _string2, length2, (int)codePage);
+			if (0 == result)
 			{
 				_errno()[0] = 22;
-				value = int.MaxValue;
+				result = int.MaxValue;
 			}
 			else
 			{
-				value -= 2;
+				result -= 2;
 			}
 		}
-		return value;
+		return result;
 	}
 
 	internal static void InitDgc()
@@ -659,57 +650,49 @@ internal partial class Module1
 	internal unsafe static int _Wcscoll(char* _string1, char* _end1, char* _string2, char* _end2, _Collvec* ploc)
 	{
 		int result;
-		int num;
-		int num2 = (int)(_end1 - _string1);
-		num = (int)(_end2 - _string2);
-		uint num3;
+		int length1 = (int)(_end1 - _string1);
+		int length2 = (int)(_end2 - _string2);
+		uint localeId;
 		if (ploc == null)
 		{
-			num3 = (uint)(*(int*)((int)___lc_handle_func() + 4));
+			localeId = (uint)(*(int*)((int)___lc_handle_func() + 4));
 		}
 		else
 		{
-			num3 = (uint)(*(int*)ploc);
+			localeId = (uint)(*(int*)ploc);
 		}
-		if (num3 == 0)
+		if (localeId == 0)
 		{
-			int num4;
-			if (num2 >= num)
+			int shorter;
+			if (length1 >= length2)
 			{
-				num4 = num;
+				shorter = length2;
 			}
 			else
 			{
-				num4 = num2;
+				shorter = length1;
 			}
-			int value = CompareWideBounded(_string1, _string2, num4);
-			int num5;
-			if (value == 0 && num2 != num)
+			result = CompareWideBounded(_string1, _string2, shorter);
+			if (result == 0 && length1 != length2)
 			{
-				int num6 = -1;
-				if (num2 >= num)
+				result = -1;
+				if (length1 >= length2)
 				{
-					num6 = -num6;
+					result = -result;
 				}
-				num5 = num6;
 			}
-			else
-			{
-				num5 = value;
-			}
-			result = num5;
 		}
 		else
 		{
-			int value2 = __crtCompareStringW(num3, 4096u, _string1, num2, _string2, num);
-			if (0 == value2)
+			result = __crtCompareStringW(localeId, 4096u, _string1, length1, _string2, length2);
+			if (0 == result)
 			{
 				_errno()[0] = 22;
 				result = int.MaxValue;
 			}
 			else
 			{
-				result = value2 - 2;
+				result -= 2;
 			}
 		}
 		return result;
@@ -757,57 +740,54 @@ internal partial class Module1
 
 	internal unsafe static uint _Wcsxfrm(char* _string1, char* _end1, char* _string2, char* _end2, _Collvec* ploc)
 	{
-		uint result;
-		uint num;
-		byte* value;
-		uint num2;
-		uint num3 = (uint)(int)(_end1 - _string1);
-		num = (uint)(int)(_end2 - _string2);
-		result = uint.MaxValue;
+		uint room = (uint)(_end1 - _string1);
+		uint length = (uint)(_end2 - _string2);
+		uint result = uint.MaxValue;
+		uint localeId;
 		if (ploc == null)
 		{
-			num2 = (uint)(*(int*)((int)___lc_handle_func() + 4));
+			localeId = (uint)(*(int*)((int)___lc_handle_func() + 4));
 		}
 		else
 		{
-			num2 = (uint)(*(int*)ploc);
+			localeId = (uint)(*(int*)ploc);
 		}
-		if (num2 == 0)
+		if (localeId == 0)
 		{
-			if (num <= num3)
+			if (length <= room)
 			{
-				memcpy(_string1, _string2, num << 1);
+				memcpy(_string1, _string2, length << 1);
 			}
-			result = num;
+			result = length;
 		}
 		else
 		{
-			value = (byte*)malloc(num3);
-			if (!(0 == (int)value))
+			byte* key = (byte*)malloc(room);
+			if (key != null)
 			{
-				result = (uint)__crtLCMapStringW(num2, 1024u, _string2, (int)num, (char*)value, (int)num3);
+				result = (uint)__crtLCMapStringW(localeId, 1024u, _string2, (int)length, (char*)key, (int)room);
 				if (0 == result)
 				{
-					result = (uint)__crtLCMapStringW(num2, 1024u, _string2, (int)num, null, 0);
+					result = (uint)__crtLCMapStringW(localeId, 1024u, _string2, (int)length, null, 0);
 					if (0 == result)
 					{
-						result = 2147483647u;
+						result = int.MaxValue;
 					}
 				}
 				else
 				{
-					uint num4 = 0u;
+					uint i = 0u;
 					if (0 < result)
 					{
 						do
 						{
-							*(short*)((byte*)_string1 + num4 * 2) = value[num4];
-							num4++;
+							_string1[i] = (char)key[i];
+							i++;
 						}
-						while (num4 < result);
+						while (i < result);
 					}
 				}
-				free(value);
+				free(key);
 			}
 		}
 		return result;
@@ -855,44 +835,42 @@ internal partial class Module1
 
 	internal unsafe static uint _Strxfrm(sbyte* _string1, sbyte* _end1, sbyte* _string2, sbyte* _end2, _Collvec* ploc)
 	{
-		uint num;
-		uint num2;
-		int num3;
-		uint num4;
-		uint num5 = (uint)(int)(_end1 - _string1);
-		num = (uint)(int)(_end2 - _string2);
-		num4 = uint.MaxValue;
+		uint room = (uint)(_end1 - _string1);
+		uint length = (uint)(_end2 - _string2);
+		uint result = uint.MaxValue;
+		uint localeId;
+		int codePage;
 		if (ploc == null)
 		{
-			num2 = (uint)(*(int*)((int)___lc_handle_func() + 4));
-			num3 = (int)___lc_collate_cp_func();
+			localeId = (uint)(*(int*)((int)___lc_handle_func() + 4));
+			codePage = (int)___lc_collate_cp_func();
 		}
 		else
 		{
-			num2 = (uint)(*(int*)ploc);
-			num3 = *(int*)((int)ploc + 4);
+			localeId = (uint)(*(int*)ploc);
+			codePage = *(int*)((int)ploc + 4);
 		}
-		if (num2 == 0 && num3 == 0)
+		if (localeId == 0 && codePage == 0)
 		{
-			if (num <= num5)
+			if (length <= room)
 			{
-				memcpy(_string1, _string2, num);
+				memcpy(_string1, _string2, length);
 			}
-			num4 = num;
+			result = length;
 		}
 		else
 		{
-			int num6 = __crtLCMapStringA(null, num2, 1024u, _string2, (int)num, null, 0, num3, 1);
-			if (0 != num6)
+			int needed = __crtLCMapStringA(null, localeId, 1024u, _string2, (int)length, null, 0, codePage, 1);
+			if (0 != needed)
 			{
-				num4 = (uint)num6;
-				if (num6 <= (int)num5)
+				result = (uint)needed;
+				if (needed <= (int)room)
 				{
-					__crtLCMapStringA(null, num2, 1024u, _string2, (int)num, _string1, (int)num5, num3, 1);
+					__crtLCMapStringA(null, localeId, 1024u, _string2, (int)length, _string1, (int)room, codePage, 1);
 				}
 			}
 		}
-		return num4;
+		return result;
 	}
 
 	internal static void InitDkd()
@@ -939,25 +917,25 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal unsafe static bool CompareQuatBoneLess(mdxaCompQuatBone_t* c, mdxaCompQuatBone_t* _X)
 	{
-		byte b = *(byte*)c;
-		byte b2 = *(byte*)_X;
-		if (b >= b2)
+		byte left = *(byte*)c;
+		byte right = *(byte*)_X;
+		if (left >= right)
 		{
 			int delta = (int)c - (int)_X;
-			uint num = 14u;
+			uint remaining = 14u;
 			byte* ptr = (byte*)_X;
 			do
 			{
-				if (b > b2 || num == 1)
+				if (left > right || remaining == 1)
 				{
 					return false;
 				}
-				num--;
+				remaining--;
 				ptr++;
-				b = *(ptr + delta);
-				b2 = *ptr;
+				left = *(ptr + delta);
+				right = *ptr;
 			}
-			while (b >= b2);
+			while (left >= right);
 		}
 		return true;
 	}
@@ -984,17 +962,12 @@ internal partial class Module1
 
 	internal unsafe static int NormalizeMeta(int* _Meta)
 	{
-		int num = *_Meta;
-		int result;
-		if (num == -1)
+		int meta = *_Meta;
+		if (meta == -1)
 		{
-			result = 0;
+			return 0;
 		}
-		else
-		{
-			result = num;
-		}
-		return result;
+		return meta;
 	}
 
 	internal unsafe static error_code* InitErrorCode(error_code* c, int _Val, error_category* _Cat)
