@@ -633,12 +633,12 @@ internal partial class Module1
 		{
 			if (*(ushort*)s1 != *(ushort*)s2)
 			{
-				int num = -1;
-				if ((uint)(*(ushort*)s1) >= (uint)(*(ushort*)s2))
+				int result = -1;
+				if (*(ushort*)s1 >= *(ushort*)s2)
 				{
-					num = -num;
+					result = -result;
 				}
-				return num;
+				return result;
 			}
 			s1++;
 			s2++;
@@ -1024,19 +1024,13 @@ internal partial class Module1
 		*(int*)((int)c + 40) = 0;
 		*(int*)((int)c + 44) = 0;
 		SetIosState(c, 0, false);
-		locale* ptr = (locale*)@new(4u);
-		locale* intPtr;
-		if (ptr != null)
+		locale* ploc = (locale*)@new(4u);
+		if (ploc != null)
 		{
-			*(int*)ptr = InitGlobalLocale();
-			AddFacetReference((locale.facet*)GetGlobalLocale());
-			intPtr = ptr;
+			*(int*)ploc = InitGlobalLocale();
+			AddFacetReference(GetGlobalLocale());
 		}
-		else
-		{
-			intPtr = null;
-		}
-		*(int*)((int)c + 48) = (int)intPtr;
+		*(int*)((int)c + 48) = (int)ploc;
 	}
 
 	internal static void InitDkg()
@@ -1194,17 +1188,12 @@ internal partial class Module1
 	{
 		if (_State != 0)
 		{
-			int num = *(int*)((int)c + 12) | _State;
-			int num2;
+			int state = *(int*)((int)c + 12) | _State;
 			if (*(int*)((int)c + 56) == 0)
 			{
-				num2 = num | 4;
+				state |= 4;
 			}
-			else
-			{
-				num2 = num;
-			}
-			SetIosState((ios_base*)c, num2, _Reraise);
+			SetIosState((ios_base*)c, state, _Reraise);
 		}
 	}
 
@@ -1223,10 +1212,10 @@ internal partial class Module1
 
 	internal unsafe static void ReleaseFrameVector(FrameVector* c)
 	{
-		uint num = *(uint*)c;
-		if (num != 0)
+		uint first = *(uint*)c;
+		if (first != 0)
 		{
-			delete(num);
+			delete(first);
 		}
 		*(int*)c = 0;
 		*(int*)((int)c + 4) = 0;

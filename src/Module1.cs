@@ -201,7 +201,7 @@ internal partial class Module1
         uint grown;
         uint capacity = (uint)((*(int*)((IntPtr)c + 8) - *(int*)c) / 12);
         uint half = capacity >> 1;
-        if (357913941u - half < capacity)
+        if (GetMaxVectorSize(c) - half < capacity)
         {
             grown = 0u;
         }
@@ -209,12 +209,11 @@ internal partial class Module1
         {
             grown = half + capacity;
         }
-        uint result = grown;
         if (grown < _Count)
         {
-            result = _Count;
+            grown = _Count;
         }
-        return result;
+        return grown;
     }
 
     internal unsafe static void DeallocateBlock(std.FrameVector.allocator_type* c, Ghoul2.Frame_s* _Ptr, uint count)
@@ -306,7 +305,7 @@ internal partial class Module1
         *(sbyte*)((IntPtr)c + 64) = WidenChar(c, 32);
         if (*(int*)((IntPtr)c + 56) == 0)
         {
-            int state = *(int*)((IntPtr)c + 12) | 4 | 4;
+            int state = *(int*)((IntPtr)c + 12) | 4;
             SetIosState((std.ios_base*)c, state, false);
         }
         if (_Isstd)
@@ -746,7 +745,7 @@ internal partial class Module1
 
     internal unsafe static sbyte* FindCharInBuffer(sbyte* _First, uint _Count, sbyte* _Ch)
     {
-        return (sbyte*)memchr(_First, (int)(*_Ch), (uint)_Count);
+        return (sbyte*)memchr(_First, *_Ch, _Count);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
@@ -775,7 +774,7 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal unsafe static bool WriteByte(sbyte _Byte, _iobuf* _File)
     {
-        return fputc((int)_Byte, _File) != -1;
+        return fputc(_Byte, _File) != -1;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
@@ -1121,16 +1120,7 @@ internal partial class Module1
     internal unsafe static std.istreambuf_iterator* InitInputIterator(std.istreambuf_iterator* _Ptr, std.basic_streambuf* _Sb)
     {
         *(int*)_Ptr = (int)_Sb;
-        int isNull;
-        if (_Sb == null)
-        {
-            isNull = 1;
-        }
-        else
-        {
-            isNull = 0;
-        }
-        *(sbyte*)((IntPtr)_Ptr + 4) = (sbyte)isNull;
+        *(sbyte*)((IntPtr)_Ptr + 4) = (sbyte)(_Sb == null ? 1 : 0);
         return _Ptr;
     }
 
