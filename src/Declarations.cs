@@ -145,7 +145,7 @@ namespace std
     // pair<mdxaCompQuatBone_t, int>
     [StructLayout(LayoutKind.Sequential, Size = 20)] internal struct BonePair { }
 
-    // comparators, tags and allocators whose element the code does not show: nothing inside
+    // comparators, tags and the types whose part the code does not show: nothing inside
     internal struct StringLess { }
     internal struct BoneLess { }
     internal struct _Container_base0 { }
